@@ -1,0 +1,11 @@
+namespace AuditManager.Interfaces
+{
+    public interface IAppVersionProvider
+    {
+        /// <summary>
+        /// Returns the version string; GetBuild returns the build number.
+        /// </summary>
+        string GetVersion();
+        int GetBuild();
+    }
+}

@@ -1,0 +1,38 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+using Syncfusion.SfRichTextEditor.XForms;
+using Syncfusion.SfImageEditor.XForms;
+using Syncfusion.XForms.Popup;
+
+using Plugin.FilePicker;
+
+using FFImageLoading.Transformations;
+
+using AuditManager.Models;
+using AuditManager.Extensions;
+using AuditManager.Extensions.HtmlViewAsset;
+using AuditManager.Services;
+using AuditManager.Controls;
+
+using Xamarin.Essentials;
+using Syncfusion.SfChart.XForms;
+using System.IO;
+using AuditManager.Shared.Services;
+
+namespace AuditManager.Views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class AuditDetailPage : BasePage
+    {
+        #region Property
+        public static readonly BindableProperty IsCollapsedProperty =
+                                BindableProperty.Create("IsCollapsed", typeof(bool), typeof(AuditDetailPage), false, BindingMode.OneWay);
+        public bool IsCollapsed
+        {
+            get { return (bool)GetValue(IsCollapsedProperty); }
+            set { SetValue(IsCollapsedProperty, value); }
+        }
+        #endregion
+    }
+}

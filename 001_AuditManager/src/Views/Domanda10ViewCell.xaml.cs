@@ -1,0 +1,24 @@
+using System;
+using AuditManager.ViewModels.Questionario;
+using Shiny;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace AuditManager.Views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class Domanda10ViewCell : StackLayout
+    {
+        public Domanda10ViewCell()
+        {
+            try
+            {
+                InitializeComponent();
+            }
+            catch (Exception e)
+            {
+                throw e;
+            }
+        }
+    }
+}

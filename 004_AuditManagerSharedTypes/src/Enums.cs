@@ -1,0 +1,26 @@
+namespace AuditManager.Shared.Types
+{
+    public enum Themes
+    {
+        Green, Blue, Red, Gold, White, Gray, Orange, Azure
+    }
+
+    /// <summary>
+    /// Members carry implicit values from 0 in declaration order; adding entries anywhere but the
+    /// end renumbers the rest.
+    /// </summary>
+    public enum Images
+    {
+        Soggetti,
+        Categorie, // loghi vari
+        Firme, // firme per le checklist
+        Checklist,
+        Icone, // per makers icons
+        Utenti, // per firma utenti
+        Persone, // per firma utenti
+        FirmaAudit,
+        Mappa,
+        MappaNc,
+        FirmePersone
+    }
+}
