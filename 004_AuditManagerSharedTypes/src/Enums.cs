@@ -2,7 +2,9 @@ namespace AuditManager.Shared.Types
 {
     public enum Themes
     {
-        Green, Blue, Red, Gold, White, Gray, Orange, Azure
+        Green, Blue, Red, Gold, White, Gray, Orange, Azure,
+        theme1 = Green, theme2 = Blue, theme3 = Red, theme4 = Gold,
+        theme5 = White, theme6 = Gray, theme7 = Orange, theme8 = Azure
     }
 
     /// <summary>
@@ -21,6 +23,14 @@ namespace AuditManager.Shared.Types
         FirmaAudit,
         Mappa,
         MappaNc,
-        FirmePersone
+        FirmePersone,
+        Audit,
+        Allegati,
+        Categoria = Categorie,
+        Mappe = Mappa,
+        UtenteApp = Utenti,
+        FirmaAppUtente = Firme,
+        UtenteClient = Persone,
+        FirmaClientePersona = FirmePersone
     }
 }

@@ -60,7 +60,7 @@ namespace AuditManager.Models.Tables
         /// Raises PropertyChanged only if a handler is attached. With no subscribers it does
         /// nothing.
         /// </summary>
-        protected void OnPropertyChanged(string name)
+        protected void OnPropertyChanged([System.Runtime.CompilerServices.CallerMemberName] string name = null)
         {
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(name));
         }

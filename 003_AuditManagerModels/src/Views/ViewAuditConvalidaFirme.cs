@@ -1,4 +1,3 @@
-using AuditManager.Models.Enums;
 using System;
 using System.ComponentModel;
 using Newtonsoft.Json;

@@ -1,5 +1,4 @@
 using System;
-using AuditManager.Models.Enums;
 using AuditManager.Models.Tables;
 
 namespace AuditManager.Models.Views
