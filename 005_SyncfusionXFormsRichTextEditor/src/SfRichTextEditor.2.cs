@@ -10,6 +10,9 @@ using Syncfusion.XForms.Buttons;
 
 namespace Syncfusion.XForms.RichTextEditor
 {
+    using SfComboBox = Syncfusion.XForms.ComboBox.SfComboBox;
+    using SfPicker = Syncfusion.SfPicker.XForms.SfPicker;
+
     /// <summary>
     /// A view that hosts the editor page. Messages come in through InvokeAction and go to the
     /// single registered callback.

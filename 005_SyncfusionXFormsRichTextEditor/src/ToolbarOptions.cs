@@ -13,6 +13,9 @@ namespace Syncfusion.XForms.RichTextEditor
         /// </summary>
         All = 0,
 
+        // The same value as All: no options picked means the default toolbar.
+        None = 0,
+
         /// <summary>
         /// Represents the to focus (or) trigger bold toolbar item.
         /// </summary>

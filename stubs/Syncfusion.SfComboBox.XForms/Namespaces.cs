@@ -1,0 +1,8 @@
+// Stand-in for Syncfusion SfComboBox (Syncfusion.SfComboBox.XForms): the assembly-named namespace
+// that callers import.
+namespace Syncfusion.SfComboBox.XForms
+{
+    internal static class ComboBoxAssembly
+    {
+    }
+}
