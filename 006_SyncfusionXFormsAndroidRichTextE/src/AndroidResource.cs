@@ -2,6 +2,8 @@ using System.Globalization;
 using System.Threading;
 using Syncfusion.XForms.RichTextEditor;
 
+[assembly: Xamarin.Forms.Dependency(typeof(Syncfusion.XForms.Android.RichTextEditor.AndroidResource))]
+
 namespace Syncfusion.XForms.Android.RichTextEditor
 {
     internal class AndroidResource : IResource

@@ -5,6 +5,8 @@ using Android.Views.InputMethods;
 using Syncfusion.XForms.RichTextEditor;
 using Android.Webkit;
 
+[assembly: Xamarin.Forms.Dependency(typeof(Syncfusion.XForms.Android.RichTextEditor.SfRTEFormatter))]
+
 namespace Syncfusion.XForms.Android.RichTextEditor
 {
     [SecuritySafeCritical]

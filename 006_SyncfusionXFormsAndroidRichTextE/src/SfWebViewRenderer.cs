@@ -15,6 +15,8 @@ using System.Security;
 using System.Runtime.Serialization.Json;
 using System.Reflection;
 
+[assembly: ExportRenderer(typeof(SfRichTextEditorView), typeof(Syncfusion.XForms.Android.RichTextEditor.SfRichTextEditorRenderer))]
+
 namespace Syncfusion.XForms.Android.RichTextEditor
 {
     [SecuritySafeCritical]
