@@ -4,7 +4,6 @@ using AuditManager.Controls;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using AuditManager.Services;
-using AuditManager.CustomViews;
 using AuditManager.Views;
 using Shiny;
 using Syncfusion.Licensing;

@@ -10,7 +10,7 @@ using AuditManager.Data;
 using AuditManager.Helpers;
 using AuditManager.Interfaces;
 using AuditManager.Models;
-using AuditManager.Models.Messages;
+using static AuditManager.Models.Messages;
 using AuditManager.Models.Tables;
 using AuditManager.Resx;
 using AuditManager.Shared.Constants;
@@ -30,7 +30,7 @@ using Syncfusion.SfImageEditor.XForms;
 using Syncfusion.XForms;
 using Xamarin.Essentials;
 using Xamarin.Forms;
-using Settings = AuditManager.Helpers.Settings;
+using Settings = AuditManager.Settings;
 
 namespace AuditManager
 {

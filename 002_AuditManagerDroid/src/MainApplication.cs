@@ -10,6 +10,7 @@ using Android.OS;
 using Android.Runtime;
 using Plugin.CurrentActivity;
 using Shiny;
+using Activity = Android.App.Activity;
 
 namespace AuditManager.Droid
 {

@@ -1,8 +1,7 @@
 #pragma warning disable 1591
 
 namespace AuditManager.Droid {
-	[System.CodeDom.Compiler.GeneratedCodeAttribute("Xamarin.Android.Build.Tasks", "1.0.0.0")]
-	public class Resource {
+	public partial class Resource {
 		public class Layout {
 			// aapt resource value: 0x7f030000
 			public const int abc_action_bar_title_item = 2130903040;

@@ -13,6 +13,7 @@ using System.Linq;
 using AuditManager.Resx;
 using Syncfusion.SfPicker.XForms;
 using Xamarin.Forms;
+using SelectionChangedEventArgs = Syncfusion.SfPicker.XForms.SelectionChangedEventArgs;
 
 namespace AuditManager.Controls
 {

@@ -169,7 +169,7 @@ namespace AuditManager.Data
             await FunctionsHelper.Log(nameof(ExecuteSaveAttachCommand), string.Empty, true);
 
             // The file name comes from the audit id and Testo, so set both before saving.
-            string nomeFile = AttachHelper.SetAttachFileName(IdAudit, EnumTipoAllegato.FirmaAuditor, Testo);
+            string nomeFile = AttachHelper.SetAttachFileName(IdAudit, EnumTipoAllegato.ConvalidaFirma, Testo);
             PathImmagine = System.IO.Path.Combine(AttachHelper.SetAttachFolder(), nomeFile);
             //Copio il file nella cartella degli allegati
             var newFile = AttachHelper.GetBytesFromStream(stream);

@@ -34,6 +34,10 @@ namespace AuditManager.Data
 
         public string TestoVisualizzato { get; set; }
 
+        public Color ColoreAttivo { get; set; }
+        public Color ColoreDisattivo { get; set; }
+        public Color ColoreSelezionato { get; set; }
+
         #endregion Public Properties
 
         #region Public Constructors

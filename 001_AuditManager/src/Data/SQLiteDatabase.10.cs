@@ -10,21 +10,14 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using AuditManager.Models.Joins;
 using AuditManager.Models.Tables;
-using AuditManager.Models.Utility;
 using SQLite;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Syncfusion.DataSource;
-using AuditManager.Shared.ObjectModel.DataGrid;
-using AuditManager.Shared.Helpers.Extensions;
-using AuditManager.Models.Classi;
 using Plugin.Media;
 using Plugin.Media.Abstractions;
 using AuditManager.Shared.Helpers;
-using AuditManager.Models.Grid;
-using AuditManager.Shared.UserSecurity;
 using System.Security.Cryptography;
 
 namespace AuditManager.Data

@@ -14,10 +14,8 @@ using System.Linq;
 using System.Threading.Tasks;
 using Xamarin.Forms.Internals;
 
-using AuditManager.Models.Enum;
 using AuditManager.Models.Tables;
 using AuditManager.Services;
-using AuditManager.Utility;
 using AuditManager.ViewModels;
 
 namespace AuditManager.Data

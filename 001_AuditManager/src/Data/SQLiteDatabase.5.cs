@@ -220,7 +220,7 @@ namespace AuditManager.Data
             return listAllegatiRisposta.OrderBy(o => o.DataAllegato).ToList();
         }
 
-        public List<AuditAllegatiRisposta> GetListAllegatiRisposta(int idAudit, Guid idRispostaGuid, Guid? idRispostaDettaglioGuid)
+        public List<AuditAllegatiRisposta> GetListAllegatiRisposta(int idAudit, Guid idRispostaGuid, Guid? idRispostaDettaglioGuid = null)
         {
             List<AuditAllegatiRisposta> listAllegatiRisposta = database.Table<AuditAllegatiRisposta>().Where(w => w.IdAudit == idAudit && w.IdRispostaGuid == idRispostaGuid && w.Attivo == true).ToList();
 
@@ -281,7 +281,7 @@ namespace AuditManager.Data
             return FiltraLista(listReturn, idCategoria, idRispostaGuid);
         }
 
-        public List<ViewListaLavori> GetListRisposteDettaglio(int idAudit, int idChecklist, int? idCategoria, Guid? idRispostaGuid)
+        public List<ViewListaLavori> GetListRisposteDettaglio(int idAudit, int idChecklist, int? idCategoria, Guid? idRispostaGuid = null)
         {
             // Unlike the async version, this query is also limited to one checklist.
             var listReturn = database.Query<ViewListaLavori>(@"SELECT * FROM ViewListaLavori WHERE IdAudit = ? AND IdChecklist = ?", idAudit, idChecklist);

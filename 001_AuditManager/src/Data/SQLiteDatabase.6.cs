@@ -40,7 +40,7 @@ namespace AuditManager.Data
         /// idRispostaDettaglioGuid is given, or to evidence tied to no detail when it is null, and
         /// sorted by attachment date.
         /// </summary>
-        public List<AuditEvidenze> GetListAuditEvidenze(int idAudit, System.Guid idRispostaGuid, System.Guid? idRispostaDettaglioGuid)
+        public List<AuditEvidenze> GetListAuditEvidenze(int idAudit, System.Guid idRispostaGuid, System.Guid? idRispostaDettaglioGuid = null)
         {
             // The query runs in the database and filters by audit, answer guid and active flag;
             // the detail filtering below runs in memory on this list.

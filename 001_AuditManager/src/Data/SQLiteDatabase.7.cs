@@ -14,8 +14,6 @@ using System.Threading.Tasks;
 using SQLite;
 using Xamarin.Essentials;
 using AuditManager.Models.Tables;
-using AuditManager.Models.NotTables;
-using AuditManager.Models.BusinessObject;
 using AuditManager.Shared.Constants;
 
 namespace AuditManager.Data
@@ -27,7 +25,7 @@ namespace AuditManager.Data
         /// guid, every unstored reading of the answer goes, whatever detail it belongs to. With a
         /// detail guid, only that detail's readings go.
         /// </summary>
-        public async Task DeleteAuditDatiRollPitch(int idAudit, Guid idRispostaGuid, Guid? idRispostaDettaglioGuid)
+        public async Task DeleteAuditDatiRollPitch(int idAudit, Guid idRispostaGuid, Guid? idRispostaDettaglioGuid = null)
         {
             if (idRispostaDettaglioGuid == null)
             {

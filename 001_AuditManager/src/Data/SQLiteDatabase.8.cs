@@ -310,7 +310,7 @@ namespace AuditManager.Data
             }
         }
 
-        public bool GetFunzioniAppById(int idFunzioneApp, int? idTipoAudit)
+        public bool GetFunzioniAppById(int idFunzioneApp, int? idTipoAudit = null)
         {
             // Rights always belong to the user in Settings.UserId at the time of the call.
             var idUtente = Settings.UserId;

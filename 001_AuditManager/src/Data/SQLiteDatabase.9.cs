@@ -14,7 +14,6 @@ using AuditManager.Models;
 using AuditManager.Models.Tables;
 using AuditManager.Shared;
 using AuditManager.Shared.Constants;
-using AuditManager.Shared.Services;
 using AuditManager.Shared.Types;
 using SQLite;
 using System;
@@ -72,7 +71,7 @@ namespace AuditManager.Data
 		/// state is in the array. For example, with { 3 }, states 1, 2 and 4 are counted. An empty
 		/// array counts every active detail.
 		/// </summary>
-		public async Task<int> ContaNcAsync(int idAudit, Guid idRispostaGuid, int[] idStatoNC)
+		public async Task<int> ContaNcAsync(int idAudit, Guid idRispostaGuid, params int[] idStatoNC)
 		{
 			if (idStatoNC == null || idStatoNC.Count() > 0)
 				return await databaseAsync.Table<AuditRisposteDettaglio>()
@@ -336,8 +335,8 @@ namespace AuditManager.Data
 			// The subquery looks for active audio or photo attachments, and for documents whose
 			// path ends in a listed image extension.
 			Strsql = Strsql + " AND NOT EXISTS (SELECT 1 FROM AuditAllegatiRisposta b WHERE b.Attivo = 1 AND a.IdRispostaGuid = b.IdRispostaGuid" +
-					$" AND TipoAllegato IN ('{EnumTipoAllegato.Audio.ToString()}', '{EnumTipoAllegato.Foto.ToString()}')" +
-					$" OR (TipoAllegato = '{EnumTipoAllegato.Documento.ToString()}' AND (PathAllegato LIKE '%.jpg' OR PathAllegato LIKE '%.jpeg' OR PathAllegato LIKE '%.bmp' OR PathAllegato LIKE '%.gif' OR PathAllegato LIKE '%.png')))";
+					$" AND TipoAllegato IN ('{EnumTipoAllegato.Audio.ToString()}', '{EnumTipoAllegato.Photo.ToString()}')" +
+					$" OR (TipoAllegato = '{EnumTipoAllegato.FileSystem.ToString()}' AND (PathAllegato LIKE '%.jpg' OR PathAllegato LIKE '%.jpeg' OR PathAllegato LIKE '%.bmp' OR PathAllegato LIKE '%.gif' OR PathAllegato LIKE '%.png')))";
 			int cnt = database.Query<AuditDomandeRisposte>(Strsql, idAudit, idCategoria).Count;
 			return cnt == 0;
 		}

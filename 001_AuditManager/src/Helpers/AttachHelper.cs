@@ -120,19 +120,19 @@ namespace AuditManager.Helpers
             if (tipoAllegato == EnumTipoAllegato.FileSystem)
                 filename = $"FS{timestamp}";
 
-            if (tipoAllegato == EnumTipoAllegato.RollPitch)
+            if (tipoAllegato == EnumTipoAllegato.Rollpitch)
                 filename = $"Drawing{timestamp}.png";
 
-            if (tipoAllegato == EnumTipoAllegato.Map)
+            if (tipoAllegato == EnumTipoAllegato.Mappa)
                 filename = $"Map{timestamp}.png";
 
-            if (tipoAllegato == EnumTipoAllegato.Sign)
+            if (tipoAllegato == EnumTipoAllegato.ConvalidaFirma)
                 filename = $"Sign{timestamp}.png";
 
-            if (tipoAllegato == EnumTipoAllegato.SignComplete)
+            if (tipoAllegato == EnumTipoAllegato.FirmaCompletamento)
                 filename = $"SignComplete{timestamp}.png";
 
-            if (tipoAllegato == EnumTipoAllegato.RollPitch)
+            if (tipoAllegato == EnumTipoAllegato.Rollpitch)
                 filename = $"RollPitch{timestamp}.jpg";
 
             return filename;
@@ -208,7 +208,7 @@ namespace AuditManager.Helpers
 
             //aggiungo resize in base al percorso di origine allegato se è una foto
             if (tipoAllegato == EnumTipoAllegato.Photo || tipoAllegato == EnumTipoAllegato.Drawing ||
-                (tipoAllegato == EnumTipoAllegato.FileSystem && ImageExtensions.Contains(extension.ToUpperInvariant())) || (tipoAllegato == EnumTipoAllegato.Sign || tipoAllegato == EnumTipoAllegato.SignComplete))
+                (tipoAllegato == EnumTipoAllegato.FileSystem && ImageExtensions.Contains(extension.ToUpperInvariant())) || (tipoAllegato == EnumTipoAllegato.ConvalidaFirma || tipoAllegato == EnumTipoAllegato.FirmaCompletamento))
             {
                 //ridimensiona a 700 px sul lato più lungo
                 await ResizeImage(idAudit, nomeFile);
@@ -219,7 +219,7 @@ namespace AuditManager.Helpers
             return insertedRows;
         }
 
-        public static async Task<int> SaveFileFromFilesystem(int idAudit, Guid idRispostaGuid, AuditRisposteDettaglio[] dettagli)
+        public static async Task<int> SaveFileFromFilesystem(int idAudit, Guid idRispostaGuid, params AuditRisposteDettaglio[] dettagli)
         {
             try
             {                

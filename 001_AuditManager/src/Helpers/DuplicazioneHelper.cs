@@ -21,7 +21,7 @@ namespace AuditManager.Helpers
         /// azione "R" only answers are copied and notes are skipped. azione must not be null,
         /// because Equals is called on it.
         /// </summary>
-        public static void CercaRisposteDaDuplicare(int idAudit, int idDomandaFrom, string azione)
+        public static void CercaRisposteDaDuplicare(int idAudit, int idDomandaFrom, string azione = "")
         {
             // Each related row carries flags such as Risposte and Note that decide what is copied
             // for that pair.

@@ -22,10 +22,9 @@ using System.Net;
 using System.Net.Http;
 using System.Reflection;
 using System.Threading.Tasks;
-using AuditManager.Shared.Types.Interfaces;
 using Xamarin.Forms;
 using Formatting = Newtonsoft.Json.Formatting;
-using Settings = AuditManager.Helpers.Settings;
+using Settings = AuditManager.Settings;
 
 namespace AuditManager.Helpers
 {
@@ -332,8 +331,8 @@ namespace AuditManager.Helpers
             Settings.UserName = response.Nome + " " + response.Cognome;
             
             //Setting del tema e impostazione del riferimento diretto al tema
-            Helpers.Settings.SetTheme(response.EnumTema);
-            Helpers.Settings.Theme = (int)response.EnumTema;
+            Settings.SetTheme(response.EnumTema);
+            Settings.Theme = (int)response.EnumTema;
 
             //Download delle immagini
             await DownloadImagesUtenti(response);
@@ -374,6 +373,14 @@ namespace AuditManager.Helpers
             }
         }
 
+        /// <summary>
+        /// Log under the parameter names some view models use; the message may be left out.
+        /// </summary>
+        public static Task Log(string NomeMetodo, string Log = null)
+        {
+            return FunctionsHelper.Log(NomeMetodo, Log, true);
+        }
+
         public static async Task Log(string operazione, string messaggio, bool insertDb = true)
         {
             if (insertDb)
@@ -394,9 +401,9 @@ namespace AuditManager.Helpers
 
         /// <summary>
         /// Does nothing if the state is unchanged. Any real change marks the audit as
-        /// unsynchronised. State 3 also stamps DataProgress.
+        /// unsynchronised. State 3 (in progress, the default) also stamps DataProgress.
         /// </summary>
-        public static async Task UpdateStatoAudit(Audit audit, int nuovoStato) {
+        public static async Task UpdateStatoAudit(Audit audit, int nuovoStato = 3) {
 
             if (audit.IdStato != nuovoStato)
             {

@@ -9,8 +9,9 @@ namespace AuditManager.Interfaces
         /// </summary>
         string GetDatabaseFilePath(string filename);
         /// <summary>
-        /// Returns the image bytes resized to the given width and height.
+        /// Returns the image bytes resized to the given width and height; 0 leaves the size to the
+        /// platform helper.
         /// </summary>
-        Task<byte[]> ResizeImage(byte[] imageData, float width, float height);
+        Task<byte[]> ResizeImage(byte[] imageData, float width = 0, float height = 0);
     }
 }

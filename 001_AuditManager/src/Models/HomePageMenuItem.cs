@@ -12,6 +12,7 @@ namespace AuditManager.Models
         public string Title { get; set; }
         public string Image { get; set; }
         public Type TargetType { get; set; }
+        public Xamarin.Forms.Color TextColor { get; set; }
 
         public HomePageMenuItem()
         {

@@ -88,7 +88,7 @@ namespace AuditManager.Services
 				.AddClaim ("user", user)
 				.AddClaim ("deviceId", deviceId)
 				.AddClaim ("opCode", opCode)
-				.Build ();
+				.Encode ();
 		}
 
 		/// <summary>
@@ -389,7 +389,7 @@ namespace AuditManager.Services
 					retValue.Status = ApiStatus.Succeeded;
 				} else {
 					// Modifichiamo i valori di sincronizzazione
-					taj.Response.Sync.UpdateSyncValues (isLogin: false);
+					taj.Response.Sync.UpdateSyncValues (newValue: false);
 					// Post syncSync 
 					var syncResult = await PostSyncAsync (codiceOperazione, taj.Response.Sync);
 					retValue.Response = syncResult.IsSuccess;

@@ -11,6 +11,9 @@ using Syncfusion.SfBusyIndicator.XForms;
 
 namespace AuditManager.Style
 {
+    // Style alone would name this namespace.
+    using Style = Xamarin.Forms.Style;
+
     [XamlCompilation(XamlCompilationOptions.Skip)]
     public partial class BlueTheme : ResourceDictionary
     {

@@ -12,7 +12,6 @@ using Syncfusion.SfTabView.XForms.Base;
 using Syncfusion.XForms.ComboBox;
 
 using AuditManager.Controls;
-using AuditManager.Localization;
 
 
 namespace AuditManager.Style

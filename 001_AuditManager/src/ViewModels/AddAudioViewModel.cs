@@ -293,7 +293,7 @@ namespace AuditManager.ViewModels
                 StopRecordingAfterTimeout = false,
                 TotalAudioTimeout = TimeSpan.FromSeconds(15),
                 AudioSilenceTimeout = TimeSpan.FromSeconds(2),
-                FilePath = AttachHelper.SetAttachFullPath(Audit.IdAudit, EnumTipoAllegato.AudioRegistrazione)
+                FilePath = AttachHelper.SetAttachFullPath(Audit.IdAudit, EnumTipoAllegato.Audio)
             };
 
             ToggleButtons(false);
@@ -464,7 +464,7 @@ namespace AuditManager.ViewModels
                 // A null path means no recording yet, so the user is warned instead of saving.
                 if (PathAudioFile != null)
                 {
-                    if (await AttachHelper.SaveAttachFile(PathAudioFile, EnumTipoAllegato.AudioRegistrazione,
+                    if (await AttachHelper.SaveAttachFile(PathAudioFile, EnumTipoAllegato.Audio,
                         Audit.IdAudit, Domanda.IdRispostaGuid, Dettaglio) > 0)
                     {
                         // The state change and signature reset come after a successful save, so a

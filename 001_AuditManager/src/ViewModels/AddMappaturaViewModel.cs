@@ -10,6 +10,7 @@ using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using Xamarin.Forms;
+using ItemTappedEventArgs = Syncfusion.ListView.XForms.ItemTappedEventArgs;
 
 namespace AuditManager.ViewModels
 {
@@ -300,7 +301,7 @@ namespace AuditManager.ViewModels
         private async Task ExecuteSaveAttachCommand(Stream stream)
         {
             MessagingCenter.Send(this, Models.Messages.OperationStarted.ToString());
-            await FunctionsHelper.Log("ExecuteSaveAttachCommand", parameter: string.Empty);
+            await FunctionsHelper.Log("ExecuteSaveAttachCommand", Log: string.Empty);
 
             // A point on either axis at zero or below counts as no mark, and nothing is saved,
             // though OperationFinished is still sent.
@@ -321,7 +322,7 @@ namespace AuditManager.ViewModels
                     // insertedRows keeps only the last row's result, so the follow-up below
                     // depends on the final update alone.
                     insertedRows = App.Database.UpdateAuditRispostaDettaglio(det);
-                    await DuplicazioneHelper.CercaDettagliDaDuplicare(det.IdAudit, det.IdRispostaDettaglioGuid, det.IdRispostaGuid);
+                    await DuplicazioneHelper.CercaDettagliDaDuplicare(det.IdAudit, det.IdRispostaDettaglioGuid, det.IdRispostaGuid, "MOD_DETT");
                 }
 
                 if (insertedRows > 0)

@@ -183,12 +183,12 @@ namespace AuditManager.ViewModels
         {
             if (IsPhoto || IsGallery)
             {
-                PathImageFile = AttachHelper.SetAttachFullPath(Audit.IdAudit, EnumTipoAllegato.Foto);
+                PathImageFile = AttachHelper.SetAttachFullPath(Audit.IdAudit, EnumTipoAllegato.Photo);
             }
 
             if (IsDrawing)
             {
-                PathImageFile = AttachHelper.SetAttachFullPath(Audit.IdAudit, EnumTipoAllegato.Disegno);
+                PathImageFile = AttachHelper.SetAttachFullPath(Audit.IdAudit, EnumTipoAllegato.Drawing);
             }
         }
 
@@ -243,11 +243,11 @@ namespace AuditManager.ViewModels
                 int insertedRows = 0;
                 if (IsPhoto || IsGallery)
 				{
-                    insertedRows = await AttachHelper.SaveAttachFile(PathImageFile, EnumTipoAllegato.Foto, Audit.IdAudit, Domanda.IdRispostaGuid, Dettaglio);
+                    insertedRows = await AttachHelper.SaveAttachFile(PathImageFile, EnumTipoAllegato.Photo, Audit.IdAudit, Domanda.IdRispostaGuid, Dettaglio);
                 }
                 if (IsDrawing)
                 {
-                    insertedRows = await AttachHelper.SaveAttachFile(PathImageFile, EnumTipoAllegato.Disegno, Audit.IdAudit, Domanda.IdRispostaGuid, Dettaglio);
+                    insertedRows = await AttachHelper.SaveAttachFile(PathImageFile, EnumTipoAllegato.Drawing, Audit.IdAudit, Domanda.IdRispostaGuid, Dettaglio);
                 }
 
                 // State 3 and signature reset apply only when a row was inserted; then the user

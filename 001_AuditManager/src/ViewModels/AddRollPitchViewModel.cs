@@ -6,8 +6,6 @@ using AuditManager.Models.Tables;
 using AuditManager.Resx;
 using AuditManager.Shared.Constants;
 using AuditManager.Shared.Types;
-using AuditManager.Shared.Utils;
-using AuditManager.Shared.ViewModels;
 using AuditManager.Views;
 using System;
 using System.Collections.Generic;
@@ -677,7 +675,7 @@ namespace AuditManager.ViewModels
                                 };
                                 var test = App.Database.InsertTareProcessi(TareProcessi);
 
-                                await App.Database.UpdateParametroAsync(998, Constants.ConstPortaAngolometro, PortaRegistrazione);
+                                await App.Database.UpdateParametroAsync<string>(998, Constants.ConstPortaAngolometro, PortaRegistrazione);
 								if (test >= 0)
 								{
                                     // Init reloads the tare just written, which clears DaCalibrare
@@ -936,7 +934,7 @@ namespace AuditManager.ViewModels
 			if (datiPresenti)
 			{
 				CancellaFile();
-				await App.Database.UpdateParametroAsync(998, Constants.ConstPortaAngolometro, PortaRegistrazione);
+				await App.Database.UpdateParametroAsync<string>(998, Constants.ConstPortaAngolometro, PortaRegistrazione);
 			}
 			#endregion
 		}
@@ -993,20 +991,20 @@ namespace AuditManager.ViewModels
 		{
 			var destPath = AttachHelper.SetAttachFullPath(
 												 Parametro.Audit.IdAudit,
-												 EnumTipoAllegato.AUDIT,
+												 EnumTipoAllegato.Rollpitch,
 												 string.Empty);
 			File.Copy(path, destPath, true);
-			await AttachHelper.SaveAttachFile(destPath, EnumTipoAllegato.AUDIT, Parametro.Audit.IdAudit, domanda.IdRispostaGuid, null);
+			await AttachHelper.SaveAttachFile(destPath, EnumTipoAllegato.Rollpitch, Parametro.Audit.IdAudit, domanda.IdRispostaGuid, null);
 		}
 
 		private async Task SaveFile(string path, AuditRisposteDettaglio[] dettagli)
         {
             var destPath = AttachHelper.SetAttachFullPath(
                                                  Parametro.Audit.IdAudit,
-                                                 EnumTipoAllegato.AUDIT,
+                                                 EnumTipoAllegato.Rollpitch,
                                                  string.Empty);
             File.Copy(path, destPath, true);
-            await AttachHelper.SaveAttachFile(destPath, EnumTipoAllegato.AUDIT, Parametro.Audit.IdAudit, Parametro.Domanda.IdRispostaGuid, dettagli);
+            await AttachHelper.SaveAttachFile(destPath, EnumTipoAllegato.Rollpitch, Parametro.Audit.IdAudit, Parametro.Domanda.IdRispostaGuid, dettagli);
         }
 
         /// <summary>

@@ -197,7 +197,7 @@ namespace AuditManager.ViewModels
         /// </summary>
         public void SetNomeFile()
         {
-            NameVideoFile = AttachHelper.SetAttachFullPath(Audit.IdAudit, EnumTipoAllegato.video, "");
+            NameVideoFile = AttachHelper.SetAttachFullPath(Audit.IdAudit, EnumTipoAllegato.Video, "");
         }
 
         private void DisableButtons()
@@ -245,7 +245,7 @@ namespace AuditManager.ViewModels
 
                 // A result of zero or less leaves the audit state and signatures untouched and
                 // keeps the user on this page.
-                int res = await AttachHelper.SaveAttachFile(NameVideoFile, EnumTipoAllegato.video, Audit.IdAudit,Domanda.IdRispostaGuid, Dettaglio);
+                int res = await AttachHelper.SaveAttachFile(NameVideoFile, EnumTipoAllegato.Video, Audit.IdAudit,Domanda.IdRispostaGuid, Dettaglio);
 
                 if (res > 0)
                 {

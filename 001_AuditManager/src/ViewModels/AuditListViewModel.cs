@@ -1,6 +1,6 @@
 using AuditManager.Helpers;
 using AuditManager.Models;
-using AuditManager.Models.Messages;
+using static AuditManager.Models.Messages;
 using AuditManager.Models.Tables;
 using AuditManager.Resx;
 using AuditManager.Shared.Constants;

@@ -6,7 +6,6 @@ using AuditManager.Models.Views;
 using AuditManager.Resx;
 using AuditManager.Services;
 using AuditManager.Shared.Constants;
-using AuditManager.Shared.Models.Params;
 using AuditManager.Shared.Types;
 using AuditManager.Views.Questionario.Popup;
 using Newtonsoft.Json;
@@ -1468,7 +1467,7 @@ namespace AuditManager.ViewModels
 
 		public event PropertyChangedEventHandler PropertyChanged;
 
-		public void OnPropertyChanged(string propertyName)
+		public void OnPropertyChanged([System.Runtime.CompilerServices.CallerMemberName] string propertyName = null)
 		{
 			PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
 		}

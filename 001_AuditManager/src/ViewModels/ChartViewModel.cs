@@ -1,10 +1,7 @@
 using AuditManager.Models;
 using AuditManager.Models.Tables;
-using AuditManager.Models.UI;
 using AuditManager.Resx;
 using AuditManager.Services;
-using AuditManager.Services.GetDatabase;
-using AuditManager.Shared.DataBase;
 using System;
 using System.Collections.ObjectModel;
 using System.Linq;
@@ -195,6 +192,10 @@ namespace AuditManager.ViewModels
         public ObservableCollection<ChartDataModel> SecondSeriesData { get; set; }
         public ObservableCollection<ChartDataModel> ThirdSeriesData { get; set; }
         public ObservableCollection<ChartDataModel> FourthSeriesData { get; set; }
+        public ObservableCollection<Color> FirstColorCollection { get; set; }
+        public ObservableCollection<Color> SecondColorCollection { get; set; }
+        public ObservableCollection<Color> ThirdColorCollection { get; set; }
+        public ObservableCollection<Color> FourthColorCollection { get; set; }
         #region Constructor
         public ChartViewModel() { }
         /// <summary>

@@ -1,6 +1,5 @@
 using AuditManager.Data;
 using AuditManager.Helpers;
-using AuditManager.InterfaceServices;
 using AuditManager.Models;
 using AuditManager.Models.Tables;
 using AuditManager.Resx;
@@ -372,7 +371,7 @@ namespace AuditManager.ViewModels
         {
             await FunctionsHelper.Log(nameof(ExecuteSaveFirmaCommand), string.Empty);
 
-            string fileName = AttachHelper.SetAttachFileName(Audit.IdAudit, EnumTipoAllegato.Firma, "");
+            string fileName = AttachHelper.SetAttachFileName(Audit.IdAudit, EnumTipoAllegato.FirmaCompletamento, "");
             PathFirmaString = System.IO.Path.Combine(AttachHelper.SetAttachFolder(), fileName);
 
             byte[] imageAsBytes = AttachHelper.GetBytesFromStream(stream);

@@ -733,6 +733,7 @@ namespace AuditManager.ViewModels
             }
         }
 
+        private Color coloreStato;
         public Color ColoreStato
         {
             get => coloreStato;

@@ -11,7 +11,6 @@ using AuditManager.Resx;
 using AuditManager.Views;
 using System;
 using System.Collections.ObjectModel;
-using AuditManager.Shared.Models.Sync;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;

@@ -4,7 +4,6 @@ using AuditManager.Models.Tables;
 using AuditManager.Resx;
 using AuditManager.Shared;
 using AuditManager.Shared.Types;
-using AuditManager.Utils;
 using System;
 using Xamarin.Essentials;
 using Xamarin.Forms;
@@ -15,6 +14,8 @@ namespace AuditManager.ViewModels
     [Preserve(AllMembers = true)]
     public class LoginViewModel : BaseViewModel
     {
+        private readonly Interfaces.INetworkService _apiService = new Services.NetworkService();
+
         #region Property Changing
         private LoginModel login;
         public LoginModel Login

@@ -11,7 +11,6 @@ using AuditManager.Models.Tables;
 using AuditManager.Resx;
 using AuditManager.Shared.Constants;
 using AuditManager.Shared.Extensions;
-using AuditManager.Validation.Rules;
 using AuditManager.Views;
 using FFImageLoading.Forms;
 using Rg.Plugins.Popup.Services;

@@ -1,17 +1,10 @@
 using System;
 using System.Threading.Tasks;
 using AuditManager.Helpers;
-using AuditManager.Helpers.Navigation;
 using AuditManager.Models;
 using AuditManager.Shared.Constants;
 using AuditManager.Shared.Types;
-using AuditManager.Shared.Utilities;
 using AuditManager.Views;
-using AuditManager.Views.Audit;
-using AuditManager.Views.Common;
-using AuditManager.Views.Dashboard;
-using AuditManager.Views.Emergenza;
-using AuditManager.Views.Login;
 using Rg.Plugins.Popup.Extensions;
 using Xamarin.Essentials;
 using Xamarin.Forms;

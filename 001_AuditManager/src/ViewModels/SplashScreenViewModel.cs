@@ -3,8 +3,6 @@ using AuditManager.Models;
 using AuditManager.Shared.Constants;
 using AuditManager.Shared.Types;
 using AuditManager.Views;
-using AuditManager.Views.Dashboard;
-using AuditManager.Views.Login;
 using System;
 using System.Threading.Tasks;
 using Xamarin.Essentials;

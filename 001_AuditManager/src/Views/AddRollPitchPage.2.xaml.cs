@@ -13,7 +13,7 @@ namespace AuditManager.Views
             {
                 // Resources lookup throws KeyNotFoundException if "HeaderLabelStyle" is not in the
                 // application resources when the template is instantiated.
-                var buttonLabel = new Label { Style = (Style)Application.Current.Resources["HeaderLabelStyle"] };
+                var buttonLabel = new Label { Style = (Xamarin.Forms.Style)Application.Current.Resources["HeaderLabelStyle"] };
 
                 var formatted = new FormattedString();
                 var textSpan = new Span { FontAttributes = FontAttributes.Bold };

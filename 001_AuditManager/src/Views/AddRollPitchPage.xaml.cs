@@ -92,7 +92,7 @@ namespace AuditManager.Views
         /// </summary>
         private async void Button_Clicked(object sender, EventArgs e)
         {
-            string fileName = AttachHelper.SetAttachFullPath(Parametro.Audit.IdAudit, EnumTipoAllegato.DisegnoRollPitch, "tmpfile");
+            string fileName = AttachHelper.SetAttachFullPath(Parametro.Audit.IdAudit, EnumTipoAllegato.Rollpitch, "tmpfile");
             string immagineBase64 = await DependencyService.Get<IScreenshotManager>().Capture(scrollViewToExport, fileName);
             if (!string.IsNullOrEmpty(immagineBase64))
             {

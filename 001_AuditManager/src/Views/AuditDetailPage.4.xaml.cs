@@ -18,10 +18,7 @@ using Newtonsoft.Json;
 using Rg.Plugins.Popup.Services;
 using System.Net.Http;
 using Shiny;
-using AuditManager.Notifiche;
-using AuditManager.Shared.DTO;
 
-using AuditManager.Validations;
 using AuditManager.Extensions;
 
 namespace AuditManager.Views

@@ -1,7 +1,6 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-using Syncfusion.SfRichTextEditor.XForms;
 using Syncfusion.SfImageEditor.XForms;
 using Syncfusion.XForms.Popup;
 
@@ -11,18 +10,15 @@ using FFImageLoading.Transformations;
 
 using AuditManager.Models;
 using AuditManager.Extensions;
-using AuditManager.Extensions.HtmlViewAsset;
 using AuditManager.Services;
 using AuditManager.Controls;
 
 using Xamarin.Essentials;
 using Syncfusion.SfChart.XForms;
 using System.IO;
-using AuditManager.Shared.Services;
 
 namespace AuditManager.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class AuditDetailPage : BasePage
     {
         #region Property

@@ -5,7 +5,6 @@ using Xamarin.Forms.Xaml;
 
 namespace AuditManager.Views
 {	
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class AuditDetailPage : BasePage
 	{
 		/// <summary>
@@ -42,7 +41,7 @@ namespace AuditManager.Views
 							new Span { Text = " )" }
 						}
 					},
-					Style = (Style)Application.Current.Resources["StyleLabelItemTitle"],
+					Style = (Xamarin.Forms.Style)Application.Current.Resources["StyleLabelItemTitle"],
 				};
 				mainGrid.Children.Add(lblAllegato);
 

@@ -6,7 +6,6 @@ using Xamarin.Forms.Xaml;
 using AuditManager.ViewModels;
 using AuditManager.Resx;
 using AuditManager.Models;
-using AuditManager.Models.Messages;
 using AuditManager.Helpers;
 using Syncfusion.XForms.TabView;
 using AuditManager.Models.Tables;
@@ -93,10 +92,6 @@ namespace AuditManager.Views
             // This closes the timing started in OnAppearing and records it against this audit's
             // id.
             FunctionsHelper.DispatcherTimerEnd(this.StartTime, Modello.Audit.IdAudit, "AuditDetailPage");
-        }
-
-        private async void SfTabView_SelectionChanged(object sender, SelectionChangedEventArgs e)
-        {
         }
     }
 }

@@ -3,11 +3,8 @@ using System.Linq;
 using AuditManager.Converters;
 using AuditManager.Extensions;
 using AuditManager.Models;
-using AuditManager.Resources;
 using AuditManager.Services;
-using AuditManager.Validators;
 using AuditManager.ViewModels;
-using AuditManager.Views.Motivazioni;
 using FFImageLoading.Forms;
 using FFImageLoading.Transformations;
 using Rg.Plugins.Popup.Pages;
@@ -23,11 +20,19 @@ namespace AuditManager.Views
 {
     public partial class AuditListPage : BasePage
     {
-        public AuditListPage()
-        {
-            // Must run first, since it creates every control the page uses.
-            InitializeComponent();
-        }
+        private AuditListPage auditListPage;
+        private SfTabView sfTabView;
+        private SfListView listViewTablet;
+        private StackLayout content;
+        private SfBusyIndicator busyindicator;
+        private SfButton btnFilterSoggetto;
+        private SfButton btnFilterMotivo;
+        private SfButton btnFilterTipoAudit;
+        private StackLayout stackLayoutButtons;
+        private StackLayout stackFilter;
+        private StackLayout stackLayoutListFilters;
+        private FiltersListView filtersListView;
+        private AbsoluteLayout filterMenu;
 
         /// <summary>
         /// Builds the page in code: both the phone tab view and the tablet list are created, and
@@ -51,7 +56,7 @@ namespace AuditManager.Views
 
             auditListPage = this;
 
-            var headerLabelStyle = new Style(typeof(Label))
+            var headerLabelStyle = new Xamarin.Forms.Style(typeof(Label))
             {
                 Setters =
                 {
@@ -116,7 +121,7 @@ namespace AuditManager.Views
             listViewTablet.SetBinding(VisualElement.IsVisibleProperty,
                 new Binding("IsVisiblePhone", converter: (IValueConverter)Resource("InvertBool")));
             listViewTablet.SetBinding(SfListView.ItemsSourceProperty, "ListaStati");
-            listViewTablet.ItemTemplate = new DataTemplate(new ListItemTemplate { root = this }.LoadDataTemplate);
+            listViewTablet.ItemTemplate = new DataTemplate(CreateAuditGroupCell);
 
             content = new StackLayout
             {
@@ -193,7 +198,7 @@ namespace AuditManager.Views
                 var resetImage = new CachedImage
                 {
                     Margin = new Thickness(0, 0, 10, 10),
-                    Style = (Style)Resource("ImageFilterButtonStyle")
+                    Style = (Xamarin.Forms.Style)Resource("ImageFilterButtonStyle")
                 };
                 resetImage.SetBinding(VisualElement.IsVisibleProperty, selectedPath);
                 resetImage.Triggers.Add(new Trigger(typeof(CachedImage))
@@ -211,10 +216,10 @@ namespace AuditManager.Views
                 {
                     Margin = new Thickness(0, 0, 0, 10),
                     CommandParameter = Translate(labelKey),
-                    Style = (Style)Resource("FilterButton"),
+                    Style = (Xamarin.Forms.Style)Resource("FilterButton"),
                     Content = new Label
                     {
-                        Style = (Style)Resource("LabelFilterButtonStyle"),
+                        Style = (Xamarin.Forms.Style)Resource("LabelFilterButtonStyle"),
                         Text = Translate(labelKey)
                     }
                 };
@@ -246,15 +251,15 @@ namespace AuditManager.Views
 
             var resetAllLayout = new StackLayout
             {
-                Style = (Style)Resource("NewStackLayoutFilterStyle")
+                Style = (Xamarin.Forms.Style)Resource("NewStackLayoutFilterStyle")
             };
             var resetAllTap = new TapGestureRecognizer { CommandParameter = "ALL" };
             resetAllTap.SetBinding(TapGestureRecognizer.CommandProperty, "ToggleFilterListCommand");
             resetAllLayout.GestureRecognizers.Add(resetAllTap);
-            resetAllLayout.Children.Add(new Image { Style = (Style)Resource("NewResetImageFilterStyle") });
+            resetAllLayout.Children.Add(new Image { Style = (Xamarin.Forms.Style)Resource("NewResetImageFilterStyle") });
             resetAllLayout.Children.Add(new Label
             {
-                Style = (Style)Resource("LabelButtonStyle"),
+                Style = (Xamarin.Forms.Style)Resource("LabelButtonStyle"),
                 Text = Translate("LabelResetAllButton")
             });
 

@@ -87,9 +87,9 @@ namespace AuditManager.Views
             itemTappedBehavior.SetValue(EventToCommandBehavior.EventNameProperty, "ItemTapped");
             auditsList.Behaviors.Add(itemTappedBehavior);
 
-            auditsList.ItemTemplate = new DataTemplate(CreateAuditItemCell);
+            auditsList.ItemTemplate = new DataTemplate(LoadAuditTemplate);
             // Selected cards use their own template, so holding a card changes how it looks.
-            auditsList.SelectedItemTemplate = new DataTemplate(CreateSelectedAuditItemCell);
+            auditsList.SelectedItemTemplate = new DataTemplate(LoadSelectedAuditTemplate);
             container.Children.Add(auditsList);
 
             return new ViewCell { View = container };

@@ -1,4 +1,3 @@
-using AuditManager.Controls.ViewCell;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 

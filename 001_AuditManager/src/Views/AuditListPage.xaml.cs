@@ -5,7 +5,6 @@ using AuditManager.ViewModels;
 using AuditManager.Models.Tables;
 using Xamarin.Forms;
 using AuditManager.Models;
-using AuditManager.Models.Messages;
 using Syncfusion.ListView.XForms;
 using AuditManager.Behaviors;
 using Syncfusion.XForms.TabView;
@@ -160,7 +159,7 @@ namespace AuditManager.Views
                     VerticalOptions = LayoutOptions.FillAndExpand,
                     AutoFitMode = AutoFitMode.Height,
                     LayoutManager = new GridLayout() { SpanCount = 1 },
-                    SelectionMode = SelectionMode.Single,
+                    SelectionMode = Syncfusion.ListView.XForms.SelectionMode.Single,
                     SelectionGesture = TouchGesture.SingleTap,
                     SelectedItemTemplate = selectedTemplat
                 };

@@ -1,5 +1,4 @@
 using System;
-using AuditManager.Pages;
 using Xamarin.Forms;
 
 namespace AuditManager.Views

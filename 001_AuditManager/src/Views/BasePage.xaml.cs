@@ -13,13 +13,8 @@ using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using Xamarin.Forms.Xaml;
-using AuditManager.Models.Menu;
-using AuditManager.Views.BackOffice;
-using AuditManager.Views.Lorlalin;
 using System.Collections.Generic;
-using ViewCore.Auth;
 using AuditManager.Services;
-using Worker;
 using AuditManager.Shared.Constants;
 
 namespace AuditManager.Views
@@ -226,9 +221,9 @@ namespace AuditManager.Views
                         Priority = ((Device.Idiom == TargetIdiom.Desktop) || (Device.Idiom == TargetIdiom.Tablet)) ? 4 : 1,
                         Order = ((Device.Idiom == TargetIdiom.Desktop) || (Device.Idiom == TargetIdiom.Tablet)) ? ToolbarItemOrder.Primary : ToolbarItemOrder.Secondary
                     };
-                    toolbarItem.SetBinding(ToolbarItem.IconImageSourceProperty, $"{nameof(vm.ImmaginePagina)}");
-                    toolbarItem.SetBinding(ToolbarItem.CommandProperty, $"{nameof(vm.SwitchCommand)}");
-                    toolbarItem.SetBinding(ToolbarItem.TextProperty, $"{nameof(vm.LabelImmaginePagina)}");
+                    toolbarItem.SetBinding(ToolbarItem.IconImageSourceProperty, $"{nameof(CategorieViewModel.ImmaginePagina)}");
+                    toolbarItem.SetBinding(ToolbarItem.CommandProperty, $"{nameof(CategorieViewModel.SwitchCommand)}");
+                    toolbarItem.SetBinding(ToolbarItem.TextProperty, $"{nameof(CategorieViewModel.LabelImmaginePagina)}");
 
                     //Aggiungo il toolbarItem alla collezione che mi genera la toolbar dell'app
                     ToolbarItems.Add(toolbarItem);
@@ -296,7 +291,7 @@ namespace AuditManager.Views
                         IconImageSource = FunctionsHelper.SetImageSource("icon_listaLavori_small_dark.png"),
                         Order = ToolbarItemOrder.Secondary
                     };
-                    toolbarItem.SetBinding(ToolbarItem.CommandProperty, $"{nameof(vm.ListaLavoriCompletaCommand)}");
+                    toolbarItem.SetBinding(ToolbarItem.CommandProperty, $"{nameof(QuestionarioViewModel.ListaLavoriCompletaCommand)}");
 
                     //Aggiungo il toolbarItem alla collezione che mi genera la toolbar dell'app
                     ToolbarItems.Add(toolbarItem);
@@ -381,7 +376,7 @@ namespace AuditManager.Views
                         IconImageSource = FunctionsHelper.SetImageSource("icon_save_big_light.png"),
                         Order = ToolbarItemOrder.Primary
                     };
-                    toolbarItem.SetBinding(ToolbarItem.CommandProperty, $"{nameof(vm.SaveCommand)}");
+                    toolbarItem.SetBinding(ToolbarItem.CommandProperty, $"{nameof(ConvalidaViewModel.SaveCommand)}");
 
                     //Aggiungo il toolbarItem alla collezione che mi genera la toolbar dell'app
                     ToolbarItems.Add(toolbarItem);

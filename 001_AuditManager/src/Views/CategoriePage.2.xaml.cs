@@ -2,12 +2,9 @@ using Xamarin.Forms;
 using AuditManager.ViewModels;
 using AuditManager.Models;
 using AuditManager.Views;
-using AuditManager.SyncfusionHelpers;
-using AuditManager.Repositories;
 using AuditManager.Extensions;
 
 using AuditManager.Services;
-using AuditManager.utils;
 using AuditManager.Shared;
 
 namespace AuditManager.Views {

@@ -1,5 +1,6 @@
 using System;
 using Xamarin.Forms;
+using Xamarin.Forms.Internals;
 using Xamarin.Forms.Xaml;
 using Syncfusion.SfChart.XForms;
 using Syncfusion.SfBusyIndicator.XForms;
@@ -30,11 +31,6 @@ namespace AuditManager.Views
         private SfChart FourthChart;
         private ColumnSeries FourthChartSeries;
 
-        public ChartGridView()
-        {
-            InitializeComponent();
-        }
-
         /// <summary>
         /// Resources are registered first so later FindResource calls find the chart and label
         /// styles. SecondLineCharts is created before the first row because the first row's trigger
@@ -45,7 +41,7 @@ namespace AuditManager.Views
         {
             Resources = new ResourceDictionary();
             Resources.Add("ImageSize", new ImageSizeConverter());
-            Resources.Add("ChartStyle", new Style(typeof(SfChart))
+            Resources.Add("ChartStyle", new Xamarin.Forms.Style(typeof(SfChart))
             {
                 Setters =
                 {
@@ -56,7 +52,7 @@ namespace AuditManager.Views
                     new Setter { Property = View.MarginProperty, Value = new Thickness(10, 10, 10, 40) }
                 }
             });
-            Resources.Add("ChartTitleLabelStyle", new Style(typeof(Label))
+            Resources.Add("ChartTitleLabelStyle", new Xamarin.Forms.Style(typeof(Label))
             {
                 Setters =
                 {
@@ -154,7 +150,7 @@ namespace AuditManager.Views
 
             FirstChart = new SfChart
             {
-                Style = (Style)FindResource("ChartStyle"),
+                Style = (Xamarin.Forms.Style)FindResource("ChartStyle"),
                 Legend = CreateLegend()
             };
             FirstStackChart.Children.Add(FirstChart);
@@ -173,7 +169,7 @@ namespace AuditManager.Views
 
             SecondChart = new SfChart
             {
-                Style = (Style)FindResource("ChartStyle"),
+                Style = (Xamarin.Forms.Style)FindResource("ChartStyle"),
                 Legend = CreateLegend()
             };
             SecondChartSeries = new DoughnutSeries
@@ -244,6 +240,17 @@ namespace AuditManager.Views
             gridContainer.Children.Add(SecondLineCharts);
             root.Children.Add(gridContainer);
 
+            // ChartGridViewBehavior finds the charts by name, as a XAML name scope would offer them.
+            INameScope names = new NameScope();
+            NameScope.SetNameScope(this, names);
+            names.RegisterName(nameof(FirstChart), FirstChart);
+            names.RegisterName(nameof(SecondChart), SecondChart);
+            names.RegisterName(nameof(SecondChartSeries), SecondChartSeries);
+            names.RegisterName(nameof(ThirdChart), ThirdChart);
+            names.RegisterName(nameof(ThirdChartSeries), ThirdChartSeries);
+            names.RegisterName(nameof(FourthChart), FourthChart);
+            names.RegisterName(nameof(FourthChartSeries), FourthChartSeries);
+
             Content = root;
         }
 
@@ -272,7 +279,7 @@ namespace AuditManager.Views
         {
             return new Label
             {
-                Style = (Style)FindResource("ChartTitleLabelStyle"),
+                Style = (Xamarin.Forms.Style)FindResource("ChartTitleLabelStyle"),
                 Text = Translate(textKey)
             };
         }
@@ -307,7 +314,7 @@ namespace AuditManager.Views
             return new Label
             {
                 HorizontalOptions = LayoutOptions.End,
-                Style = (Style)FindResource("ChartTitleLabelStyle"),
+                Style = (Xamarin.Forms.Style)FindResource("ChartTitleLabelStyle"),
                 FormattedText = formatted
             };
         }
@@ -375,7 +382,7 @@ namespace AuditManager.Views
             // Overlapping category labels are hidden, not wrapped.
             var chart = new SfChart
             {
-                Style = (Style)FindResource("ChartStyle"),
+                Style = (Xamarin.Forms.Style)FindResource("ChartStyle"),
                 PrimaryAxis = new CategoryAxis
                 {
                     EdgeLabelsDrawingMode = EdgeLabelsDrawingMode.Shift,

@@ -16,10 +16,6 @@ using FFImageLoading.Helpers;
 
 namespace AuditManager.Views
 {    
-    [QueryProperty(nameof(IsNewItem), nameof(IsNewItem))]
-    [QueryProperty(nameof(AuditString), nameof(AuditString))]
-
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ChecklistPage : BasePage
     {
         private ChecklistPage checklistPage;
@@ -47,20 +43,20 @@ namespace AuditManager.Views
             checklistPage = this;
 
             // Page resources
-            var frameStyle = new Style(typeof(Frame));
-            frameStyle.Setters.Add(new Setter { Property = Layout.PaddingProperty, Value = new Thickness(0) });
+            var frameStyle = new Xamarin.Forms.Style(typeof(Frame));
+            frameStyle.Setters.Add(new Setter { Property = Xamarin.Forms.Layout.PaddingProperty, Value = new Thickness(0) });
             frameStyle.Setters.Add(new Setter { Property = Frame.CornerRadiusProperty, Value = 11f });
             frameStyle.Setters.Add(new Setter { Property = VisualElement.HeightRequestProperty, Value = 22d });
             frameStyle.Setters.Add(new Setter { Property = VisualElement.WidthRequestProperty, Value = 22d });
 
-            var frameLabelStyle = new Style(typeof(Label));
+            var frameLabelStyle = new Xamarin.Forms.Style(typeof(Label));
             frameLabelStyle.Setters.Add(new Setter { Property = Label.FontAttributesProperty, Value = FontAttributes.Bold });
             frameLabelStyle.Setters.Add(new Setter { Property = Label.FontSizeProperty, Value = 10d });
             frameLabelStyle.Setters.Add(new Setter { Property = View.HorizontalOptionsProperty, Value = LayoutOptions.Center });
             frameLabelStyle.Setters.Add(new Setter { Property = Label.TextColorProperty, Value = FindResource("WhiteColor") });
             frameLabelStyle.Setters.Add(new Setter { Property = View.VerticalOptionsProperty, Value = LayoutOptions.Center });
 
-            var cachedImageStyle = new Style(typeof(CachedImage));
+            var cachedImageStyle = new Xamarin.Forms.Style(typeof(CachedImage));
             cachedImageStyle.Setters.Add(new Setter { Property = CachedImage.ErrorPlaceholderProperty, Value = ImageResource("Img_Checklist_Generica.png") });
             cachedImageStyle.Setters.Add(new Setter { Property = CachedImage.LoadingPlaceholderProperty, Value = ImageResource("Img_Checklist_Generica.png") });
 
@@ -82,12 +78,12 @@ namespace AuditManager.Views
             var header = new StackLayout
             {
                 BackgroundColor = (Color)FindResource("SecondMainColor"),
-                Style = (Style)FindResource("StackLayoutTitleViewStyle")
+                Style = (Xamarin.Forms.Style)FindResource("StackLayoutTitleViewStyle")
             };
 
             var auditImage = new CachedImage
             {
-                Style = (Style)FindResource("ImageTitleViewStyle")
+                Style = (Xamarin.Forms.Style)FindResource("ImageTitleViewStyle")
             };
             auditImage.SetBinding(CachedImage.SourceProperty, "Audit.Immagine");
             auditImage.Transformations.Add(new CircleTransformation());
@@ -102,7 +98,7 @@ namespace AuditManager.Views
             var subHeaderLabel = new Label
             {
                 MaxLines = 1,
-                Style = (Style)FindResource("LabelSubHeaderStyle")
+                Style = (Xamarin.Forms.Style)FindResource("LabelSubHeaderStyle")
             };
             subHeaderLabel.SetBinding(Label.TextProperty, "Audit.BloccoApp1");
             headerTexts.Children.Add(subHeaderLabel);
@@ -110,7 +106,7 @@ namespace AuditManager.Views
             var subHeaderBigLabel = new Label
             {
                 MaxLines = 1,
-                Style = (Style)FindResource("LabelSubHeaderBigStyle")
+                Style = (Xamarin.Forms.Style)FindResource("LabelSubHeaderBigStyle")
             };
             subHeaderBigLabel.SetBinding(Label.TextProperty, "Audit.BloccoApp4");
             headerTexts.Children.Add(subHeaderBigLabel);
@@ -131,7 +127,7 @@ namespace AuditManager.Views
             };
             listView.SetBinding(SfListView.ItemsSourceProperty, "ListaChecklist");
             listView.SetBinding(SfListView.TapCommandProperty, "NavigateCommand");
-            listView.ItemTemplate = new DataTemplate(LoadChecklistItemTemplate);
+            listView.ItemTemplate = new DataTemplate(CreateChecklistItemView);
             content.Children.Add(listView);
 
             root.Children.Add(content);
@@ -215,7 +211,7 @@ namespace AuditManager.Views
             var statusFilterImage = new CachedImage
             {
                 Margin = new Thickness(0, 0, 0, 10),
-                Style = (Style)FindResource("ImageFilterButtonStyle")
+                Style = (Xamarin.Forms.Style)FindResource("ImageFilterButtonStyle")
             };
             Grid.SetRow(statusFilterImage, 0);
             Grid.SetColumn(statusFilterImage, 0);
@@ -232,14 +228,14 @@ namespace AuditManager.Views
             {
                 Margin = new Thickness(0, 0, 0, 10),
                 CommandParameter = Translate("LabelFilterStato"),
-                Style = (Style)FindResource("FilterButton")
+                Style = (Xamarin.Forms.Style)FindResource("FilterButton")
             };
             Grid.SetRow(btnFilterStato, 0);
             Grid.SetColumn(btnFilterStato, 1);
             btnFilterStato.SetBinding(SfButton.CommandProperty, "OpenFiltersCommand");
             btnFilterStato.Content = new Label
             {
-                Style = (Style)FindResource("LabelFilterButtonStyle"),
+                Style = (Xamarin.Forms.Style)FindResource("LabelFilterButtonStyle"),
                 Text = Translate("LabelFilterStato")
             };
             filterGrid.Children.Add(btnFilterStato);
@@ -259,18 +255,18 @@ namespace AuditManager.Views
 
             var resetAll = new StackLayout
             {
-                Style = (Style)FindResource("NewStackLayoutFilterStyle")
+                Style = (Xamarin.Forms.Style)FindResource("NewStackLayoutFilterStyle")
             };
             var resetAllTap = new TapGestureRecognizer { CommandParameter = "ALL" };
             resetAllTap.SetBinding(TapGestureRecognizer.CommandProperty, "ToggleFilterListCommand");
             resetAll.GestureRecognizers.Add(resetAllTap);
             resetAll.Children.Add(new Image
             {
-                Style = (Style)FindResource("NewResetImageFilterStyle")
+                Style = (Xamarin.Forms.Style)FindResource("NewResetImageFilterStyle")
             });
             resetAll.Children.Add(new Label
             {
-                Style = (Style)FindResource("LabelButtonStyle"),
+                Style = (Xamarin.Forms.Style)FindResource("LabelButtonStyle"),
                 Text = Translate("LabelResetAllButton")
             });
             resetBar.Children.Add(resetAll);
@@ -300,18 +296,6 @@ namespace AuditManager.Views
             Content = root;
         }
 
-        private object FindResource(string key)
-        {
-            if (Resources.TryGetValue(key, out object value))
-            {
-                return value;
-            }
-            // Page-level keys win over app-wide ones, so a local style such as "FrameStyle" can
-            // shadow an application resource of the same name; a key found in neither dictionary
-            // falls through to the application indexer.
-            return Application.Current.Resources[key];
-        }
-
         private static string Translate(string key)
         {
             // The markup extensions are run by hand with a null service provider, so they must not
@@ -322,11 +306,6 @@ namespace AuditManager.Views
         private static object ImageResource(string source)
         {
             return ((IMarkupExtension)new ImageResourceExtension { Source = source }).ProvideValue(null);
-        }
-
-        private async void Handle_Tapped(object sender, EventArgs e)
-        {
-            await CloseFilterMenu();
         }
 
        

@@ -7,10 +7,7 @@ using AuditManager.Services;
 using AuditManager.ViewModels;
 using Shiny;
 using Acr.UserDialogs;
-using AuditManager.Effects;
-using RenriNia_Social1.Data;
 using AuditManager.Extensions;
-using RenriNia_Social1.Services;
 using Xamarin.Forms.Internals;
 using FFImageLoading.Forms;
 
@@ -105,13 +102,13 @@ namespace AuditManager.Views
 
 		private Frame CreateBadge(Color color, string visibleBinding, string textBinding)
 		{
-			Label badgeLabel = new Label { Style = FindResource("FrameLabelStyle") as Style };
+			Label badgeLabel = new Label { Style = FindResource("FrameLabelStyle") as Xamarin.Forms.Style };
 			badgeLabel.SetBinding(Label.TextProperty, textBinding);
 
 			Frame badge = new Frame
 			{
 				BackgroundColor = color,
-				Style = FindResource("FrameStyle") as Style,
+				Style = FindResource("FrameStyle") as Xamarin.Forms.Style,
 				Content = badgeLabel
 			};
 			badge.SetBinding(VisualElement.IsVisibleProperty, visibleBinding);

@@ -1,5 +1,4 @@
 using System;
-using AuditManager.Services.Database;
 using AuditManager.ViewModels;
 using Xamarin.Forms.Xaml;
 using Plugin.DeviceOrientation.Abstractions;
@@ -15,9 +14,7 @@ using AuditManager.Helpers;
 using Syncfusion.ListView.XForms;
 
 using Plugin.DeviceOrientation;
-using AuditManager.Views.CustomMessages;
 using Microsoft.AppCenter.Analytics;
-using AuditManager.Views.ListComponentViews;
 
 namespace AuditManager.Views
 {

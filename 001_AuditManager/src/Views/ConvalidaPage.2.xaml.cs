@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 
 using Xamarin.Forms;
+using Xamarin.Forms.Internals;
 using Xamarin.Forms.Xaml;
 using Syncfusion.ListView.XForms;
 using Syncfusion.SfBusyIndicator.XForms;
@@ -18,36 +19,10 @@ namespace AuditManager.Views
     [XamlFilePath("Views\\Convalida\\ConvalidaPage.xaml")]
     public partial class ConvalidaPage : BasePage
     {
-        public ConvalidaPage()
-        {
-            InitializeComponent();
-
-	       //Abilita Inizialmente il sollevamento del problema
-          this.ConvalidaViewModel.HasProblem = true;
-
-		/**** GESTIONE SALVATAGGIO AUTOMATICO ALLA CHIUSURA ****/
-
-			//DEFINIZIONE DEL METODO CHE VERRA' UTIZZATO PER IL SALVATAGGIO E LA CHIUSURA AUTOMATICA
-			var operazioneSalvataggio = new Action (async () => 
-				await this.ConvalidaViewModel.SaveAndCloseAudit ());
-
-			var operazioneSolaChiusura = new Action(async () =>
-				await this.ConvalidaViewModel.CloseAudit());
-			
-			// Automatic closing applies only when the setting is on and either closing on
-			// signature is allowed or the audit is local; otherwise no close action is assigned.
-			if (AppSettingsManager.Settings.ChiusuraAutozDatiEnabled
-				&& ( AppSettingsManager.Settings.ChiudiAuditFirmaEnabled || this.ConvalidaViewModel.isLocalAudit ) ) {
-				
-				//IMPOSTAZIONE DEL METODO COSTRUITO COME AZIONE DA ESEGUIRE SULLA CHIUSURA AUTOMATICA
-				if(AppSettingsManager.Settings.SalvataggioAutoEnabled){
-					this.ConvalidaViewModel.SaveAndCloseAuditAction = operazioneSalvataggio;
-				}else{
-					this.ConvalidaViewModel.SaveAndCloseAuditAction = operazioneSolaChiusura;
-				}
-
-			}
-        }
+        private ConvalidaPage categoryPage;
+        private StackLayout content;
+        private SfListView listView;
+        private SfBusyIndicator busyindicator;
 
         private void InitializeComponent()
         {
@@ -70,7 +45,7 @@ namespace AuditManager.Views
 
             var headerImage = new CachedImage
             {
-                Style = (Style)GetStaticResource("ImageTitleViewStyle")
+                Style = (Xamarin.Forms.Style)GetStaticResource("ImageTitleViewStyle")
             };
             headerImage.SetBinding(CachedImage.SourceProperty, "Audit.Immagine");
             headerImage.Transformations.Add(new CircleTransformation());
@@ -78,14 +53,14 @@ namespace AuditManager.Views
             var bloccoApp1Label = new Label
             {
                 MaxLines = 1,
-                Style = (Style)GetStaticResource("LabelSubHeaderStyle")
+                Style = (Xamarin.Forms.Style)GetStaticResource("LabelSubHeaderStyle")
             };
             bloccoApp1Label.SetBinding(Label.TextProperty, "Audit.BloccoApp1");
 
             var bloccoApp4Label = new Label
             {
                 MaxLines = 1,
-                Style = (Style)GetStaticResource("LabelSubHeaderBigStyle")
+                Style = (Xamarin.Forms.Style)GetStaticResource("LabelSubHeaderBigStyle")
             };
             bloccoApp4Label.SetBinding(Label.TextProperty, "Audit.BloccoApp4");
 
@@ -100,7 +75,7 @@ namespace AuditManager.Views
             var headerLayout = new StackLayout
             {
                 BackgroundColor = (Color)GetStaticResource("SecondMainColor"),
-                Style = (Style)GetStaticResource("StackLayoutTitleViewStyle")
+                Style = (Xamarin.Forms.Style)GetStaticResource("StackLayoutTitleViewStyle")
             };
             headerLayout.Children.Add(headerImage);
             headerLayout.Children.Add(headerTextLayout);
@@ -126,13 +101,8 @@ namespace AuditManager.Views
             listView.SetBinding(SfListView.ItemsSourceProperty, "ListaDomande");
             listView.Loaded += ListView_Loaded;
 
-            var groupHeaderLoader = new GroupHeaderTemplateLoader { root = this };
-            listView.GroupHeaderTemplate = new DataTemplate(groupHeaderLoader.LoadDataTemplate);
-            groupHeaderLoader.parentValues = new object[] { listView.GroupHeaderTemplate, listView, content, pageLayout, this };
-
-            var domandaLoader = new DomandaTemplateLoader { root = this };
-            listView.ItemTemplate = new DataTemplate(domandaLoader.LoadDataTemplate);
-            domandaLoader.parentValues = new object[] { listView.ItemTemplate, listView, content, pageLayout, this };
+            listView.GroupHeaderTemplate = new DataTemplate(LoadGroupHeaderTemplate);
+            listView.ItemTemplate = CreateDettaglioTemplate();
 
             content.Children.Add(listView);
             pageLayout.Children.Add(content);
@@ -156,9 +126,7 @@ namespace AuditManager.Views
             };
             firmeListView.SetBinding(SfListView.ItemsSourceProperty, "ListaFirmeDisponibili");
 
-            var firmaLoader = new FirmaTemplateLoader { root = this };
-            firmeListView.ItemTemplate = new DataTemplate(firmaLoader.LoadDataTemplate);
-            firmaLoader.parentValues = new object[] { firmeListView.ItemTemplate, firmeListView, firmeLayout, pageLayout, this };
+            firmeListView.ItemTemplate = new DataTemplate(new SignatureItemTemplate().LoadDataTemplate);
 
             firmeLayout.Children.Add(firmeListView);
             pageLayout.Children.Add(firmeLayout);
@@ -187,41 +155,11 @@ namespace AuditManager.Views
 
             categoryPage = this;
             Content = pageLayout;
+
+            // ConvalidaPage.6's row template finds the list by name, as in a XAML name scope.
+            INameScope names = new NameScope();
+            NameScope.SetNameScope(this, names);
+            names.RegisterName(nameof(listView), listView);
         }
-
-        private object GetStaticResource(string key)
-        {
-            // A key missing from the page resources falls back to the application resources.
-            if (Resources != null && Resources.TryGetValue(key, out var value))
-                return value;
-            return Application.Current.Resources[key];
-        }
-
-        //Per salvare l'Audit a inizio Convalida se uscisse
-		protected override bool OnBackButtonPressed() {
-			ConvalidaViewModel.Audit.IsCompleted = true;
-			ConvalidaViewModel.Audit.IsCompletedByNetwork = ConvalidaViewModel.Audit.IsCompletedByNetwork;
-            ConvalidaViewModel.Audit.SyncMode = ConvalidaViewModel.NetworkOperationOption;
-
-            ConvalidaViewModel.SaveAudit();
-            // Returning false lets the normal back navigation continue after the audit is marked
-            // completed and saved.
-            return false;
-
-        }
-
-        private void ListView_Loaded(object sender, ListViewLoadedEventArgs e)
-        {
-            // Groups start expanded once the list has items, because the grouped questions are
-            // meant to stay open on this screen.
-            this.listView.ExpandAll();
-        }
-
-		private void ListView_GroupExpanding(object sender, GroupExpandCollapseChangingEventArgs e)
-		{
-			// Re-expanding every group whenever one starts expanding keeps the question list fully
-			// open, so the user never sees a partly collapsed list.
-			this.listView.ExpandAll();
-		}
     }
 }

@@ -3,7 +3,6 @@ using FFImageLoading.Forms;
 
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using AuditManager.Localization;
 using AuditManager.Models;
 using AuditManager.Converters;
 using AuditManager.Helpers;

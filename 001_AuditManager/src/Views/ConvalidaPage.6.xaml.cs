@@ -6,7 +6,6 @@ using Xamarin.Forms.Xaml;
 
 namespace AuditManager.Views
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ConvalidaPage : BasePage
 	{
 		public ConvalidaPage ()

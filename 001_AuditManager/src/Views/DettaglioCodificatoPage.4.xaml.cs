@@ -1,4 +1,3 @@
-using AuditManager.Views.Modifica;
 using Xamarin.Forms;
 
 namespace AuditManager.Views {

@@ -7,7 +7,6 @@ using AuditManager.Models;
 
 namespace AuditManager.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class DettaglioCodificatoPage : BasePage
     {
         // Item template of the first list of answer descriptions.

@@ -6,7 +6,6 @@ using Xamarin.Forms.Xaml;
 
 namespace AuditManager.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class DettaglioCodificatoPage : BasePage
     {
         public DettaglioCodificatoPage()
@@ -47,17 +46,17 @@ namespace AuditManager.Views
         /// Page resources win over application resources for the same key. Returns null when the
         /// key is missing or its value is not a Style.
         /// </summary>
-        private Style FindStyle(string key)
+        private Xamarin.Forms.Style FindStyle(string key)
         {
             object value;
             if (Resources != null && Resources.TryGetValue(key, out value))
             {
-                return value as Style;
+                return value as Xamarin.Forms.Style;
             }
             if (Application.Current != null && Application.Current.Resources != null
                 && Application.Current.Resources.TryGetValue(key, out value))
             {
-                return value as Style;
+                return value as Xamarin.Forms.Style;
             }
             return null;
         }

@@ -126,7 +126,7 @@ namespace AuditManager.Views
             comboAttributi4.DisplayMemberPath = nameof(RisposteDettaglioAttributo.DescRisposteDettaglioAttributo);
             comboAttributi5.DisplayMemberPath = nameof(RisposteDettaglioAttributo.DescRisposteDettaglioAttributo);
 
-            comboStati.DisplayMemberPath = nameof(Stato.Name);
+            comboStati.DisplayMemberPath = nameof(ComboboxItem.Name);
             // The order matters: visibilities and data are prepared on the model before SetForm
             // copies the states and selected attributes into the controls.
             Modello.SetVisibilities();

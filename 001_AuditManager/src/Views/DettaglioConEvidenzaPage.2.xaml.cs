@@ -19,7 +19,7 @@ namespace AuditManager.Views
         /// Shared by the five attribute combos and the state combo, so each step checks the sender
         /// before touching the model.
         /// </summary>
-        private void ComboBox_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        private void ComboBox_SelectionChanged(object sender, Syncfusion.XForms.ComboBox.SelectionChangedEventArgs e)
         {
             try
             {

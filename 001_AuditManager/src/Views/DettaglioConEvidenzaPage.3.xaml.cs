@@ -1,7 +1,5 @@
 using Acr.UserDialogs;
 using AuditManager.Controls;
-using AuditManager.DataServices;
-using AuditManager.DataServices.DataSync;
 using AuditManager.Models;
 using Plugin.FilePicker;
 using Plugin.FilePicker.Abstractions;

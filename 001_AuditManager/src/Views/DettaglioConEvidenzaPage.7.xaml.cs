@@ -1,4 +1,3 @@
-using AuditManager.ViewModels.NonConformita;
 using FFImageLoading.Forms;
 using System.Linq;
 using Xamarin.Forms;
@@ -9,22 +8,6 @@ namespace AuditManager.Views
     [XamlFilePath("Views\\Dettaglio\\DettaglioConEvidenzaPage.xaml")]
 	public partial class DettaglioConEvidenzaPage : BasePage
     {
-        #region XAML property based controls
-        private Grid grd_DETTAGLIOEVIDENZA_SEZIONEADDITIVA;
-        #endregion
-
-        #region Constructors
-        public DettaglioConEvidenzaPage(DettaglioViewModel viewModel, string indirizzoGoogleMaps, bool iConformita)
-        {
-            // This must run before the grid is used, because it is what assigns
-            // grd_DETTAGLIOEVIDENZA_SEZIONEADDITIVA.
-            InitializeComponent();
-
-            this.grd_DETTAGLIOEVIDENZA_SEZIONEADDITIVA.Children.Add(new evidenzaGoogleMaps(indirizzoGoogleMaps, iConformita));
-
-        }
-        #endregion
-
         #region Template allegati
         /// <summary>
         /// Crea la cella di un allegato della lista allegati.

@@ -1,5 +1,4 @@
 using Xamarin.Forms;
-using Syncfusion.SfRichTextEditor.XForms;
 using FFImageLoading.Forms;
 using Syncfusion.XForms.ComboBox;
 using Plugin.AudioRecorder;
@@ -18,10 +17,7 @@ using AuditManager.Helpers;
 using AuditManager.ViewModels;
 using AuditManager.Interfaces;
 using Rg.Plugins.Popup.Extensions;
-using AuditManager.Popup;
 using Xamarin.Essentials;
-
-using AuditManager.CustomClass;
 
 namespace AuditManager.Views
 {

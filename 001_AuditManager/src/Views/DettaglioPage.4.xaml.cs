@@ -44,21 +44,6 @@ namespace AuditManager.Views
 
             return layout;
         }
-
-        /// <summary>
-        /// The page's own resources take precedence over application resources; returns null when
-        /// neither holds the key.
-        /// </summary>
-        private object FindStaticResource(string key)
-        {
-            if (this.Resources != null && this.Resources.TryGetValue(key, out var value))
-                return value;
-
-            if (Application.Current?.Resources != null && Application.Current.Resources.TryGetValue(key, out value))
-                return value;
-
-            return null;
-        }
         #endregion
     }
 }

@@ -1,7 +1,6 @@
 using Acr.UserDialogs;
 using AuditManager.Controls;
 using AuditManager.Extensions;
-using AuditManager.Services.Interfaces;
 using AuditManager.ViewModels;
 using Syncfusion.SfImageEditor.XForms;
 using System.Collections.Generic;
@@ -40,6 +39,8 @@ namespace AuditManager.Views
 
         private sealed partial class RisposteDettaglioTemplate
         {
+            internal object[] parentValues;
+
             internal object LoadDataTemplate()
             {
                 var label = new Label();

@@ -6,16 +6,13 @@ using AuditManager.Models;
 
 using AuditManager.Services;
 using AuditManager.Extensions;
-using AuditManager.Controls.Popup;
 using AuditManager.Controls;
 using HtmlAgilityPack;
-using AuditManager.Controls.Attachment;
 using Plugin.Media.Abstractions;
 using AuditManager.ViewModels;
 using Plugin.Media;
 using Xamarin.Essentials;
 using FFImageLoading.Forms;
-using AuditManager.Core.Model;
 
 namespace AuditManager.Views
 {

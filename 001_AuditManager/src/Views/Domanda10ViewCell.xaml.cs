@@ -1,5 +1,4 @@
 using System;
-using AuditManager.ViewModels.Questionario;
 using Shiny;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

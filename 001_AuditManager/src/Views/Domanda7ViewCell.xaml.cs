@@ -7,7 +7,6 @@ using Xamarin.Forms.Xaml;
 
 namespace AuditManager.Views
 {
-    [XamlFilePath("Views\\Questionario\\Domanda7ViewCell.xaml")]
     public partial class Domanda7ViewCell : StackLayout
     {
         #region Bindable Properties
@@ -43,7 +42,7 @@ namespace AuditManager.Views
             }
         }
 
-        private static void ComboBox_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        private static void ComboBox_SelectionChanged(object sender, Syncfusion.XForms.ComboBox.SelectionChangedEventArgs e)
         {
             var valoreSelezionato = new List<ValoriComboboxDomanda>();
             ViewAuditDomandeRisposte domanda = (sender as View).BindingContext as ViewAuditDomandeRisposte;

@@ -5,7 +5,7 @@ using AuditManager.Models;
 using AuditManager.Resx;
 using AuditManager.Services;
 using AuditManager.ViewModels;
-using ListView.XForms.Helpers;
+using AuditManager.Behaviors;
 using Syncfusion.ListView.XForms;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -94,13 +94,13 @@ namespace AuditManager.Views
 
         private void InitializeComponent()
         {
-            var listViewFilterStyle = new Style(typeof(SfListView));
+            var listViewFilterStyle = new Xamarin.Forms.Style(typeof(SfListView));
             listViewFilterStyle.Setters.Add(new Setter { Property = MarginProperty, Value = new Thickness(0) });
             listViewFilterStyle.Setters.Add(new Setter { Property = SfListView.ItemSizeProperty, Value = 35d });
             listViewFilterStyle.Setters.Add(new Setter { Property = SfListView.SelectionModeProperty, Value = Syncfusion.ListView.XForms.SelectionMode.None });
             listViewFilterStyle.Setters.Add(new Setter { Property = SfListView.SelectionBackgroundColorProperty, Value = Color.Transparent });
 
-            var checkBoxStyle = new Style(typeof(Syncfusion.XForms.Buttons.SfCheckBox));
+            var checkBoxStyle = new Xamarin.Forms.Style(typeof(Syncfusion.XForms.Buttons.SfCheckBox));
             checkBoxStyle.Setters.Add(new Setter { Property = Syncfusion.XForms.Buttons.ToggleButton.CheckedColorProperty, Value = AppResource<object>("SecondMainColor") });
             checkBoxStyle.Setters.Add(new Setter { Property = HorizontalOptionsProperty, Value = LayoutOptions.End });
             checkBoxStyle.Setters.Add(new Setter { Property = Syncfusion.XForms.Buttons.ToggleButton.HorizontalTextAlignmentProperty, Value = TextAlignment.End });
@@ -108,19 +108,19 @@ namespace AuditManager.Views
             checkBoxStyle.Setters.Add(new Setter { Property = WidthRequestProperty, Value = 25d });
             checkBoxStyle.Setters.Add(new Setter { Property = Syncfusion.XForms.Buttons.ToggleButton.UncheckedColorProperty, Value = AppResource<object>("SecondMainColor") });
 
-            var checkBoxLabelStyle = new Style(typeof(Label));
+            var checkBoxLabelStyle = new Xamarin.Forms.Style(typeof(Label));
             checkBoxLabelStyle.Setters.Add(new Setter { Property = Label.FontSizeProperty, Value = Device.GetNamedSize(NamedSize.Small, typeof(Label)) });
             checkBoxLabelStyle.Setters.Add(new Setter { Property = HorizontalOptionsProperty, Value = LayoutOptions.FillAndExpand });
             checkBoxLabelStyle.Setters.Add(new Setter { Property = Label.TextColorProperty, Value = AppResource<object>("DarkTextColor") });
             checkBoxLabelStyle.Setters.Add(new Setter { Property = VerticalOptionsProperty, Value = LayoutOptions.CenterAndExpand });
 
-            var filterActionButtonStyle = new Style(typeof(Button));
+            var filterActionButtonStyle = new Xamarin.Forms.Style(typeof(Button));
             filterActionButtonStyle.Setters.Add(new Setter { Property = MarginProperty, Value = new Thickness(0, 20) });
             filterActionButtonStyle.Setters.Add(new Setter { Property = Button.FontAttributesProperty, Value = FontAttributes.Bold });
             filterActionButtonStyle.Setters.Add(new Setter { Property = BackgroundColorProperty, Value = Color.Transparent });
             filterActionButtonStyle.Setters.Add(new Setter { Property = VerticalOptionsProperty, Value = LayoutOptions.CenterAndExpand });
 
-            var boxViewFilterStyle = new Style(typeof(BoxView));
+            var boxViewFilterStyle = new Xamarin.Forms.Style(typeof(BoxView));
             boxViewFilterStyle.Setters.Add(new Setter { Property = MarginProperty, Value = new Thickness(0, 0, 10, 0) });
             boxViewFilterStyle.Setters.Add(new Setter { Property = BoxView.CornerRadiusProperty, Value = new CornerRadius(5) });
             boxViewFilterStyle.Setters.Add(new Setter { Property = VerticalOptionsProperty, Value = LayoutOptions.Center });
@@ -159,16 +159,16 @@ namespace AuditManager.Views
             Grid.SetColumn(filterLabel, 1);
             Children.Add(filterLabel);
 
-            SfListViewFilterSoggetto = CreateFilterListView(listViewFilterStyle, "IsVisibleListSoggetti", "ListaSoggetti", LoadSoggettoItemTemplate);
-            SfListViewFilterMotivazione = CreateFilterListView(listViewFilterStyle, "IsVisibleListMotivazioni", "ListaMotivazioni", LoadMotivazioneItemTemplate);
-            SfListViewFilterTipoAudit = CreateFilterListView(listViewFilterStyle, "IsVisibleListTipiAudit", "ListaTipiAudit", LoadTipoAuditItemTemplate);
-            SfListViewFilterValoriRisposte = CreateFilterListView(listViewFilterStyle, "IsVisibleListaValoriRisposte", "ListaValoriRisposte", LoadValoriRisposteItemTemplate);
-            SfListViewFilterStatiNC = CreateFilterListView(listViewFilterStyle, "IsVisibleListaStatiNC", "ListaStatiNC", LoadStatiNCItemTemplate);
-            SfListViewFilterRisposteDettaglioAttributo1 = CreateFilterListView(listViewFilterStyle, "IsVisibleRisposteDettaglioAttributo1", "ListaRisposteDettaglioAttributo1", LoadRisposteDettaglioAttributo1ItemTemplate);
-            SfListViewFilterRisposteDettaglioAttributo2 = CreateFilterListView(listViewFilterStyle, "IsVisibleRisposteDettaglioAttributo2", "ListaRisposteDettaglioAttributo2", LoadRisposteDettaglioAttributo2ItemTemplate);
-            SfListViewFilterRisposteDettaglioAttributo3 = CreateFilterListView(listViewFilterStyle, "IsVisibleRisposteDettaglioAttributo3", "ListaRisposteDettaglioAttributo3", LoadRisposteDettaglioAttributo3ItemTemplate);
-            SfListViewFilterRisposteDettaglioAttributo4 = CreateFilterListView(listViewFilterStyle, "IsVisibleRisposteDettaglioAttributo4", "ListaRisposteDettaglioAttributo4", LoadRisposteDettaglioAttributo4ItemTemplate);
-            SfListViewFilterRisposteDettaglioAttributo5 = CreateFilterListView(listViewFilterStyle, "IsVisibleRisposteDettaglioAttributo5", "ListaRisposteDettaglioAttributo5", LoadRisposteDettaglioAttributo5ItemTemplate);
+            SfListViewFilterSoggetto = CreateFilterListView(listViewFilterStyle, "IsVisibleListSoggetti", "ListaSoggetti", CreateFilterItemTemplate().CreateContent);
+            SfListViewFilterMotivazione = CreateFilterListView(listViewFilterStyle, "IsVisibleListMotivazioni", "ListaMotivazioni", CreateReasonItemTemplate().CreateContent);
+            SfListViewFilterTipoAudit = CreateFilterListView(listViewFilterStyle, "IsVisibleListTipiAudit", "ListaTipiAudit", CreateAuditTypeItemTemplate().CreateContent);
+            SfListViewFilterValoriRisposte = CreateFilterListView(listViewFilterStyle, "IsVisibleListaValoriRisposte", "ListaValoriRisposte", CreateAnswerValueItemTemplate().CreateContent);
+            SfListViewFilterStatiNC = CreateFilterListView(listViewFilterStyle, "IsVisibleListaStatiNC", "ListaStatiNC", CreateStatoNCTemplate().CreateContent);
+            SfListViewFilterRisposteDettaglioAttributo1 = CreateFilterListView(listViewFilterStyle, "IsVisibleRisposteDettaglioAttributo1", "ListaRisposteDettaglioAttributo1", CreateAnswerAttributeTemplate().CreateContent);
+            SfListViewFilterRisposteDettaglioAttributo2 = CreateFilterListView(listViewFilterStyle, "IsVisibleRisposteDettaglioAttributo2", "ListaRisposteDettaglioAttributo2", CreateAnswerAttributeTemplate().CreateContent);
+            SfListViewFilterRisposteDettaglioAttributo3 = CreateFilterListView(listViewFilterStyle, "IsVisibleRisposteDettaglioAttributo3", "ListaRisposteDettaglioAttributo3", CreateAnswerAttributeTemplate().CreateContent);
+            SfListViewFilterRisposteDettaglioAttributo4 = CreateFilterListView(listViewFilterStyle, "IsVisibleRisposteDettaglioAttributo4", "ListaRisposteDettaglioAttributo4", CreateAnswerAttributeTemplate().CreateContent);
+            SfListViewFilterRisposteDettaglioAttributo5 = CreateFilterListView(listViewFilterStyle, "IsVisibleRisposteDettaglioAttributo5", "ListaRisposteDettaglioAttributo5", CreateAnswerAttributeTemplate().CreateContent);
 
             var actionsGrid = new Grid
             {
@@ -190,7 +190,7 @@ namespace AuditManager.Views
         /// Every filter list sits in the same cell (row 1, column 1), so the IsVisible binding
         /// decides which list shows.
         /// </summary>
-        private SfListView CreateFilterListView(Style style, string isVisiblePath, string itemsSourcePath, Func<object> loadItemTemplate)
+        private SfListView CreateFilterListView(Xamarin.Forms.Style style, string isVisiblePath, string itemsSourcePath, Func<object> loadItemTemplate)
         {
             var listView = new SfListView
             {
@@ -212,17 +212,17 @@ namespace AuditManager.Views
         /// </summary>
         private static StackLayout CreateFilterAction(int column, string commandParameter, string imageStyleKey, string textKey)
         {
-            var action = new StackLayout { Style = AppResource<Style>("NewStackLayoutFilterStyle") };
+            var action = new StackLayout { Style = AppResource<Xamarin.Forms.Style>("NewStackLayoutFilterStyle") };
             Grid.SetColumn(action, column);
 
             var tapGesture = new TapGestureRecognizer { CommandParameter = commandParameter };
             tapGesture.SetBinding(TapGestureRecognizer.CommandProperty, "ToggleFilterListCommand");
             action.GestureRecognizers.Add(tapGesture);
 
-            action.Children.Add(new Image { Style = AppResource<Style>(imageStyleKey) });
+            action.Children.Add(new Image { Style = AppResource<Xamarin.Forms.Style>(imageStyleKey) });
             action.Children.Add(new Label
             {
-                Style = AppResource<Style>("LabelButtonStyle"),
+                Style = AppResource<Xamarin.Forms.Style>("LabelButtonStyle"),
                 Text = (string)((IMarkupExtension)new TranslateExtension { Text = textKey }).ProvideValue(null)
             });
 

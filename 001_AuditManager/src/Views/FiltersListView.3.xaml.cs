@@ -8,11 +8,6 @@ namespace AuditManager.Views
     [XamlFilePath("Views\\Common\\FiltersListView.xaml")]
     public partial class FiltersListView : Grid
     {
-        public FiltersListView ()
-        {
-InitializeComponent ();
-        }
-
         private DataTemplate CreateFilterItemTemplate()
         {
             return CreateCheckBoxItemTemplate("Filtro");
@@ -56,18 +51,6 @@ InitializeComponent ();
                     View = layout
                 };
             });
-        }
-
-        private Style FindStyle(string key)
-        {
-            // Styles in this view's resources override application-level ones with the same key.
-            if (Resources != null && Resources.TryGetValue(key, out var value))
-            {
-                return value as Style;
-            }
-
-            // Returns null without an application, but the indexer throws when the key is absent.
-            return Application.Current?.Resources[key] as Style;
         }
     }
 }

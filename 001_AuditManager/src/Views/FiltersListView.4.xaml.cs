@@ -53,7 +53,7 @@ namespace AuditManager.Views
             });
         }
 
-        private Style FindStyle(string key)
+        private Xamarin.Forms.Style FindStyle(string key)
         {
             // Walks from this panel up through its parents, so the nearest resource dictionary
             // defining the key wins over outer ones and the application.
@@ -65,14 +65,14 @@ namespace AuditManager.Views
                 {
                     // A key found with a non-Style value yields null rather than continuing the
                     // search.
-                    return value as Style;
+                    return value as Xamarin.Forms.Style;
                 }
             }
 
             if (Application.Current?.Resources != null
                 && Application.Current.Resources.TryGetValue(key, out object appValue))
             {
-                return appValue as Style;
+                return appValue as Xamarin.Forms.Style;
             }
 
             // Null leaves the control on its default look.

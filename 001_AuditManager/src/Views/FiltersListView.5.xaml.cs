@@ -63,19 +63,5 @@ namespace AuditManager.Views {
                 VerticalOptions = LayoutOptions.CenterAndExpand
             };
         }
-
-        private Style FindStyle(string key)
-        {
-            object value;
-            // Resources on this view are searched before application resources, so a local style
-            // overrides an application one under the same key. A missing key returns null, and the
-            // control then keeps its default look. A key holding a non-Style value throws
-            // InvalidCastException.
-            if (Resources != null && Resources.TryGetValue(key, out value))
-                return (Style)value;
-            if (Application.Current != null && Application.Current.Resources != null && Application.Current.Resources.TryGetValue(key, out value))
-                return (Style)value;
-            return null;
-        }
     }
 }

@@ -37,21 +37,5 @@ namespace AuditManager.Views
                 return new ViewCell { View = stack };
             });
         }
-
-        /// <summary>
-        /// Looks in this view's resources first, then the application's, so a local style overrides
-        /// a global one; a missing key or non-Style value yields null.
-        /// </summary>
-        private Style FindStyle(string key)
-        {
-            object value;
-            if (Resources != null && Resources.TryGetValue(key, out value))
-                return value as Style;
-
-            if (Application.Current != null && Application.Current.Resources != null && Application.Current.Resources.TryGetValue(key, out value))
-                return value as Style;
-
-            return null;
-        }
     }
 }

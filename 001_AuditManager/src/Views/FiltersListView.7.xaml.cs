@@ -6,14 +6,8 @@ using Xamarin.Forms.Xaml;
 
 namespace AuditManager.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class FiltersListView : Grid
     {
-        public FiltersListView()
-        {
-            InitializeComponent();
-        }
-
         /// <summary>
         /// Builds one filter row: the answer's description on the left, a checkbox on the right.
         /// CreateFilterItemCell is private and nothing shown calls it.
@@ -22,7 +16,7 @@ namespace AuditManager.Views
         {
             var label = new Label
             {
-                Style = FindStaticResource("CheckBoxLabelStyle") as Style
+                Style = FindStaticResource("CheckBoxLabelStyle") as Xamarin.Forms.Style
             };
             label.SetBinding(Label.TextProperty, "DescRisposteDettaglioAttributo");
 
@@ -30,7 +24,7 @@ namespace AuditManager.Views
             // TwoWay so ticking the box writes IsSelected back to the bound item, not just reads
             // it.
             checkBox.SetBinding(ToggleButton.IsCheckedProperty, "IsSelected", BindingMode.TwoWay);
-            checkBox.Style = FindStaticResource("CheckBoxStyle") as Style;
+            checkBox.Style = FindStaticResource("CheckBoxStyle") as Xamarin.Forms.Style;
 
             var layout = new StackLayout
             {

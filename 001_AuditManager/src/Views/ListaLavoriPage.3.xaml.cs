@@ -1,7 +1,6 @@
 using AuditManager.Extensions;
 using AuditManager.Models;
 using AuditManager.Services;
-using AuditManager.Utils;
 using AuditManager.ViewModels;
 using FFImageLoading.Forms;
 using Syncfusion.ListView.XForms;

@@ -1,16 +1,12 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using AuditManager.Shared.Models;
-using AuditManager.Shared.ViewModel;
 using Syncfusion.ListView.XForms;
 using static Xamarin.Forms.PlatformConfiguration.iOSSpecific.Application;
 using System.Linq;
-using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using FFImageLoading.Forms;
 
 namespace AuditManager.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ListaLavoriPage : BasePage
     {
         /// <summary>

@@ -6,7 +6,6 @@ using AuditManager.Helpers;
 using AuditManager.Models;
 using AuditManager.Models.Tables;
 using AuditManager.ViewModels;
-using AuditManager.Views.Dettaglio;
 using Plugin.DeviceOrientation;
 using Plugin.DeviceOrientation.Abstractions;
 using Rg.Plugins.Popup.Services;

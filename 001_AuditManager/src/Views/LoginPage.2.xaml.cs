@@ -6,7 +6,6 @@ using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Syncfusion.XForms.TextInputLayout;
-using AuditManager.Enumerators;
 using AuditManager.Extensions;
 using Newtonsoft.Json;
 using AuditManager.ViewModels;

@@ -1,4 +1,5 @@
 using Xamarin.Forms;
+using Xamarin.Forms.Internals;
 
 using Rg.Plugins.Popup.Pages;
 

@@ -4,7 +4,6 @@ using AuditManager.Extensions;
 using AuditManager.Helpers;
 using AuditManager.Resx;
 using AuditManager.Shared.Constants;
-using AuditManager.Shared.Converter;
 using Plugin.DeviceOrientation;
 using Plugin.DeviceOrientation.Abstractions;
 using Rg.Plugins.Popup.Pages;
@@ -153,7 +152,7 @@ namespace AuditManager.Views
             {
                 try
                 {
-                    var fullPath = AttachHelper.SetAttachFullPath(Modello.IdAudit, Shared.Types.EnumTipoAllegato.Audit, Modello.Testo);
+                    var fullPath = AttachHelper.SetAttachFullPath(Modello.IdAudit, Shared.Types.EnumTipoAllegato.ConvalidaFirma, Modello.Testo);
 
                     // A person with an empty Firma still closes the popup without changing the
                     // item.

@@ -279,9 +279,9 @@ namespace AuditManager.Views
 
             // Aggiorna il database online
             await FunctionsHelper.UpdateStatoAudit(audit, (int)StatoAudit.InCorso);
-            // Called with InViaPerDuplicazione set to false after the answer and the audit state
-            // have been updated.
-            await App.Database.UpdateSignaturesAsync(Parametro.IdRispostaGuid, InViaPerDuplicazione: false);
+            // The answer's signatures are invalidated after the answer and the audit state have
+            // been updated.
+            await App.Database.UpdateSignaturesAsync(Parametro.IdRispostaGuid, false);
             // The question id falls back to 0 when IdDomanda is null.
             DuplicazioneHelper.CercaRisposteDaDuplicare(domanda.IdAudit, domanda.IdDomanda.GetValueOrDefault(), "");
 

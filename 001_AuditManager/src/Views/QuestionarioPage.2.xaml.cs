@@ -46,7 +46,7 @@ namespace AuditManager.Views
 
 				var border = new SfBorder
 				{
-					Style = (Style)GetStaticResource("BorderStyle"),
+					Style = (Xamarin.Forms.Style)GetStaticResource("BorderStyle"),
 					Content = content
 				};
 				// The tap is on the whole border, so tapping the name removes the filter too, not

@@ -6,6 +6,7 @@ namespace AuditManager.Views {
     public partial class QuestionarioPage : BasePage {
 
         private sealed partial class fx {
+            internal object[] parentValues;
 
             /// <summary>
             /// Children are added in order, so the image sits above its caption.
@@ -36,14 +37,14 @@ namespace AuditManager.Views {
             /// the app-level one. A missing key throws rather than returning null; a non-Style
             /// value under the key fails the cast.
             /// </summary>
-            private Style FindStyle(string key){
+            private Xamarin.Forms.Style FindStyle(string key){
                 foreach (object parent in parentValues)
                 {
                     if (parent is VisualElement element && element.Resources != null && element.Resources.TryGetValue(key, out object value))
-                        return (Style)value;
+                        return (Xamarin.Forms.Style)value;
                 }
                 if (Application.Current != null && Application.Current.Resources != null && Application.Current.Resources.TryGetValue(key, out object appValue))
-                    return (Style)appValue;
+                    return (Xamarin.Forms.Style)appValue;
                 throw new KeyNotFoundException("StaticResource not found for key " + key);
             }
         }

@@ -7,6 +7,8 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 
+[assembly: Xamarin.Forms.Dependency(typeof(AuditManager.Droid.Helpers.BlueToothService))]
+
 namespace AuditManager.Droid.Helpers
 {
     /// <summary>

@@ -6,6 +6,8 @@ using Plugin.CurrentActivity;
 using System;
 using System.Threading.Tasks;
 
+[assembly: Xamarin.Forms.Dependency(typeof(AuditManager.Droid.Helpers.DocumentViewerAndroid))]
+
 namespace AuditManager.Droid.Helpers
 {
     public class DocumentViewerAndroid : IDocumentViewer

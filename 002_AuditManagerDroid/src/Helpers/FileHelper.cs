@@ -3,6 +3,8 @@ using System;
 using System.IO;
 using System.Threading.Tasks;
 
+[assembly: Xamarin.Forms.Dependency(typeof(AuditManager.Droid.Helpers.FileHelper))]
+
 namespace AuditManager.Droid.Helpers
 {
     public class FileHelper : IFileHelper

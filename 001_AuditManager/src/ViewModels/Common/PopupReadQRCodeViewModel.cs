@@ -1,5 +1,4 @@
 using AuditManager.Helpers;
-using AuditManager.Shared.Utilities;
 
 namespace AuditManager.ViewModels.Common
 {

@@ -1,0 +1,15 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace AuditManager.Views
+{
+    // Card of the services tab of AuditDetailPage (an AuditServizi); its XAML is AuditDetailPage.2.xaml.
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class AuditDetailServizioView : ContentView
+    {
+        public AuditDetailServizioView()
+        {
+            InitializeComponent();
+        }
+    }
+}
