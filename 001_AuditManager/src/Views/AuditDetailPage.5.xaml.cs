@@ -2,7 +2,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 using Syncfusion.SfImageEditor.XForms;
-using Syncfusion.XForms.Popup;
 
 using Plugin.FilePicker;
 

@@ -23,6 +23,8 @@ namespace AuditManager.Views
         {
             this.Parametro = parametro;
             InitializeComponent();
+            listViewMappe.ItemTemplate = LoadDataTemplate();
+            listViewPersone.ItemTemplate = new DataTemplate(new au().LoadDataTemplate);
         }
 
         protected override void OnAppearing()

@@ -28,6 +28,8 @@ namespace AuditManager.Views
         {
             Parametro = parametro;
             InitializeComponent();
+            listViewAllegati.ItemTemplate = new DataTemplate(LoadDataTemplate);
+            listViewAllegatiMenu.ItemTemplate = CreateAttachButtonTemplate();
         }
 
         protected override void OnAppearing()

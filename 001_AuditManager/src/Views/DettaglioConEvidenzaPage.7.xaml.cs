@@ -5,7 +5,6 @@ using Xamarin.Forms.Xaml;
 
 namespace AuditManager.Views
 {
-    [XamlFilePath("Views\\Dettaglio\\DettaglioConEvidenzaPage.xaml")]
 	public partial class DettaglioConEvidenzaPage : BasePage
     {
         #region Template allegati

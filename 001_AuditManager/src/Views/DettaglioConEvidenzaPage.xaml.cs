@@ -24,6 +24,8 @@ namespace AuditManager.Views
             {
                 Parametro = parametro;
                 InitializeComponent();
+                listViewAllegati.ItemTemplate = new DataTemplate(CreaTemplateAllegato);
+                listViewAllegatiMenu.ItemTemplate = CreaTemplateBottoneAllegato();
             }
             catch 
             {

@@ -30,6 +30,8 @@ namespace AuditManager.Views
             {
                 Parametro = parametro;
                 InitializeComponent();
+                listViewAllegati.ItemTemplate = new DataTemplate(CreateAllegatoItemView);
+                listViewAllegatiMenu.ItemTemplate = new DataTemplate(LoadAttachButtonTemplate);
             }
             catch (Exception)
             {

@@ -158,6 +158,7 @@ namespace AuditManager.Views
                 // Items are grouped first by category, then by question, in this order.
                 listView.DataSource.GroupDescriptors.Add(new GroupDescriptor { PropertyName = "DescCategoria" });
                 listView.DataSource.GroupDescriptors.Add(new GroupDescriptor { PropertyName = "TestoDomanda" });
+                listView.GroupHeaderTemplate = CreateGroupHeaderTemplate();
             }
 
                 // Menus are closed and the details reloaded on every appearance, so changes made
