@@ -24,7 +24,7 @@ namespace AuditManager.Shared.Types
         NoConnectivity = NotAvailable,
         NoConnection = NotAvailable,
         NotNetwork = NotAvailable,
-        SyncError = 3,
+        SyncError = Failed,
         AlreadyRunning = 4,
         SyncInProgress = AlreadyRunning,
         Unauthorized = 5,

@@ -72,13 +72,23 @@ namespace AuditManager.Tests
             }
         }
 
+        /// <summary>Runs a user's action on the main thread, as the platform would.</summary>
+        public static void Ui(Action action)
+        {
+            Looper.MainLooper.Post(action);
+            HeadlessPlatform.RunUntilIdle();
+        }
+
         public void LogIn(string user = "mrossi", string password = "rossi2026")
         {
-            var entries = Descendants(MainPage).OfType<Entry>().ToList();
-            entries[0].Text = user;
-            entries[1].Text = password;
-            var login = Descendants(MainPage).OfType<Button>().First(b => b.Command != null);
-            ((IButtonController)login).SendClicked();
+            Ui(() =>
+            {
+                var entries = Descendants(MainPage).OfType<Entry>().ToList();
+                entries[0].Text = user;
+                entries[1].Text = password;
+                var login = Descendants(MainPage).OfType<Button>().First(b => b.Command != null);
+                ((IButtonController)login).SendClicked();
+            });
         }
     }
 }

@@ -93,8 +93,9 @@ namespace AuditManager.ViewModels
             }
               
             // Runs after every branch, so startup reaches the main page whether the login
-            // succeeded, failed or was skipped.
-            Application.Current.MainPage = App.GetMainPage(); 
+            // succeeded, failed or was skipped, unless a logout has opened the login page.
+            if (!(Application.Current.MainPage is LoginPage))
+                Application.Current.MainPage = App.GetMainPage(); 
 
         }
         #endregion
