@@ -1,8 +1,14 @@
 // Stand-in for Android.Webkit (Mono.Android): a web view that runs no page and no script. It keeps
 // the page it was given and each script it was asked to run, and tells its clients the page
-// finished loading, as the real view does once it has.
+// finished loading, as the real view does once it has. Of the rich text editor's page it plays
+// load('html'): the page shows the html and reports its text and html to the "jsBridge" interface
+// (invokeText, invokeHtmlText), as the page's script does on each change.
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Net;
+using System.Reflection;
+using System.Text.RegularExpressions;
 using Android.Content;
 using Android.OS;
 
@@ -85,6 +91,23 @@ namespace Android.Webkit
         public void EvaluateJavascript(string script, IValueCallback resultCallback)
         {
             EvaluatedScripts.Add(script);
+            var load = Regex.Match(script, @"^javascript:\s*load\('([^'\\]*)'\)$");
+            if (load.Success && JavascriptInterfaces.TryGetValue("jsBridge", out var bridge))
+            {
+                var html = load.Groups[1].Value;
+                var text = WebUtility.HtmlDecode(Regex.Replace(Regex.Replace(html, @"<br\s*/?>|</p>\s*<p>", "\n"), "<[^>]*>", ""));
+                Looper.MainLooper.Post(() =>
+                {
+                    Call(bridge, "invokeText", text);
+                    Call(bridge, "invokeHtmlText", html);
+                });
+            }
+        }
+
+        // A page script's call to a method the app exported to it.
+        static void Call(Java.Lang.Object bridge, string export, string value)
+        {
+            bridge.GetType().GetMethods().First(m => m.GetCustomAttribute<Java.Interop.ExportAttribute>()?.Name == export).Invoke(bridge, new object[] { value });
         }
     }
 

@@ -1,9 +1,12 @@
 // Stand-in for Plugin.Media: camera and gallery. The camera writes a blank white JPEG (1600x1200,
 // or CustomPhotoSize percent of it) or a short blank MP4 into the app data folder; the gallery
 // hands back a copy of the file named by the setting AUDITMANAGER_PICK_FILE (null = cancelled).
+// As the camera and gallery are other apps, the result comes back once the app's screen has settled
+// (the main queue ran dry).
 using System;
 using System.IO;
 using System.Threading.Tasks;
+using Looper = Android.OS.Looper;
 using Plugin.Media.Abstractions;
 using SkiaSharp;
 
@@ -117,7 +120,7 @@ namespace Plugin.Media
                 bitmap.Erase(SKColors.White);
                 bitmap.Encode(file, SKEncodedImageFormat.Jpeg, 90);
             }
-            return Task.FromResult(new MediaFile(path));
+            return AfterIdle(new MediaFile(path));
         }
 
         public Task<MediaFile> PickPhotoAsync()
@@ -125,18 +128,31 @@ namespace Plugin.Media
             var picked = Environment.GetEnvironmentVariable("AUDITMANAGER_PICK_FILE");
             if (string.IsNullOrEmpty(picked) || !File.Exists(picked))
             {
-                return Task.FromResult<MediaFile>(null);
+                return AfterIdle(null);
             }
             var path = NewFile("Pictures", new StoreCameraMediaOptions { Directory = "Picked", Name = System.IO.Path.GetFileName(picked) }, "", "");
             File.Copy(picked, path);
-            return Task.FromResult(new MediaFile(path));
+            return AfterIdle(new MediaFile(path));
         }
 
         public Task<MediaFile> TakeVideoAsync(StoreVideoOptions options)
         {
             var path = NewFile("Movies", options, "VID_", ".mp4");
             File.WriteAllBytes(path, BlankVideo);
-            return Task.FromResult(new MediaFile(path));
+            return AfterIdle(new MediaFile(path));
+        }
+
+        static Task<MediaFile> AfterIdle(MediaFile file)
+        {
+            var result = new TaskCompletionSource<MediaFile>();
+            Action idle = null;
+            idle = () =>
+            {
+                Looper.MainLooper.Idle -= idle;
+                Looper.MainLooper.Post(() => result.SetResult(file));
+            };
+            Looper.MainLooper.Idle += idle;
+            return result.Task;
         }
 
         // The app's media folder (Pictures or Movies, then the asked Directory) and the asked file

@@ -465,6 +465,7 @@ namespace AuditManager.Server
             Up(A.AuditEvidenze, b.AuditEvidenze, x => x.IdEvidenza);
             Up(A.AuditGrigliaAllegati, b.AuditGrigliaAllegati, x => x.IdTabella);
             Up(A.AuditDocumentiEsaminati, b.AuditDocumentiEsaminati, x => x.IdDocumentoEsaminato);
+            Up(A.AuditDatiRollPitch, b.AuditDatiRollPitch, x => (x.IdAudit, x.IdRispostaGuid, x.IdRispostaDettaglioGuid, x.DataCreazione, x.Secondi));
             foreach (var n in b.AuditOreLavorate)
             {
                 var o = A.AuditOreLavorate.FirstOrDefault(x => x.IdAudit == n.IdAudit && x.GiornoLavoro.Date == n.GiornoLavoro.Date);

@@ -2,7 +2,7 @@
 // headless platform. The main thread is Android.OS.Looper.MainLooper; alerts and action sheets
 // are answered as a user tapping the accept (or only) button / the first button would, each
 // written to standard output; pages are shown by sending them Appearing and Disappearing as they
-// come and go. Nothing is drawn.
+// come and go, and their views with a registered renderer get one. Nothing is drawn.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -25,6 +25,7 @@ namespace Xamarin.Forms.Platform.Android
     {
         static readonly object subscriber = new object();
         static readonly List<Func<IEnumerable<Page>>> overlays = new List<Func<IEnumerable<Page>>>();
+        static readonly System.Runtime.CompilerServices.ConditionalWeakTable<Element, object> renderers = new System.Runtime.CompilerServices.ConditionalWeakTable<Element, object>();
         static List<Page> visible = new List<Page>();
         static bool quit;
 
@@ -123,7 +124,25 @@ namespace Xamarin.Forms.Platform.Android
                 visible = now.Where(p => p == came || visible.Contains(p)).ToList();
                 PageAppeared?.Invoke(came);
                 came.IsPlatformEnabled = true;
+                AddRenderers(came);
                 came.SendAppearing();
+            }
+        }
+
+        // The views of a page shown that have a registered renderer get one, as the platform
+        // makes them for the views it shows.
+        static void AddRenderers(Element element)
+        {
+            foreach (var child in ((IElementController)element).LogicalChildren.ToList())
+            {
+                var type = Registrar.Registered.GetHandlerType(child.GetType());
+                if (type != null && !renderers.TryGetValue(child, out _))
+                {
+                    var renderer = Activator.CreateInstance(type, (Context)Activity);
+                    renderers.Add(child, renderer);
+                    type.GetMethod("SetElement").Invoke(renderer, new object[] { child });
+                }
+                AddRenderers(child);
             }
         }
 
@@ -252,9 +271,10 @@ namespace Xamarin.Forms.Platform.Android
                 return response.IsSuccessStatusCode ? await response.Content.ReadAsStreamAsync().ConfigureAwait(false) : null;
             }
 
+            // As on Android: the app's own store (Forms keeps its image cache there).
             public IIsolatedStorageFile GetUserStoreForApplication()
             {
-                throw new NotSupportedException("No isolated storage on the headless platform.");
+                return new Store();
             }
 
             // As on Android: a view intent for the URI.
@@ -286,6 +306,26 @@ namespace Xamarin.Forms.Platform.Android
             {
                 return new SizeRequest(Size.Zero);
             }
+        }
+
+        // The app's isolated storage: a folder of its own under the temporary folder.
+        sealed class Store : IIsolatedStorageFile
+        {
+            static readonly string root = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "xf-store-" + System.Environment.ProcessId)).FullName;
+
+            static string Full(string path) => Path.Combine(root, path);
+
+            public Task CreateDirectoryAsync(string path) => Task.FromResult(Directory.CreateDirectory(Full(path)));
+
+            public Task<bool> GetDirectoryExistsAsync(string path) => Task.FromResult(Directory.Exists(Full(path)));
+
+            public Task<bool> GetFileExistsAsync(string path) => Task.FromResult(File.Exists(Full(path)));
+
+            public Task<DateTimeOffset> GetLastWriteTimeAsync(string path) => Task.FromResult(new DateTimeOffset(File.GetLastWriteTimeUtc(Full(path))));
+
+            public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access) => OpenFileAsync(path, mode, access, FileShare.Read);
+
+            public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access, FileShare share) => Task.FromResult<Stream>(new FileStream(Full(path), mode, access, share));
         }
 
         // Animation frames every 16 ms on the main thread.

@@ -128,10 +128,10 @@ namespace AuditManager.Data
                               $"AND h.IdTipoDomanda NOT IN {listaTipiDomanda} " +                      //NON CONSIDERO TIPI DOMANDA IN QUESTA LISTA
                               $"AND h.IdDomandaParent IS NULL " +
                               $"AND h.{nameof(AuditDomandeRisposte.IdAudit)} = {idAudit} AND h.{nameof(AuditDomandeRisposte.Attivo)} = 1 AND g.{nameof(AuditAllegatiRisposta.Attivo)} = 1";
-                    // FirstOrDefault yields 0 if no row comes back. risposta ?? string.Empty binds
+                    // The count is read as a scalar. risposta ?? string.Empty binds
                     // an empty string when risposta is null, so h.Risposta = ? then matches only
                     // empty text and IS NULL covers the null rows.
-                    var totaleAllegati = (await databaseAsync.QueryAsync<int>(sql, risposta ?? string.Empty)).FirstOrDefault();
+                    var totaleAllegati = await databaseAsync.ExecuteScalarAsync<int>(sql, risposta ?? string.Empty);
                     // Example: 3 unanswered questions and 2 attachments on unanswered questions
                     // give 5.
                     count = domandeNonRisposte + totaleAllegati;
@@ -175,7 +175,7 @@ namespace AuditManager.Data
                               $"AND h.IdDomandaParent IS NULL " +
                               $"AND h.{nameof(AuditDomandeRisposte.IdAudit)} = {idAudit} AND h.{nameof(AuditDomandeRisposte.Attivo)} = 1 AND g.{nameof(AuditAllegatiRisposta.Attivo)} = 1" +
                               $" AND h.{nameof(AuditDomandeRisposte.IdCategoria)} = {idCategoria}";
-                    var totaleAllegati = (await databaseAsync.QueryAsync<int>(sql, risposta ?? string.Empty)).FirstOrDefault();
+                    var totaleAllegati = await databaseAsync.ExecuteScalarAsync<int>(sql, risposta ?? string.Empty);
                     count = domandeNonRisposte + totaleAllegati;
                 }
             }

@@ -582,9 +582,9 @@ namespace AuditManager.Data
         /// <summary>
         /// Switches every signature of one answer to the requested validity; only signatures whose
         /// IsValid differs from isEnabled are loaded, so rows already in that state are not written
-        /// or re-flagged.
+        /// or re-flagged. Called without isEnabled, after an edit, it invalidates them.
         /// </summary>
-        public async Task UpdateSignaturesAsync(System.Guid idRispostaGuid, bool isEnabled = true)
+        public async Task UpdateSignaturesAsync(System.Guid idRispostaGuid, bool isEnabled = false)
         {
             // For example, with three signatures of which two are valid, calling with isEnabled
             // false loads and updates only those two.

@@ -17,6 +17,7 @@ namespace AuditManager.Data
     /// methods fill the answer buttons, colours, date parts, dropdown values and note fields that
     /// the screens bind to.
     /// </summary>
+    [SQLite.Table("ViewAuditDomandeRisposte")]
     public class ViewAuditDomandeRisposte : AuditDomandeRisposte
     {
 

@@ -16,7 +16,7 @@ namespace AuditManager.Extensions
             var type = typeof(TEntity);
             // A name that does not match a public instance property returns null, and the next
             // line throws.
-            var property = type.GetProperty(orderByProperty);
+            var property = type.GetProperties().First(p => p.Name == orderByProperty);
             Type propType = property.PropertyType;
             var parameter = Expression.Parameter(type, "p");
             var propertyAccess = Expression.MakeMemberAccess(parameter, property);
@@ -36,7 +36,7 @@ namespace AuditManager.Extensions
         {
             String command = desc ? "ThenByDescending" : "ThenBy";
             var type = typeof(TEntity);
-            var property = type.GetProperty(orderByProperty);
+            var property = type.GetProperties().First(p => p.Name == orderByProperty);
             Type propType = property.PropertyType;
             var parameter = Expression.Parameter(type, "p");
             var propertyAccess = Expression.MakeMemberAccess(parameter, property);
@@ -53,7 +53,7 @@ namespace AuditManager.Extensions
         {
             String command = desc ? "OrderByDescending" : "OrderBy";
             var type = typeof(TEntity);
-            var property = type.GetProperty(orderByProperty);
+            var property = type.GetProperties().First(p => p.Name == orderByProperty);
             Type propType = property.PropertyType;
             var parameter = Expression.Parameter(type, "p");
             var propertyAccess = Expression.MakeMemberAccess(parameter, property);
@@ -71,7 +71,7 @@ namespace AuditManager.Extensions
         {
             String command = desc ? "ThenByDescending" : "ThenBy";
             var type = typeof(TEntity);
-            var property = type.GetProperty(orderByProperty);
+            var property = type.GetProperties().First(p => p.Name == orderByProperty);
             Type propType = property.PropertyType;
             var parameter = Expression.Parameter(type, "p");
             var propertyAccess = Expression.MakeMemberAccess(parameter, property);

@@ -48,10 +48,10 @@ namespace AuditManager.Helpers
         }
 
         /// <summary>
-        /// Expects "#AARRGGBB" when rgba is true, with alpha first, or "#RRGGBB" when it is false.
-        /// Shorter strings throw.
+        /// Expects "#AARRGGBB" when rgba is true, with alpha first, or "#RRGGBB" when it is false,
+        /// the form the NC state colours come in. Shorter strings throw.
         /// </summary>
-        public static Color GetColorFromHexString(string hexValue, bool rgba = true)
+        public static Color GetColorFromHexString(string hexValue, bool rgba = false)
         {
             hexValue = hexValue.Replace("#", "");
 
@@ -273,7 +273,7 @@ namespace AuditManager.Helpers
                 {
                     IdAudit = idAudit,
                     Pagina = pagina,
-                    GiornoLavoro = DateTime.Now,
+                    GiornoLavoro = DateTime.Today,
                     SecondiLavoro = secondsSpan
                 };
 

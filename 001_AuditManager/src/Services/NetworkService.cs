@@ -749,6 +749,7 @@ namespace AuditManager.Services
 					AuditGrigliaAllegati = listaGriglia,
 					AuditRisposteFirme = listaRisposteFirme,
 					AuditDocumentiEsaminati = listaDocumentiEsaminati,
+					AuditDatiRollPitch = listaDatiRollPitch,
 					AuditOreLavorate = listaOreLavorate
 				};
 				// Dichiarazione variabili check esito upload files

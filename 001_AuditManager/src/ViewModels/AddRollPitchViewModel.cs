@@ -805,14 +805,14 @@ namespace AuditManager.ViewModels
 						};
 						// When a detail is open, readings are linked to the first detail only.
 						if (Dettaglio != null && Dettaglio.Count() > 0)
-							dato.IdRispostaDettaglioGuid = Dettaglio[0].IdRispostaGuid;
+							dato.IdRispostaDettaglioGuid = Dettaglio[0].IdRispostaDettaglioGuid;
 						ListaRegistrazioni.Add(dato);
 					}
 					// Earlier readings for the same answer, and the same detail if one is open,
 					// are deleted before the new ones are inserted. A repeated recording therefore
 					// replaces the old one rather than adding to it.
 					if (Dettaglio != null && Dettaglio.Count() > 0)
-                    	await App.Database.DeleteAuditDatiRollPitch(Audit.IdAudit, Domanda.IdRispostaGuid, Dettaglio[0]?.IdRispostaGuid);
+                    	await App.Database.DeleteAuditDatiRollPitch(Audit.IdAudit, Domanda.IdRispostaGuid, Dettaglio[0]?.IdRispostaDettaglioGuid);
                     else
 						await App.Database.DeleteAuditDatiRollPitch(Audit.IdAudit, Domanda.IdRispostaGuid);
 					if (ListaRegistrazioni.Count > 0)

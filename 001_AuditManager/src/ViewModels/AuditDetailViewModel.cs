@@ -309,6 +309,8 @@ namespace AuditManager.ViewModels
             // Completion is offered only while the audit state is below 4, the same limit used for
             // editing.
             IsEnabled = Audit.IdStato < 4;
+            // The user's rights for the audit first (indicators, completion); the flags below override the rest.
+            SetVisibilities(Audit.IdAudit);
             AddAuditVisible = false;
             SearchVisible = false;
             RispostaMultiplaVisible = false;

@@ -324,10 +324,9 @@ namespace AuditManager.ViewModels
                     Audit.DuplicaAllegati = CopiaAllegatiSelezionato;
                     Audit.DataCompletamento = DateTime.Now;
                     // The date string was produced in Constants.DateTimeFormat and is parsed back
-                    // here with the current culture. An empty string leaves the previous date on
-                    // the audit.
+                    // in that format. An empty string leaves the previous date on the audit.
                     if (!String.IsNullOrEmpty(DataNuovoAsString))
-                        Audit.DataNuovoAudit = DateTime.Parse(DataNuovoAsString);
+                        Audit.DataNuovoAudit = DateTime.ParseExact(DataNuovoAsString, Constants.DateTimeFormat, CultureInfo.CurrentCulture);
                 }
 
                 // The outcome and follow-up fields are set on the audit before this call, so the

@@ -1787,6 +1787,8 @@ namespace AuditManager.ViewModels
 
         private void ExecuteDataPrevistaRisoluzioneCommand(ObservableCollection<object> obj)
         {
+            // The picked date is the one saved.
+            DataPrevistaRisoluzioneAsDate = obj;
             DataPrevistaRisoluzioneAsString = AppResources.StringEntroData.Replace(Constants.DateTimeFormat, DateTime.Parse(String.Format("{0} {1} {2}", obj[0], obj[1], obj[2])).ToString(Constants.DateTimeFormat));
 
             // The attachment list appears only once the form would pass validation and at least

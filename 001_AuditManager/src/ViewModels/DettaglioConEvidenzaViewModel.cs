@@ -598,6 +598,8 @@ namespace AuditManager.ViewModels
         /// </summary>
         void ExecuteDataPrevistaRisoluzioneCommand(ObservableCollection<object> obj)
         {
+            // The picked date is the one saved.
+            DataPrevistaRisoluzioneAsDate = obj;
             DataPrevistaRisoluzioneAsString = AppResources.StringEntroData.Replace(Constants.DateTimeFormat, DateTime.Parse(obj[0].ToString() + " " + obj[1].ToString() + " " + obj[2].ToString()).ToString(Constants.DateTimeFormat));
             if (Dettaglio != null && Dettaglio.Count() > 0)
             {

@@ -508,6 +508,8 @@ namespace AuditManager.ViewModels
 
         private void ExecuteDataPrevistaRisoluzioneCommand(ObservableCollection<object> obj)
         {
+            // The picked date is the one saved.
+            DataPrevistaRisoluzioneAsDate = obj;
             // The formatted date replaces the Constants.DateTimeFormat token inside the localized
             // label. For example, with token "dd/MM/yyyy", picker parts "5", "3", "2024" give the
             // label with that token replaced by "05/03/2024" under a culture that parses day

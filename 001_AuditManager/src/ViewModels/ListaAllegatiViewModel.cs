@@ -229,7 +229,8 @@ namespace AuditManager.ViewModels
             // and any line breaks are then replaced with " - ".
             Audit.BloccoApp4 = Audit.BloccoApp2 + " - " + Audit.BloccoApp3;
             Audit.BloccoApp4 = Audit.BloccoApp4.ReplaceNewlines(" - ");
-            Checklist = App.Database.GetAuditChecklist(idAudit, Domanda.IdChecklist);
+            // On the detail path (no Domanda) the caller hands the checklist in its parameter.
+            Checklist = ParameterModel?.Checklist ?? App.Database.GetAuditChecklist(idAudit, Domanda.IdChecklist);
             Categoria = App.Database.GetAuditCategoriaByRispostaGuid(idAudit, idRisposta);
             // Editing is allowed only while the audit state is below 4 and the category exists and
             // is not read-only: state 3 with Readonly false gives true, while state 4 or a missing

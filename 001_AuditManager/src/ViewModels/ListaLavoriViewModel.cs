@@ -395,9 +395,8 @@ namespace AuditManager.ViewModels
         /// <summary>
         /// Rebuilds the visible list from ListaDettagliFull using App.ValoriSelezionatiListaLavori
         /// and SearchValue. Values within one filter group are OR-ed; groups are applied one after
-        /// another. Each group narrows the list built so far, but when that list is empty the group
-        /// starts again from ListaDettagliFull. So with no selections the whole list passes through
-        /// to the search step.
+        /// another, each narrowing the list built so far. With no selections the whole list passes
+        /// through to the search step.
         /// </summary>
         public void FiltraDettagli()
         {
@@ -457,12 +456,12 @@ namespace AuditManager.ViewModels
                     }
                 }
 
-                // The first group with selections always fills the empty list from
-                // ListaDettagliFull. Each later group narrows that result, unless the result is
-                // empty.
+                // The first group with selections fills the empty list from ListaDettagliFull;
+                // each later group narrows that result, even when it is empty.
+                int gruppiApplicati = 0;
                 if (listaFiltriValoriRisposta.Count > 0)
                 {
-                    if (dettagli.Count > 0)
+                    if (gruppiApplicati++ > 0)
                     {
                         dettagli = dettagli.Where(w => listaFiltriValoriRisposta.Contains(w.StatoDomanda)).ToList();
                     }
@@ -474,7 +473,7 @@ namespace AuditManager.ViewModels
 
                 if (listaFiltriStati.Count > 0)
                 {
-                    if (dettagli.Count > 0)
+                    if (gruppiApplicati++ > 0)
                     {
                         dettagli = dettagli.Where(w => listaFiltriStati.Contains(w.IdStatoNC)).ToList();
                     }
@@ -486,7 +485,7 @@ namespace AuditManager.ViewModels
 
                 if (listaFiltriAttributi1.Count > 0)
                 {
-                    if (dettagli.Count > 0)
+                    if (gruppiApplicati++ > 0)
                     {
                         dettagli = dettagli.Where(w => listaFiltriAttributi1.Contains(w.IdRisposteDettaglioAttributo1)).ToList();
                     }
@@ -498,7 +497,7 @@ namespace AuditManager.ViewModels
 
                 if (listaFiltriAttributi2.Count > 0)
                 {
-                    if (dettagli.Count > 0)
+                    if (gruppiApplicati++ > 0)
                     {
                         dettagli = dettagli.Where(w => listaFiltriAttributi2.Contains(w.IdRisposteDettaglioAttributo2)).ToList();
                     }
@@ -510,7 +509,7 @@ namespace AuditManager.ViewModels
 
                 if (listaFiltriAttributi3.Count > 0)
                 {
-                    if (dettagli.Count > 0)
+                    if (gruppiApplicati++ > 0)
                     {
                         dettagli = dettagli.Where(w => listaFiltriAttributi3.Contains(w.IdRisposteDettaglioAttributo3)).ToList();
                     }
@@ -522,7 +521,7 @@ namespace AuditManager.ViewModels
 
                 if (listaFiltriAttributi4.Count > 0)
                 {
-                    if (dettagli.Count > 0)
+                    if (gruppiApplicati++ > 0)
                     {
                         dettagli = dettagli.Where(w => listaFiltriAttributi4.Contains(w.IdRisposteDettaglioAttributo4)).ToList();
                     }
@@ -534,7 +533,7 @@ namespace AuditManager.ViewModels
 
                 if (listaFiltriAttributi5.Count > 0)
                 {
-                    if (dettagli.Count > 0)
+                    if (gruppiApplicati++ > 0)
                     {
                         dettagli = dettagli.Where(w => listaFiltriAttributi5.Contains(w.IdRisposteDettaglioAttributo5)).ToList();
                     }

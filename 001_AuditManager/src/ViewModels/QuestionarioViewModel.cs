@@ -1403,7 +1403,7 @@ namespace AuditManager.ViewModels
 
         /// <summary>
         /// Deletion is soft. The answer is marked inactive, given a deletion time and flagged as
-        /// unsynchronised so the next sync sends it. The list is then filtered again.
+        /// unsynchronised so the next sync sends it. The list is then reloaded without it.
         /// </summary>
         async Task ExecuteCancellaDomandaCommand(Guid id)
         {
@@ -1429,6 +1429,7 @@ namespace AuditManager.ViewModels
 
                 DuplicazioneHelper.CercaRisposteDaDuplicare(Audit.IdAudit, DomandaSelezionata.IdDomanda.GetValueOrDefault(), "");
 
+                GetDomande();
                 FiltraDomande();
             }
         }

@@ -67,14 +67,14 @@ namespace AuditManager.Views
                 busyindicator.IsBusy = true;
             });
 
-            // Phones never rebuild the tabs here; only tablets call CreateListView, passing along
-            // the reload flag from the message.
+            // The tabs are rebuilt wherever they are shown (IsVisiblePhone), passing along the
+            // reload flag from the message.
             MessagingCenter.Subscribe<AuditListViewModel,bool>(this, Messages.OperationFinished.ToString(), (sender, reload) =>
             {
                 content.IsVisible = true;
                 busyindicator.IsBusy = false;
 
-                if (Device.Idiom == TargetIdiom.Tablet)
+                if (Modello.IsVisiblePhone)
                 {
                     CreateListView(reload);
                 }
@@ -160,7 +160,8 @@ namespace AuditManager.Views
                     AutoFitMode = AutoFitMode.Height,
                     LayoutManager = new GridLayout() { SpanCount = 1 },
                     SelectionMode = Syncfusion.ListView.XForms.SelectionMode.Single,
-                    SelectionGesture = TouchGesture.SingleTap,
+                    // A tap opens the audit; holding selects it (for deletion), as in the grouped list.
+                    SelectionGesture = TouchGesture.Hold,
                     SelectedItemTemplate = selectedTemplat
                 };
 

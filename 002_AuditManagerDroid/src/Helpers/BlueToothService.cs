@@ -61,8 +61,8 @@ namespace AuditManager.Droid.Helpers
                     throw e;
                 }
             }
-            // Runs synchronously and returns a null Task, so awaiting the result throws.
-            return null;
+            // Runs synchronously; the task it returns is already complete.
+            return Task.CompletedTask;
         }
     }
 }

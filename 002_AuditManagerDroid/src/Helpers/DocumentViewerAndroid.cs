@@ -47,7 +47,7 @@ namespace AuditManager.Droid.Helpers
             {
                 throw e;
             }
-            return null;
+            return Task.CompletedTask;
         }
 
         private Android.Net.Uri GetURI_FileProvider(Java.IO.File file)

@@ -7,6 +7,7 @@ namespace AuditManager.Models.Views
     /// Modello che aggiunge alla relativa TABLE solo i campi VIEW cui si riferisce
     /// </summary>
     [Serializable()]
+    [SQLite.Table("ViewAuditChecklist")]
     public class ViewAuditChecklist : AuditChecklist
     {
         /// <summary>

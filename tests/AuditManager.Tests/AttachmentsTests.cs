@@ -1,0 +1,235 @@
+using System;
+using System.IO;
+using System.Linq;
+using AuditManager.Models.Tables;
+using AuditManager.ViewModels;
+using AuditManager.Views;
+using Rg.Plugins.Popup.Services;
+using Syncfusion.SfImageEditor.XForms;
+using Syncfusion.XForms.RichTextEditor;
+using Xamarin.Forms;
+using Xamarin.Forms.Platform.Android;
+using Xunit;
+using R = AuditManager.Resx.AppResources;
+
+namespace AuditManager.Tests
+{
+    // Steps through the app as a user does, shared by the tests of attachments, signatures,
+    // completion, roll/pitch and QR codes.
+    static class Walk
+    {
+        public static NavigationPage Nav => (NavigationPage)((HomePage)AppHarness.MainPage).Detail;
+
+        public static Page Current => HeadlessPlatform.CurrentPage;
+
+        // The audits a test syncs are lbianchi's (104, 105), which no other test uses.
+        public static AppHarness Home(string user = "mrossi", string password = "rossi2026")
+        {
+            // What the test does runs on the main thread, so the work it starts continues there.
+            Android.OS.Looper.PrepareMainLooper();
+            // Popups an earlier test left open are not on a freshly started app.
+            PopupNavigation.Instance.PopAllAsync();
+            var app = new AppHarness();
+            app.LogIn(user, password);
+            AppHarness.RunUntil(() => Current is AuditListPage);
+            // The audit images fetched once the list shows rewrite the audit rows.
+            AppHarness.RunUntil(() => app.Db.Table<Audit>().ToList().All(a => a.ImmagineScaricata));
+            return app;
+        }
+
+        public static CategorieViewModel Audit(AppHarness app, int idAudit)
+        {
+            ((AuditListViewModel)Current.BindingContext).SelectedItemCommand.Execute(app.Db.Table<Audit>().First(a => a.IdAudit == idAudit));
+            return Categories();
+        }
+
+        public static CategorieViewModel Categories()
+        {
+            AppHarness.RunUntil(() => Current is CategoriePage && ((CategorieViewModel)Current.BindingContext).ListaCategorie?.Count > 0);
+            return (CategorieViewModel)Current.BindingContext;
+        }
+
+        public static QuestionarioViewModel Questions(AppHarness app, int idAudit, int category)
+        {
+            Audit(app, idAudit);
+            return Category(category);
+        }
+
+        // Taps a category of the categories page shown.
+        public static QuestionarioViewModel Category(int index)
+        {
+            AppHarness.RunUntil(() => Current is CategoriePage && ((CategorieViewModel)Current.BindingContext).ListaCategorie?.Count > index);
+            Find<Syncfusion.ListView.XForms.SfListView>(Current).Tap(((CategorieViewModel)Current.BindingContext).ListaCategorie[index]);
+            AppHarness.RunUntil(() => Current is QuestionarioPage && ((QuestionarioViewModel)Current.BindingContext).ListaDomande?.Count > 0);
+            return (QuestionarioViewModel)Current.BindingContext;
+        }
+
+        public static void Sync(AppHarness app, int idAudit)
+        {
+            ((AuditListViewModel)Current.BindingContext).SyncCommand.Execute(null);
+            AppHarness.RunUntil(() => app.Db.Table<Audit>().First(a => a.IdAudit == idAudit).Sincronizzato && !AuditManager.Settings.IsSyncing);
+        }
+
+        // What the backend holds: its state file and its files folder.
+        public static Newtonsoft.Json.Linq.JObject Server => Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(Path.Combine(AppHarness.ServerData, "state.json")));
+
+        public static string ServerFile(string path) => Path.Combine(AppHarness.ServerData, "files", path);
+
+        public static Guid Question(int idDomanda) => ((QuestionarioViewModel)Current.BindingContext).ListaDomande.First(d => d.IdDomanda == idDomanda).IdRispostaGuid;
+
+        // The question's "add attachment" action, then the menu's button with that text.
+        public static T Attach<T>(int idDomanda, string button) where T : Page
+        {
+            var q = (QuestionarioViewModel)Current.BindingContext;
+            q.AggiungiAllegatoCommand.Execute(Question(idDomanda));
+            AppHarness.RunUntil(() => Current.FindByName<View>("attachmentMenu").IsVisible);
+            q.AllegatiDisponibili.First(b => b.TestoBottone == button).ButtonCommand.Execute(null);
+            AppHarness.RunUntil(() => Current is T);
+            return (T)Current;
+        }
+
+        // The question's "add NC", with its text and first two attributes filled in (not saved).
+        public static DettaglioPage NewNc(int idDomanda, string text)
+        {
+            ((QuestionarioViewModel)Current.BindingContext).AggiungiNCCommand.Execute(Question(idDomanda));
+            AppHarness.RunUntil(() => Current is DettaglioPage page && page.BindingContext != null);
+            var nc = (DettaglioPage)Current;
+            nc.FindByName<Editor>("entry1").Text = text;
+            foreach (var combo in AppHarness.Descendants(nc).OfType<Syncfusion.XForms.ComboBox.SfComboBox>().Take(2))
+            {
+                // The first entry is the list's placeholder.
+                combo.SelectedItem = ((System.Collections.IList)combo.DataSource)[1];
+            }
+            return nc;
+        }
+
+        // Takes the photo shown in the editor of AddPhotoPage.
+        public static void SavePhoto(Page page)
+        {
+            var editor = Find<SfImageEditor>(page);
+            AppHarness.RunUntil(() => editor.ToolbarSettings.ToolbarItems.First(i => i.Name == "Save").IsVisible);
+            editor.SelectToolbarItem("Save");
+        }
+
+        public static void Back<T>() where T : Page
+        {
+            Nav.PopAsync();
+            AppHarness.RunUntil(() => Current is T);
+        }
+
+        public static T Find<T>(Element root) => AppHarness.Descendants(root).OfType<T>().First();
+
+        public static T Popup<T>() where T : Page
+        {
+            AppHarness.RunUntil(() => PopupNavigation.Instance.PopupStack.LastOrDefault() is T);
+            return (T)(Page)PopupNavigation.Instance.PopupStack.Last();
+        }
+
+        public static void Click(Element button) => ((IButtonController)button).SendClicked();
+
+        public static void Tool(Page page, Func<Xamarin.Forms.ToolbarItem, bool> which) => ((IMenuItemController)page.ToolbarItems.First(which)).Activate();
+
+        public static T Wait<T>(System.Threading.Tasks.Task<T> task)
+        {
+            AppHarness.RunUntil(() => task.IsCompleted);
+            return task.Result;
+        }
+
+        public static void Wait(double seconds)
+        {
+            var end = DateTime.UtcNow.AddSeconds(seconds);
+            AppHarness.RunUntil(() => DateTime.UtcNow > end);
+        }
+    }
+
+    public class AttachmentsTests
+    {
+        [Fact]
+        public void EachKindOfAttachmentIsStoredAsItsRowAndFile()
+        {
+            var app = Walk.Home();
+            Walk.Questions(app, 101, 0);
+            var rows = app.Db.Table<AuditAllegatiRisposta>();
+            foreach (var button in new[] { R.StringAddPhoto, "Foto", R.StringAddGallery, R.StringAddDrawing })
+            {
+                // The gallery hands back the first photo taken.
+                Environment.SetEnvironmentVariable("AUDITMANAGER_PICK_FILE", rows.FirstOrDefault()?.PathAllegato);
+                var n = rows.Count();
+                Walk.SavePhoto(Walk.Attach<AddPhotoPage>(1, button));
+                AppHarness.RunUntil(() => rows.Count() > n);
+                Walk.Back<QuestionarioPage>();
+            }
+            var video = (AddVideoViewModel)Walk.Attach<AddVideoPage>(1, R.StringAddVideo).BindingContext;
+            AppHarness.RunUntil(() => video.IsEnabled);
+            video.SaveAttachCommand.Execute(null);
+            AppHarness.RunUntil(() => Walk.Current is QuestionarioPage);
+            var audio = (AddAudioViewModel)Walk.Attach<AddAudioPage>(1, R.StringAddAudio).BindingContext;
+            audio.RecordCommand.Execute(null);
+            Walk.Wait(0.5);
+            audio.RecordCommand.Execute(null);
+            AppHarness.RunUntil(() => audio.IsEnabled);
+            audio.SaveAttachCommand.Execute(null);
+            AppHarness.RunUntil(() => Walk.Current is QuestionarioPage);
+            var picked = rows.ToList().Last().PathAllegato;
+            Environment.SetEnvironmentVariable("AUDITMANAGER_PICK_FILE", picked);
+            Walk.Attach<QuestionarioPage>(1, R.StringAddFileSystem);
+            AppHarness.RunUntil(() => rows.Count() == 7);
+            var evidence = Walk.Attach<AddEvidenzaPage>(1, R.StringAddEvidenza);
+            var editor = Walk.Find<SfRichTextEditor>(evidence);
+            editor.Text = "Riga uno\nRiga due";
+            AppHarness.RunUntil(() => editor.GetHtmlString() != null);
+            Walk.Tool(evidence, t => (t.IconImageSource as FileImageSource)?.File == "icon_save_big_light.png");
+            AppHarness.RunUntil(() => Walk.Current is QuestionarioPage);
+
+            var stored = rows.ToList();
+            Assert.Equal(new[] { "Photo", "Photo", "Photo", "Drawing", "Video", "Audio", "FileSystem" }, stored.Select(r => r.TipoAllegato));
+            Assert.All(stored, r => Assert.True(File.Exists(r.PathAllegato) && r.IdRispostaGuid == Walk.Question(1) && !r.Sincronizzato));
+            Assert.Equal(File.ReadAllBytes(picked), File.ReadAllBytes(stored.Last().PathAllegato));
+            Assert.StartsWith("RIFF", File.ReadAllText(stored[5].PathAllegato));
+            Assert.Equal("<p>Riga uno<br>Riga due</p>", app.Db.Table<AuditEvidenze>().Single().Allegato);
+            Assert.Equal(3, app.Db.Table<Audit>().First(a => a.IdAudit == 101).IdStato);
+            Environment.SetEnvironmentVariable("AUDITMANAGER_PICK_FILE", null);
+        }
+
+        [Fact]
+        public void MapPointOfANewNcSavesTheNcWithItsPlace()
+        {
+            var app = Walk.Home();
+            Walk.Questions(app, 101, 0);
+            var nc = (DettaglioViewModel)Walk.NewNc(1, "Uscita di emergenza ostruita").BindingContext;
+            nc.AllegatiDisponibili.First(b => b.TestoBottone == R.StringAddMaps).ButtonCommand.Execute(null);
+            AppHarness.RunUntil(() => Walk.Current is AddMappaturaPage);
+            var page = Walk.Current;
+            var maps = (AddMappaturaViewModel)page.BindingContext;
+            Walk.Find<Syncfusion.ListView.XForms.SfListView>(page).Tap(maps.ListaMappe.Single());
+            var canvas = Walk.Find<SkiaSharp.Views.Forms.SKCanvasView>(page);
+            canvas.SendTouch(SkiaSharp.Views.Forms.SKTouchAction.Released, new SkiaSharp.SKPoint(canvas.CanvasSize.Width / 2, canvas.CanvasSize.Height / 2));
+            Walk.Click(AppHarness.Descendants(page).OfType<Button>().First(b => b.Text == R.StringSave));
+            // Back past the NC page, to the questions.
+            AppHarness.RunUntil(() => Walk.Current is QuestionarioPage);
+
+            var row = app.Db.Table<AuditRisposteDettaglio>().Single();
+            Assert.Equal(("Uscita di emergenza ostruita", true, "pianta.png", 1), (row.Testo, row.IsMappata, row.NomeMappa, row.IdRisposteDettaglioAttributo1 > 0 ? 1 : 0));
+            Assert.InRange(row.CoordinataX.Value, 0.01m, 1000m);
+            Assert.InRange(row.CoordinataY.Value, 0.01m, 1000m);
+        }
+
+        [Fact]
+        public void EvidenceEditorTurnsLineBreaksIntoHtmlAndEmptyTextIsRefused()
+        {
+            var app = Walk.Home();
+            Walk.Questions(app, 101, 0);
+            var page = Walk.Attach<AddEvidenzaPage>(1, R.StringAddEvidenza);
+            var editor = Walk.Find<SfRichTextEditor>(page);
+            foreach (var (text, html) in new[] { ("a\r\nb", "<p>a<br>b</p>"), ("a\n\rb", "<p>a<br><br>b</p>"), ("a\\nb", "<p>a<br>b</p>"), ("ab", "ab"), ("", "") })
+            {
+                editor.Text = text;
+                AppHarness.RunUntil(() => editor.GetHtmlString() == html);
+            }
+            Walk.Tool(page, t => (t.IconImageSource as FileImageSource)?.File == "icon_save_big_light.png");
+            AppHarness.RunUntil(() => HeadlessPlatform.Dialogs.LastOrDefault()?.Contains(R.StringMissingFieldsFormEvidenza) == true);
+            Assert.Empty(app.Db.Table<AuditEvidenze>());
+            Assert.Same(page, Walk.Current);
+        }
+    }
+}

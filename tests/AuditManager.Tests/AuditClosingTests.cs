@@ -1,0 +1,157 @@
+using System;
+using System.IO;
+using System.Linq;
+using AuditManager.Models.Tables;
+using AuditManager.ViewModels;
+using AuditManager.Views;
+using Rg.Plugins.Popup.Services;
+using Syncfusion.SfImageEditor.XForms;
+using Syncfusion.XForms.Buttons;
+using Syncfusion.XForms.ComboBox;
+using Xamarin.Forms;
+using Xamarin.Forms.Platform.Android;
+using Xunit;
+using Intent = Android.Content.Intent;
+using R = AuditManager.Resx.AppResources;
+
+namespace AuditManager.Tests
+{
+    /// <summary>Help, validation and completion signatures, completing an audit, working time.</summary>
+    public class AuditClosingTests
+    {
+        // Draws a stroke on the signature pad of the popup and saves it.
+        static void Sign(Page popup)
+        {
+            var pad = Walk.Find<SfImageEditor>(popup);
+            pad.SelectToolbarItem("CustomPath");
+            pad.AddShape(ShapeType.Path, new PenSettings());
+            pad.DrawPath(new Point(10, 10), new Point(60, 40), new Point(90, 15));
+            pad.SelectToolbarItem("Save");
+            AppHarness.RunUntil(() => PopupNavigation.Instance.PopupStack.Count == 0);
+        }
+
+        // The toolbar's "Completa" of the categories page shown.
+        static void Complete() => Walk.Tool(Walk.Current, t => t.Command == Walk.Categories().CompletaCommand);
+
+        [Fact]
+        public void HelpDownloadsTheQuestionsAttachmentAndOpensIt()
+        {
+            var app = Walk.Home();
+            var q = Walk.Questions(app, 101, 0);
+            q.HelpCommand.Execute(Walk.Question(2));
+            var help = Walk.Popup<PopupHelpPage>();
+            Assert.Equal("istruzioni.txt", ((HelpViewModel)help.BindingContext).Descrizione);
+            var open = Walk.Find<Button>(help);
+            Assert.True(open.IsVisible);
+            Walk.Click(open);
+            var row = app.Db.Table<AuditDomandeRisposte>().Where(r => r.IdAudit == 101 && r.IdDomanda == 2);
+            AppHarness.RunUntil(() => row.First().HelpScaricato);
+            Assert.Equal(File.ReadAllBytes(Walk.ServerFile("Documenti/istruzioni.txt")), File.ReadAllBytes(row.First().HelpAllegato));
+            Assert.EndsWith("/Help/istruzioni.txt", ((Intent)Intent.Started.Last().Extras[Intent.ExtraIntent]).Data.ToString());
+        }
+
+        [Fact]
+        public void ValidationStoresASignaturePerQuestionAndSlot()
+        {
+            var app = Walk.Home();
+            var q = Walk.Questions(app, 101, 0);
+            var answer = q.ListaDomande.First(d => d.IdDomanda == 1);
+            answer.RispostaBottoneCommand.Execute(answer.RispostaParametroOK);
+            var row = app.Db.Table<AuditDomandeRisposte>().Where(r => r.IdRispostaGuid == answer.IdRispostaGuid);
+            AppHarness.RunUntil(() => row.First().DaFirmare == true);
+            Walk.Back<CategoriePage>();
+            Walk.Tool(Walk.Current, t => t.Text == R.StringConvalida);
+            AppHarness.RunUntil(() => Walk.Current is ConvalidaPage);
+            var page = (ConvalidaViewModel)Walk.Current.BindingContext;
+            Assert.Equal(answer.IdRispostaGuid, page.ListaDomande.Single().IdRispostaGuid);
+            foreach (var slot in page.ListaFirmeDisponibili)
+            {
+                slot.OpenSignCommand.Execute(slot.Posizione);
+                Sign(Walk.Popup<PopupFirmePage>());
+            }
+            Walk.Tool(Walk.Current, t => t.Text == R.StringSalvaConvalida);
+            AppHarness.RunUntil(() => Walk.Current is CategoriePage);
+
+            var signs = app.Db.Table<AuditRisposteFirme>().ToList();
+            Assert.Equal(new[] { "Responsabile di cantiere", "Preposto" }, signs.Select(s => s.PlaceholderFirma));
+            Assert.All(signs, s => Assert.True(s.IdRispostaGuid == answer.IdRispostaGuid && s.IsValid && File.Exists(s.PathFirma) && !s.Sincronizzato));
+            Assert.NotEqual(signs[0].PathFirma, signs[1].PathFirma);
+            Assert.False(row.First().DaFirmare);
+        }
+
+        [Fact]
+        public void CompletedAuditIsReadOnlyAndItsSignatureIsUploadedAtTheNextSync()
+        {
+            var app = Walk.Home("lbianchi", "bianchi2026");
+            Walk.Audit(app, 104);
+            Complete();
+            AppHarness.RunUntil(() => Walk.Current is CompletaAuditPage);
+            var page = Walk.Current;
+            var form = (CompletaAuditViewModel)page.BindingContext;
+            page.FindByName<SfComboBox>("listaEsitiCombobox").SelectedItem = form.ListaEsiti.First(e => e.ID == 5);
+            var boxes = AppHarness.Descendants(page).OfType<SfCheckBox>().ToList();
+            Walk.Click(boxes[0]);
+            Walk.Click(page.FindByName<SfCheckBox>("checkBoxNuovoAudit"));
+            Assert.True(page.FindByName<View>("panelNuovoAudit").IsVisible);
+            Walk.Find<Editor>(page).Text = "Ricontrollo lotto";
+            page.FindByName<SfComboBox>("listaNuoveMotivazioniCombobox").SelectedItem = form.ListaNuoveMotivazioni.Single();
+            Walk.Click(AppHarness.Descendants(page).OfType<Button>().First(b => b.Command == form.OpenSignCommand));
+            Sign(Walk.Popup<PopupFirmaCompletamentoPage>());
+            Walk.Click(AppHarness.Descendants(page).OfType<Button>().Last());
+            AppHarness.RunUntil(() => Walk.Current is AuditListPage);
+            Assert.Contains(R.StringCompletamentoOk, HeadlessPlatform.Dialogs.Last());
+
+            var audit = app.Db.Table<Audit>().First(a => a.IdAudit == 104);
+            Assert.Equal((4, 5, true, true, "Ricontrollo lotto", 2), (audit.IdStato, audit.IdEsito, audit.InviaMail, audit.NuovoAudit, audit.NuovaDescrizione, audit.IdNuovoMotivo));
+            Assert.Equal(DateTime.Today.AddDays(7), audit.DataNuovoAudit);
+            Assert.True(File.Exists(audit.FirmaAudit));
+            Assert.False(Walk.Audit(app, 104).IsEnabled);
+            Walk.Back<AuditListPage>();
+
+            Walk.Sync(app, 104);
+            var name = Path.GetFileName(audit.FirmaAudit);
+            Assert.Equal(File.ReadAllBytes(audit.FirmaAudit), File.ReadAllBytes(Walk.ServerFile("SignComplete/" + name)));
+            var sent = Walk.Server["audits"]["audit"].First(a => (int)a["idAudit"] == 104);
+            Assert.Equal((4, "Allegati/SignComplete/" + name), ((int)sent["idStato"], (string)sent["firmaAudit"]));
+        }
+
+        [Fact]
+        public void CompletionNeedsTheRequiredMediaAnOutcomeAndWhenAskedEveryAnswer()
+        {
+            var app = Walk.Home();
+            Walk.Audit(app, 101);
+            Complete();
+            AppHarness.RunUntil(() => Walk.Current is CompletaAuditPage);
+            var page = Walk.Current;
+            var form = (CompletaAuditViewModel)page.BindingContext;
+            var save = AppHarness.Descendants(page).OfType<Button>().Last();
+            Walk.Click(save);
+            AppHarness.RunUntil(() => form.OutputMessage == R.StringMessaggioAllegatiObbligatori);
+            // Question 9 asks for a photo.
+            Walk.Back<CategoriePage>();
+            Walk.Category(2);
+            Walk.SavePhoto(Walk.Attach<AddPhotoPage>(9, "Foto"));
+            AppHarness.RunUntil(() => app.Db.Table<AuditAllegatiRisposta>().Count() == 1);
+            Walk.Back<QuestionarioPage>();
+            Walk.Back<CategoriePage>();
+            Complete();
+            AppHarness.RunUntil(() => Walk.Current is CompletaAuditPage && Walk.Current != page);
+            form = (CompletaAuditViewModel)Walk.Current.BindingContext;
+            form.Testo = "";
+            Walk.Click(AppHarness.Descendants(Walk.Current).OfType<Button>().Last());
+            AppHarness.RunUntil(() => form.OutputMessage == R.StringMessaggioErroreCompletamento2);
+            form.Testo = "Nuovo audit";
+            Walk.Click(AppHarness.Descendants(Walk.Current).OfType<Button>().Last());
+            AppHarness.RunUntil(() => form.OutputMessage == R.StringMessaggioErroreCompletamento1);
+            Assert.Equal(3, app.Db.Table<Audit>().First(a => a.IdAudit == 101).IdStato);
+
+            // With ChkChiusuraAudit on, an audit with questions left unanswered cannot reach the page.
+            Walk.Back<CategoriePage>();
+            app.Db.Execute("UPDATE ParametriGlobali SET ValoreParametroBool = 1 WHERE DescParametro = 'ChkChiusuraAudit'");
+            Complete();
+            AppHarness.RunUntil(() => HeadlessPlatform.Dialogs.Last().Contains(R.StringMessaggioAuditDaCompletare.Split('\n')[0]));
+            Assert.IsType<CategoriePage>(Walk.Current);
+        }
+
+}
+}
