@@ -182,15 +182,16 @@ namespace AuditManager.Tests
             AppHarness.RunUntil(() => app.Db.Table<AuditRisposteDettaglio>().ToList().All(r => r.Sincronizzato) && HeadlessPlatform.CurrentPage.ToolbarItems.Any(t => t.Text == AppResources.StringNotificaListaLavori));
         }
 
+        // The notify tests sync NCs to the backend, so they use gverdi's audits 106 and 107, which no other test reads.
         [Fact]
         public void NotifyItemSendsTheSyncedWorkListToTheAuditsRecipient()
         {
-            var app = Start("lbianchi", "bianchi2026");
-            RecordNc(105, "Parapetto mancante");
+            var app = Start("gverdi", "verdi2026");
+            RecordNc(106, "Parapetto mancante");
             BackToCategories();
             Sync(app);
-            Notify(105, AppResources.StringMessageSendListaOK);
-            var sent = File.ReadAllText(Directory.GetFiles(Path.Combine(AppHarness.ServerData, "outbox"), "lista_105_*").OrderBy(f => f).Last());
+            Notify(106, AppResources.StringMessageSendListaOK);
+            var sent = string.Concat(Directory.GetFiles(Path.Combine(AppHarness.ServerData, "outbox"), "lista_106_*").Select(File.ReadAllText));
             Assert.Contains("To: sicurezza@example.com", sent);
             Assert.Contains("Parapetto mancante", sent);
         }
@@ -198,18 +199,19 @@ namespace AuditManager.Tests
         [Fact]
         public void NotifyAlertsEmptyNoRecipientNoSendLinkAndError()
         {
-            var app = Start();
-            RecordNc(102, "Bancale instabile");
+            var app = Start("gverdi", "verdi2026");
+            RecordNc(107, "Bancale instabile");
             BackToCategories();
             // The NC is not on the server yet: the user is warned, and the server finds the list empty.
             var dialogs = HeadlessPlatform.Dialogs.Count;
-            Notify(102, AppResources.StringMessageSendListaNull);
+            Notify(107, AppResources.StringMessageSendListaNull);
             Assert.Contains(HeadlessPlatform.Dialogs.Skip(dialogs), d => d.Contains(AppResources.NotificaListaElementiNonSincronizzati));
             Sync(app);
-            Notify(102, AppResources.StringMessageSendListaMit);
+            Notify(107, AppResources.StringMessageSendListaMit);
+            // An audit with no type that has a send link (103 is not even on this device), and no connection.
             Notify(103, AppResources.StringMessageSendListaNonPresente, false);
             Plugin.Connectivity.CrossConnectivity.SetConnected(false);
-            Notify(102, AppResources.StringMessageSendListaKO, false);
+            Notify(107, AppResources.StringMessageSendListaKO, false);
             Plugin.Connectivity.CrossConnectivity.SetConnected(true);
         }
     }

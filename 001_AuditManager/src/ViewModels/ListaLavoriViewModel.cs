@@ -355,9 +355,8 @@ namespace AuditManager.ViewModels
                 // pages receive it as their title.
                 dettaglio.TestoCompleto = $"<p>{dettaglio.TestoCompleto}</p>";
                 // DescAttr1 may carry extra parts after "|||", and only the first part is kept for
-                // display.
-                string[] descAttr1 = dettaglio.DescAttr1.Split(new string[] { "|||" }, StringSplitOptions.RemoveEmptyEntries);
-                dettaglio.DescAttr1 = descAttr1[0];
+                // display; an NC without attribute 1 has none.
+                dettaglio.DescAttr1 = dettaglio.DescAttr1?.Split(new string[] { "|||" }, StringSplitOptions.RemoveEmptyEntries).FirstOrDefault();
 
                 List<AuditAllegatiRisposta> listaAllegati = App.Database.GetListAllegatiRisposta(dettaglio.IdAudit, dettaglio.IdRispostaGuid, dettaglio.IdRispostaDettaglioGuid);
                 foreach (AuditAllegatiRisposta attach in listaAllegati)
