@@ -22,7 +22,7 @@ namespace AuditManager.Tests
 
         public static Page Current => HeadlessPlatform.CurrentPage;
 
-        // The audits a test syncs are lbianchi's (104, 105), which no other test uses.
+        // The audits these tests sync are lbianchi's (104, 105): mrossi's stay as seeded for the others.
         public static AppHarness Home(string user = "mrossi", string password = "rossi2026")
         {
             // What the test does runs on the main thread, so the work it starts continues there.
@@ -64,10 +64,11 @@ namespace AuditManager.Tests
             return (QuestionarioViewModel)Current.BindingContext;
         }
 
-        public static void Sync(AppHarness app, int idAudit)
+        // The list's sync, until the rows the test changed are marked as sent.
+        public static void Sync<T>(AppHarness app) where T : AuditBaseTable, new()
         {
             ((AuditListViewModel)Current.BindingContext).SyncCommand.Execute(null);
-            AppHarness.RunUntil(() => app.Db.Table<Audit>().First(a => a.IdAudit == idAudit).Sincronizzato && !AuditManager.Settings.IsSyncing);
+            AppHarness.RunUntil(() => app.Db.Table<T>().Count(r => !r.Sincronizzato) == 0 && !AuditManager.Settings.IsSyncing);
         }
 
         // What the backend holds: its state file and its files folder.
@@ -149,7 +150,8 @@ namespace AuditManager.Tests
         {
             var app = Walk.Home();
             Walk.Questions(app, 101, 0);
-            var rows = app.Db.Table<AuditAllegatiRisposta>();
+            // Rows another device synced come with the audit, already synchronised.
+            var rows = app.Db.Table<AuditAllegatiRisposta>().Where(r => !r.Sincronizzato);
             foreach (var button in new[] { R.StringAddPhoto, "Foto", R.StringAddGallery, R.StringAddDrawing })
             {
                 // The gallery hands back the first photo taken.
@@ -186,7 +188,7 @@ namespace AuditManager.Tests
             Assert.All(stored, r => Assert.True(File.Exists(r.PathAllegato) && r.IdRispostaGuid == Walk.Question(1) && !r.Sincronizzato));
             Assert.Equal(File.ReadAllBytes(picked), File.ReadAllBytes(stored.Last().PathAllegato));
             Assert.StartsWith("RIFF", File.ReadAllText(stored[5].PathAllegato));
-            Assert.Equal("<p>Riga uno<br>Riga due</p>", app.Db.Table<AuditEvidenze>().Single().Allegato);
+            Assert.Equal("<p>Riga uno<br>Riga due</p>", app.Db.Table<AuditEvidenze>().Single(e => !e.Sincronizzato).Allegato);
             Assert.Equal(3, app.Db.Table<Audit>().First(a => a.IdAudit == 101).IdStato);
             Environment.SetEnvironmentVariable("AUDITMANAGER_PICK_FILE", null);
         }
@@ -208,7 +210,7 @@ namespace AuditManager.Tests
             // Back past the NC page, to the questions.
             AppHarness.RunUntil(() => Walk.Current is QuestionarioPage);
 
-            var row = app.Db.Table<AuditRisposteDettaglio>().Single();
+            var row = app.Db.Table<AuditRisposteDettaglio>().Single(n => n.Testo == "Uscita di emergenza ostruita");
             Assert.Equal(("Uscita di emergenza ostruita", true, "pianta.png", 1), (row.Testo, row.IsMappata, row.NomeMappa, row.IdRisposteDettaglioAttributo1 > 0 ? 1 : 0));
             Assert.InRange(row.CoordinataX.Value, 0.01m, 1000m);
             Assert.InRange(row.CoordinataY.Value, 0.01m, 1000m);
@@ -228,7 +230,7 @@ namespace AuditManager.Tests
             }
             Walk.Tool(page, t => (t.IconImageSource as FileImageSource)?.File == "icon_save_big_light.png");
             AppHarness.RunUntil(() => HeadlessPlatform.Dialogs.LastOrDefault()?.Contains(R.StringMissingFieldsFormEvidenza) == true);
-            Assert.Empty(app.Db.Table<AuditEvidenze>());
+            Assert.Empty(app.Db.Table<AuditEvidenze>().Where(e => !e.Sincronizzato));
             Assert.Same(page, Walk.Current);
         }
     }

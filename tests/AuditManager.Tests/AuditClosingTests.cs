@@ -63,7 +63,7 @@ namespace AuditManager.Tests
             Walk.Tool(Walk.Current, t => t.Text == R.StringConvalida);
             AppHarness.RunUntil(() => Walk.Current is ConvalidaPage);
             var page = (ConvalidaViewModel)Walk.Current.BindingContext;
-            Assert.Equal(answer.IdRispostaGuid, page.ListaDomande.Single().IdRispostaGuid);
+            Assert.Contains(page.ListaDomande, d => d.IdRispostaGuid == answer.IdRispostaGuid);
             foreach (var slot in page.ListaFirmeDisponibili)
             {
                 slot.OpenSignCommand.Execute(slot.Posizione);
@@ -72,9 +72,9 @@ namespace AuditManager.Tests
             Walk.Tool(Walk.Current, t => t.Text == R.StringSalvaConvalida);
             AppHarness.RunUntil(() => Walk.Current is CategoriePage);
 
-            var signs = app.Db.Table<AuditRisposteFirme>().ToList();
+            var signs = app.Db.Table<AuditRisposteFirme>().Where(s => s.IdRispostaGuid == answer.IdRispostaGuid).ToList();
             Assert.Equal(new[] { "Responsabile di cantiere", "Preposto" }, signs.Select(s => s.PlaceholderFirma));
-            Assert.All(signs, s => Assert.True(s.IdRispostaGuid == answer.IdRispostaGuid && s.IsValid && File.Exists(s.PathFirma) && !s.Sincronizzato));
+            Assert.All(signs, s => Assert.True(s.IsValid && File.Exists(s.PathFirma) && !s.Sincronizzato));
             Assert.NotEqual(signs[0].PathFirma, signs[1].PathFirma);
             Assert.False(row.First().DaFirmare);
         }
@@ -108,7 +108,7 @@ namespace AuditManager.Tests
             Assert.False(Walk.Audit(app, 104).IsEnabled);
             Walk.Back<AuditListPage>();
 
-            Walk.Sync(app, 104);
+            Walk.Sync<Audit>(app);
             var name = Path.GetFileName(audit.FirmaAudit);
             Assert.Equal(File.ReadAllBytes(audit.FirmaAudit), File.ReadAllBytes(Walk.ServerFile("SignComplete/" + name)));
             var sent = Walk.Server["audits"]["audit"].First(a => (int)a["idAudit"] == 104);
@@ -131,7 +131,7 @@ namespace AuditManager.Tests
             Walk.Back<CategoriePage>();
             Walk.Category(2);
             Walk.SavePhoto(Walk.Attach<AddPhotoPage>(9, "Foto"));
-            AppHarness.RunUntil(() => app.Db.Table<AuditAllegatiRisposta>().Count() == 1);
+            AppHarness.RunUntil(() => app.Db.Table<AuditAllegatiRisposta>().Count(r => !r.Sincronizzato) == 1);
             Walk.Back<QuestionarioPage>();
             Walk.Back<CategoriePage>();
             Complete();
@@ -153,5 +153,28 @@ namespace AuditManager.Tests
             Assert.IsType<CategoriePage>(Walk.Current);
         }
 
-}
+        [Fact]
+        public void TimeOnAnAuditsPagesIsStoredAndUploadedSummedPerDay()
+        {
+            var app = Walk.Home("lbianchi", "bianchi2026");
+            var before = Walk.Server["audits"]["auditOreLavorate"].Where(o => (int)o["idAudit"] == 105).Sum(o => (int)o["secondiLavoro"]);
+            foreach (var audit in new[] { 105, 105, 104 })
+            {
+                Walk.Audit(app, audit);
+                Walk.Wait(1.1);
+                Walk.Back<AuditListPage>();
+            }
+            // Rows the server handed over are already synchronised.
+            var rows = app.Db.Table<AuditOreLavorate>().Where(r => !r.Sincronizzato).ToList();
+            Assert.Equal(new[] { "CategoriePage", "CategoriePage" }, rows.Select(r => r.Pagina));
+            Assert.All(rows, r => Assert.True(r.IdAudit == 105 && r.SecondiLavoro >= 1 && r.GiornoLavoro == DateTime.Today));
+            var upload = Walk.Wait(App.Database.GetAuditOreLavoratePost());
+            Assert.Equal(rows.Sum(r => r.SecondiLavoro), upload.Single().SecondiLavoro);
+
+            Walk.Sync<AuditOreLavorate>(app);
+            var sent = Walk.Server["audits"]["auditOreLavorate"].Where(o => (int)o["idAudit"] == 105).ToList();
+            Assert.Single(sent, o => ((DateTime)o["giornoLavoro"]).Date == DateTime.Today);
+            Assert.Equal(before + upload.Single().SecondiLavoro, sent.Sum(o => (int)o["secondiLavoro"]));
+        }
+    }
 }

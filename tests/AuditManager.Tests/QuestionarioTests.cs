@@ -2,29 +2,25 @@ using System;
 using System.Linq;
 using System.Reflection;
 using AuditManager.Data;
-using AuditManager.Models.Tables;
-using AuditManager;
 using AuditManager.Models;
+using AuditManager.Models.Tables;
 using AuditManager.Resx;
 using AuditManager.ViewModels;
 using AuditManager.Views;
-using Syncfusion.ListView.XForms;
-using Xamarin.Forms;
-using Xamarin.Forms.Platform.Android;
 using LabelHtml.Forms.Plugin.Abstractions;
 using Rg.Plugins.Popup.Services;
+using Syncfusion.ListView.XForms;
 using Syncfusion.SfCalendar.XForms;
 using Syncfusion.XForms.ComboBox;
+using Xamarin.Forms;
+using Xamarin.Forms.Platform.Android;
 using Xunit;
-using Xunit.Abstractions;
 
 namespace AuditManager.Tests
 {
+    /// <summary>Questionnaire jobs: answering, per-question operations, custom questions, search and filters, NCs.</summary>
     public class QuestionarioTests
     {
-        readonly ITestOutputHelper o;
-        public QuestionarioTests(ITestOutputHelper o) { this.o = o; }
-
         static AppHarness Home()
         {
             // What the test does runs on the main thread, so the work it starts continues there.
@@ -70,6 +66,10 @@ namespace AuditManager.Tests
 
         static void Tap(View v) => v.GestureRecognizers.OfType<TapGestureRecognizer>().First().SendTapped(v);
 
+        // Taps the tappable row that holds a label with the text.
+        static void Tap(Page page, string label) => Tap(AppHarness.Descendants(page).OfType<StackLayout>()
+            .First(l => l.GestureRecognizers.Count > 0 && l.Children.OfType<Label>().Any(t => t.Text == label)));
+
         static void Unfocus(Entry entry)
         {
             var key = (BindablePropertyKey)typeof(VisualElement).GetField("IsFocusedPropertyKey", BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
@@ -83,7 +83,21 @@ namespace AuditManager.Tests
             return (T)PopupNavigation.Instance.PopupStack.Last();
         }
 
+        static void GoBack(Page to)
+        {
+            Assert.True(AppHarness.MainPage.SendBackButtonPressed());
+            AppHarness.RunUntil(() => HeadlessPlatform.CurrentPage == to);
+        }
+
         static Color Res(string key) => (Color)Application.Current.Resources[key];
+
+        // Picks a date on the open day/month/year picker and taps its OK button.
+        static void PickDate(AuditManager.Controls.CustomDatePicker picker, string day, int month)
+        {
+            AppHarness.RunUntil(() => picker.IsOpen);
+            picker.SelectedItem = new System.Collections.ObjectModel.ObservableCollection<object> { day, ((System.Collections.IList)picker.Date[1])[month - 1], "2026" };
+            Click(((StackLayout)picker.FooterView).Children.OfType<Button>().Last());
+        }
 
         [Fact]
         public void AnswerEachKindStoresColoursCountsCopiesAndRefusesLeavingWithoutNc()
@@ -110,8 +124,7 @@ namespace AuditManager.Tests
 
             var picker = In<AuditManager.Controls.CustomDatePicker>(page, 4);
             Click(In<ImageButton>(page, 4, b => b.Parent == picker.Parent));
-            picker.SelectedItem = new System.Collections.ObjectModel.ObservableCollection<object> { "05", ((System.Collections.IList)picker.Date[1])[2], "2026" };
-            Click(((StackLayout)picker.FooterView).Children.OfType<Button>().Last());
+            PickDate(picker, "05", 3);
             AppHarness.RunUntil(() => Row(app, 101, 4).Risposta == "05/03/2026");
 
             Tap((View)In<HtmlLabel>(page, 1, l => ((View)l.Parent).GestureRecognizers.Count > 0).Parent);
@@ -189,13 +202,11 @@ namespace AuditManager.Tests
             AppHarness.RunUntil(() => HeadlessPlatform.CurrentPage is ListaLavoriPage);
             var nc = AppHarness.Descendants(HeadlessPlatform.CurrentPage).OfType<SfListView>().SelectMany(l => l.DataSource.DisplayItems.Cast<object>()).OfType<ViewListaLavori>();
             Assert.Equal("nc", Assert.Single(nc).Testo);
-            Assert.True(AppHarness.MainPage.SendBackButtonPressed());
-            AppHarness.RunUntil(() => HeadlessPlatform.CurrentPage == page);
+            GoBack(page);
 
             Op(page, 1, AppResources.StringAggiungiNCFull);
             AppHarness.RunUntil(() => HeadlessPlatform.CurrentPage is DettaglioPage);
-            Assert.True(AppHarness.MainPage.SendBackButtonPressed());
-            AppHarness.RunUntil(() => HeadlessPlatform.CurrentPage == page);
+            GoBack(page);
 
             Op(page, 1, AppResources.StringAzzeraRisposta);
             AppHarness.RunUntil(() => In<Button>(page, 1, b => b.Text == "KO").BackgroundColor == Color.Transparent);
@@ -219,8 +230,8 @@ namespace AuditManager.Tests
             Assert.Equal(new[] { 1, 2, 3, 4, 12 }, Shown(page));
 
             Toolbar(page, AppResources.StringCerca);
-            Assert.True(page.FindByName<AbsoluteLayout>("searchMenu").IsVisible);
             var search = page.FindByName<AbsoluteLayout>("searchMenu");
+            Assert.True(search.IsVisible);
             AppHarness.Descendants(search).OfType<Entry>().First().Text = "REGISTRO";
             Click(AppHarness.Descendants(search).OfType<Button>().First());
             AppHarness.RunUntil(() => !search.IsVisible);
@@ -231,7 +242,7 @@ namespace AuditManager.Tests
             Toolbar(page, AppResources.StringFiltro);
             var filter = page.FindByName<AbsoluteLayout>("filterMenu");
             Assert.True(filter.IsVisible);
-            void Pick(string group, string value)
+            void Filter(string group, string value)
             {
                 Click(AppHarness.Descendants(filter).OfType<Syncfusion.XForms.Buttons.SfButton>().First(b => b.CommandParameter as string == group));
                 var list = AppHarness.Descendants(filter).OfType<SfListView>().Single(l => l.IsVisible);
@@ -239,11 +250,11 @@ namespace AuditManager.Tests
                 AppHarness.Descendants(list.CreateRowView(item)).OfType<Syncfusion.XForms.Buttons.SfCheckBox>().First().IsChecked = true;
                 Tap(AppHarness.Descendants(filter).OfType<StackLayout>().First(s => s.GestureRecognizers.OfType<TapGestureRecognizer>().Any(t => t.CommandParameter as string == "F")));
             }
-            Pick(AppResources.LabelFilterStato, "OK");
+            Filter(AppResources.LabelFilterStato, "OK");
             AppHarness.RunUntil(() => !filter.IsVisible);
             Assert.Equal(new[] { 1 }, Shown(page));
             Toolbar(page, AppResources.StringFiltro);
-            Pick(AppResources.LabelFilterStatoNC, "In lavorazione");
+            Filter(AppResources.LabelFilterStatoNC, "In lavorazione");
             Assert.Equal(new[] { 1, 4 }, Shown(page));
 
             View[] Chips() => AppHarness.Descendants(page).OfType<Syncfusion.XForms.Border.SfBorder>().Where(b => b.BindingContext is ValoriFiltroSelezionati).ToArray();
@@ -268,7 +279,13 @@ namespace AuditManager.Tests
             Click(save);
             var message = AppHarness.Descendants(add).OfType<Label>().Last();
             AppHarness.RunUntil(() => message.Text == AppResources.StringMessaggioErroreTipologia);
-            add.FindByName<SfComboBox>("ComboboxTipiDomande").SelectedItem = add.Modello.ListaTipiDomande.First(t => t.ID == 2);
+            var tipo = add.FindByName<SfComboBox>("ComboboxTipiDomande");
+            tipo.SelectedItem = add.Modello.ListaTipiDomande.First(t => t.ID == 6);
+            Click(save);
+            AppHarness.RunUntil(() => message.Text == AppResources.StringMessaggioErroreValori);
+            tipo.SelectedItem = add.Modello.ListaTipiDomande.First(t => t.ID == 2);
+            Click(save);
+            AppHarness.RunUntil(() => message.Text == AppResources.StringMessaggioErroreDomandaVuota);
             add.FindByName<SfComboBox>("ComboboxCriticita").SelectedItem = add.Modello.ListaCriticita.First(t => t.ID == 3);
             AppHarness.Descendants(add).OfType<Editor>().First().Text = "Estintori revisionati?";
             Click(save);
@@ -298,11 +315,11 @@ namespace AuditManager.Tests
             return HeadlessPlatform.CurrentPage;
         }
 
+        // From the NC list the NC page went back to, back to the questionnaire.
         static void Back(Page to)
         {
             AppHarness.RunUntil(() => HeadlessPlatform.CurrentPage is ListaLavoriPage);
-            Assert.True(AppHarness.MainPage.SendBackButtonPressed());
-            AppHarness.RunUntil(() => HeadlessPlatform.CurrentPage == to);
+            GoBack(to);
         }
 
         [Fact]
@@ -320,10 +337,7 @@ namespace AuditManager.Tests
             nc.FindByName<Editor>("entry1").Text = "Manca il POS";
             Pick(nc.FindByName<SfComboBox>("comboAttributi1"), a => ((RisposteDettaglioAttributo)a).DescRisposteDettaglioAttributo == "Magazzino");
             Tap(nc.FindByName<StackLayout>("panelRisoluzione"));
-            var picker = nc.FindByName<AuditManager.Controls.CustomDatePicker>("picker");
-            AppHarness.RunUntil(() => picker.IsOpen);
-            picker.SelectedItem = new System.Collections.ObjectModel.ObservableCollection<object> { "20", ((System.Collections.IList)picker.Date[1])[2], "2026" };
-            Click(((StackLayout)picker.FooterView).Children.OfType<Button>().Last());
+            PickDate(nc.FindByName<AuditManager.Controls.CustomDatePicker>("picker"), "20", 3);
             nc.FindByName<Editor>("entryNote").Text = "Entro marzo";
             Click(save);
             AppHarness.RunUntil(() => string.IsNullOrEmpty(nc.FindByName<Editor>("entry1").Text));
@@ -335,8 +349,7 @@ namespace AuditManager.Tests
             Pick(nc.FindByName<SfComboBox>("comboAttributi1"), a => ((RisposteDettaglioAttributo)a).DescRisposteDettaglioAttributo == "Uffici");
             Click(save);
             AppHarness.RunUntil(() => db.Table<AuditRisposteDettaglio>().Count() == 2);
-            Assert.True(AppHarness.MainPage.SendBackButtonPressed());
-            AppHarness.RunUntil(() => HeadlessPlatform.CurrentPage == page);
+            GoBack(page);
             AppHarness.RunUntil(() => In<Button>(page, 1, b => b.Text == "KO").BackgroundColor == Res("ColoreRispostaKO"));
 
             var edit = (DettaglioPage)OpenNc(page, 1, "Manca il POS");
@@ -353,6 +366,138 @@ namespace AuditManager.Tests
             }
             Assert.All(db.Table<AuditRisposteDettaglio>().ToList(), d => Assert.False(d.Attivo));
             Assert.Equal("1", Row(app, 101, 1).Risposta);
+        }
+
+        [Fact]
+        public void RecordNcWithEvidenceThenDelete()
+        {
+            var app = Home();
+            var db = app.Db;
+            var page = Open(103, 4);
+            Click(In<Button>(page, 13, b => b.Text == "KO"));
+            AppHarness.RunUntil(() => HeadlessPlatform.CurrentPage is DettaglioConEvidenzaPage);
+            var nc = (DettaglioConEvidenzaPage)HeadlessPlatform.CurrentPage;
+            Tap(nc, AppResources.StringSave);
+            AppHarness.RunUntil(() => HeadlessPlatform.Dialogs.LastOrDefault()?.Contains(AppResources.StringMissingFieldsFormDescriptionEvidenza) == true);
+            AppHarness.Descendants(nc).OfType<Syncfusion.XForms.RichTextEditor.SfRichTextEditor>().First().Text = "Etichette sbiadite sul lotto 42";
+            nc.FindByName<Editor>("entry1").Text = "Etichetta illeggibile";
+            nc.FindByName<Entry>("entry2").Text = "Rietichettare";
+            Tap(nc, AppResources.StringSave);
+            AppHarness.RunUntil(() => db.Table<AuditRisposteDettaglio>().Count() == 1);
+            var d = db.Table<AuditRisposteDettaglio>().Single();
+            var ev = db.Table<AuditEvidenze>().Single();
+            Assert.Equal(("Etichetta illeggibile|Rietichettare|||", ev.IdEvidenza, "Etichette sbiadite sul lotto 42"), (d.Testo, d.IdAllegatoPerAzione, ev.Allegato));
+            AppHarness.RunUntil(() => Row(app, 103, 13).Risposta == "0");
+            GoBack(page);
+
+            var edit = OpenNc(page, 13, d.Testo);
+            Click(AppHarness.Descendants(edit).OfType<Button>().First(b => b.Text == AppResources.StringCancellaDettaglio));
+            Back(page);
+            Assert.False(db.Table<AuditRisposteDettaglio>().Single().Attivo);
+            Assert.Equal("1", Row(app, 103, 13).Risposta);
+        }
+
+        [Fact]
+        public void RecordCodedNcThenDelete()
+        {
+            var app = Home();
+            var db = app.Db;
+            db.Execute("UPDATE AuditTipiAudit SET TipoInserimentoNC = 3 WHERE IdAudit = 102");
+            db.InsertAll(new[] { 11, 12 }.Select(a => new RisposteDettaglioAttributoCodificato { IdDomanda = 1, IdRisposteDettaglioMacroAttributo1 = 1, IdRisposteDettaglioAttributo1 = a }));
+            var page = Open(102, 1);
+            Click(In<Button>(page, 1, b => b.Text == "KO"));
+            AppHarness.RunUntil(() => HeadlessPlatform.CurrentPage is DettaglioCodificatoPage);
+            var nc = (DettaglioCodificatoPage)HeadlessPlatform.CurrentPage;
+            var codes = nc.FindByName<SfListView>("listViewAttributi");
+            codes.Tap(codes.DataSource.DisplayItems.Cast<RisposteDettaglioAttributoCodificatoXF>().First(c => c.DescRisposteDettaglioAttributo == "Magazzino"));
+            Assert.Equal(AppResources.StringDifetto + ": Magazzino", AppHarness.Descendants(nc).OfType<Editor>().First().Text);
+            Tap(nc, AppResources.StringDataRisoluzione);
+            PickDate(nc.FindByName<AuditManager.Controls.CustomDatePicker>("picker"), "09", 4);
+            Click(AppHarness.Descendants(nc).OfType<Button>().Last());
+            AppHarness.RunUntil(() => db.Table<AuditRisposteDettaglio>().Count() == 1);
+            var d = db.Table<AuditRisposteDettaglio>().Single();
+            Assert.Equal((12, 1, new DateTime(2026, 4, 9)), (d.IdRisposteDettaglioAttributo1.Value, d.IdStatoNC, d.DataPrevistaRisoluzione.Value));
+            AppHarness.RunUntil(() => HeadlessPlatform.Dialogs.LastOrDefault()?.Contains(AppResources.StringNuovaNC) == true);
+            GoBack(page);
+            Assert.Equal("0", Row(app, 102, 1).Risposta);
+
+            Click(AppHarness.Descendants(OpenNc(page, 1, d.Testo)).OfType<Button>().First(b => b.Text == AppResources.StringCancellaDettaglio));
+            Back(page);
+            Assert.False(db.Table<AuditRisposteDettaglio>().Single().Attivo);
+            Assert.Equal("1", Row(app, 102, 1).Risposta);
+        }
+
+        [Fact]
+        public void LeavingNeedsEachKoNcAndTheMediaOfFlaggedAnswers()
+        {
+            var app = Home();
+            var db = app.Db;
+            var q9 = Row(app, 101, 9);
+            db.Execute("UPDATE AuditDomandeRisposte SET Risposta = '0' WHERE IdAudit = 101 AND IdDomanda IN (9, 10)");
+            var nc = new AuditRisposteDettaglio { IdAudit = 101, IdRispostaGuid = q9.IdRispostaGuid, IdRispostaDettaglioGuid = Guid.NewGuid(), IdStatoNC = 1, Attivo = true };
+            db.Insert(nc);
+            db.Insert(new AuditRisposteDettaglio { IdAudit = 101, IdRispostaGuid = Row(app, 101, 10).IdRispostaGuid, IdRispostaDettaglioGuid = Guid.NewGuid(), IdStatoNC = 1, Attivo = false });
+            var page = Open(101, 3);
+            void Refused(string why)
+            {
+                var before = HeadlessPlatform.Dialogs.Count;
+                Assert.True(AppHarness.MainPage.SendBackButtonPressed());
+                AppHarness.RunUntil(() => HeadlessPlatform.Dialogs.Count > before);
+                Assert.Contains(why, HeadlessPlatform.Dialogs.Last());
+                Assert.Same(page, HeadlessPlatform.CurrentPage);
+            }
+            // An inactive NC does not count.
+            Refused(AppResources.StringAlertNcMancanti);
+            db.Execute("UPDATE AuditDomandeRisposte SET Risposta = '2' WHERE IdAudit = 101 AND IdDomanda = 10");
+            Refused(AppResources.StringAlertFlagMultimediale);
+            // A document is not a picture; a picture from the file system is.
+            var doc = new AuditAllegatiRisposta { IdAudit = 101, IdRispostaGuid = q9.IdRispostaGuid, IdAllegatoGuid = Guid.NewGuid(), TipoAllegato = "FileSystem", PathAllegato = "Attach/a.pdf", Attivo = true };
+            db.Insert(doc);
+            Refused(AppResources.StringAlertFlagMultimediale);
+            doc.PathAllegato = "Attach/a.png";
+            db.Update(doc);
+            Assert.True(App.Database.VerificaFlagMultimediale(101, 3));
+            doc.Attivo = false;
+            db.Update(doc);
+            db.Insert(new AuditAllegatiRisposta { IdAudit = 101, IdRispostaGuid = q9.IdRispostaGuid, IdAllegatoGuid = Guid.NewGuid(), TipoAllegato = "Photo", PathAllegato = "Attach/p.jpg", Attivo = true });
+            Assert.True(App.Database.VerificaFlagMultimediale(101, 3));
+            // Answers outside the parameter's list need no media; a completed audit is not checked.
+            db.Execute("UPDATE AuditAllegatiRisposta SET Attivo = 0");
+            db.Execute("UPDATE AuditDomandeRisposte SET Risposta = '1' WHERE IdAudit = 101 AND IdDomanda = 9");
+            Assert.True(App.Database.VerificaFlagMultimediale(101, 3));
+            db.Execute("UPDATE AuditDomandeRisposte SET Risposta = '0' WHERE IdAudit = 101 AND IdDomanda = 9");
+            db.Execute("UPDATE AuditRisposteDettaglio SET Attivo = 0");
+            db.Execute("UPDATE Audit SET IdStato = 4 WHERE IdAudit = 101");
+            Assert.True(App.Database.VerificaRisposteNC(101, 3) && App.Database.VerificaFlagMultimediale(101, 3));
+            AppHarness.MainPage.SendBackButtonPressed();
+            AppHarness.RunUntil(() => HeadlessPlatform.CurrentPage is AuditListPage);
+        }
+
+        [Fact]
+        public void ChangingAnAnswerClearsHiddenFollowUpsAndConfirmedNcs()
+        {
+            var app = Home();
+            var db = app.Db;
+            var q1 = Row(app, 101, 1);
+            db.Execute("UPDATE AuditDomandeRisposte SET Risposta = '0' WHERE IdAudit = 101 AND IdDomanda = 1");
+            db.Execute("UPDATE AuditDomandeRisposte SET RisposteNcDft = NULL WHERE IdAudit = 101 AND IdDomanda = 2");
+            db.Insert(new AuditRisposteDettaglio { IdAudit = 101, IdRispostaGuid = q1.IdRispostaGuid, IdRispostaDettaglioGuid = Guid.NewGuid(), IdStatoNC = 2, Attivo = true });
+            var page = Open(101, 1);
+
+            Click(In<Button>(page, 1, b => b.Text == "OK"));
+            AppHarness.RunUntil(() => Row(app, 101, 1).Risposta == "1");
+            Assert.Contains(AppResources.StringWarningNC, HeadlessPlatform.Dialogs.Last());
+            AppHarness.RunUntil(() => !db.Table<AuditRisposteDettaglio>().Single().Attivo);
+
+            Click(In<Button>(page, 2, b => b.Text == "KO"));
+            AppHarness.RunUntil(() => In<Grid>(page, 12).IsVisible);
+            var entry = In<Entry>(page, 12);
+            entry.Text = "Verifica gru";
+            Unfocus(entry);
+            AppHarness.RunUntil(() => Row(app, 101, 12).Risposta == "Verifica gru");
+            Click(In<Button>(page, 2, b => b.Text == "OK"));
+            AppHarness.RunUntil(() => !In<Grid>(page, 12).IsVisible);
+            AppHarness.RunUntil(() => Row(app, 101, 12).Risposta == null);
         }
     }
 }
