@@ -4,6 +4,7 @@ using AuditManager.Controls;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using AuditManager.Services;
+using AuditManager.CustomViews;
 using AuditManager.Views;
 using Shiny;
 using Syncfusion.Licensing;

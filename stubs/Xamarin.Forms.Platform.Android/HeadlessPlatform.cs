@@ -155,7 +155,7 @@ namespace Xamarin.Forms.Platform.Android
                 yield return page;
                 if (page is FlyoutPage flyout)
                 {
-                    if (flyout.IsPresented && flyout.Flyout != null)
+                    if (flyout.Flyout != null)
                     {
                         yield return flyout.Flyout;
                     }

@@ -91,7 +91,7 @@ namespace AuditManager.Tests
         static void Answer(SQLite.SQLiteConnection db)
         {
             foreach (var (q, r) in new[] { (1, "0"), (2, "2"), (3, "P-1") })
-                db.Execute("UPDATE AuditDomandeRisposte SET Risposta = ? WHERE IdAudit = 101 AND IdDomanda = ?", r, q);
+                db.Execute("UPDATE AuditDomandeRisposte SET Risposta = ? WHERE IdAudit = ? AND IdDomanda = ?", r, 101, q);
         }
 
         [Fact]
@@ -179,7 +179,7 @@ namespace AuditManager.Tests
             var app = Start();
             var db = app.Db;
             db.Insert(new AuditChecklist { IdAudit = 101, IdCheckList = 3, CodCheckList = "CK-B", DescChecklist = "Seconda" });
-            db.Execute("UPDATE AuditCheckCategorie SET IdChecklist = 3 WHERE IdAudit = 101 AND IdCategoria <> 1");
+            db.Execute("UPDATE AuditCheckCategorie SET IdChecklist = ? WHERE IdAudit = ? AND IdCategoria <> ?", 3, 101, 1);
             Answer(db);
             var page = Open<ChecklistPage>(101);
             var list = List(page);

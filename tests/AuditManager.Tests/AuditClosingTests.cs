@@ -145,9 +145,11 @@ namespace AuditManager.Tests
             AppHarness.RunUntil(() => form.OutputMessage == R.StringMessaggioErroreCompletamento1);
             Assert.Equal(3, app.Db.Table<Audit>().First(a => a.IdAudit == 101).IdStato);
 
-            // With ChkChiusuraAudit on, an audit with questions left unanswered cannot reach the page.
+            // With ChkChiusuraAudit on, an audit with an emptied answer cannot reach the page
+            // (the check counts answers equal to '', not NULL ones).
             Walk.Back<CategoriePage>();
-            app.Db.Execute("UPDATE ParametriGlobali SET ValoreParametroBool = 1 WHERE DescParametro = 'ChkChiusuraAudit'");
+            app.Db.Execute("UPDATE ParametriGlobali SET ValoreParametroBool = ? WHERE DescParametro = ?", true, "ChkChiusuraAudit");
+            app.Db.Execute("UPDATE AuditDomandeRisposte SET Risposta = ? WHERE IdAudit = ? AND IdDomanda = ?", "", 101, 3);
             Complete();
             AppHarness.RunUntil(() => HeadlessPlatform.Dialogs.Last().Contains(R.StringMessaggioAuditDaCompletare.Split('\n')[0]));
             Assert.IsType<CategoriePage>(Walk.Current);

@@ -67,7 +67,7 @@ namespace AuditManager.Tests
             Assert.True(Wait(App.Database.CheckDatabaseStructureAsync()));
             Assert.NotEmpty(db.GetTableInfo("DomandeRelated"));
             Assert.Contains(db.GetTableInfo("AuditOreLavorate"), c => c.Name == "SecondiLavoro");
-            Assert.Equal(1, db.ExecuteScalar<int>("SELECT COUNT(*) FROM sqlite_master WHERE name = 'ViewAuditTotaliRisposte'"));
+            Assert.Equal(1, db.ExecuteScalar<int>("SELECT COUNT(*) FROM sqlite_master WHERE name = ?", "ViewAuditTotaliRisposte"));
         }
 
         [Fact]

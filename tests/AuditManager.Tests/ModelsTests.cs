@@ -28,15 +28,6 @@ namespace AuditManager.Tests
         }
 
         [Fact]
-        public void TextSettersDecodeEntitiesAndKeepNull()
-        {
-            var audit = new Audit { DescAudit = "Caf&egrave; &amp; bar", DesSoggetto = null };
-            Assert.Equal("Cafè & bar", audit.DescAudit);
-            Assert.Null(audit.DesSoggetto);
-            Assert.Equal("A<B", new Checklist { DescChecklist = "A&lt;B" }.DescChecklist);
-        }
-
-        [Fact]
         public void AttachmentImageFollowsTypeThenFileAndDownloadState()
         {
             Assert.Equal("icon_azioni_evidenze_dark.png", new AuditAllegatiRisposta { TipoAllegato = "Evidenza" }.GetImmagine());

@@ -102,11 +102,12 @@ namespace AuditManager.Tests
         [Fact]
         public void AnswerEachKindStoresColoursCountsCopiesAndRefusesLeavingWithoutNc()
         {
+            System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("en-US");
             var app = Home();
             var db = app.Db;
             db.Insert(new AuditRisposteFirme { IdAudit = 101, IdRispostaGuid = Row(app, 101, 1).IdRispostaGuid, IsValid = true, Sincronizzato = true });
             db.Insert(new DomandeRelated { IdDomandaRelated = 1, IdDomandaFirst = 3, IdDomandaSecond = 12, Risposte = true });
-            db.Execute("UPDATE AuditDomandeRisposte SET RisposteNcDft = NULL WHERE IdDomanda = 2");
+            db.Execute("UPDATE AuditDomandeRisposte SET RisposteNcDft = NULL WHERE IdDomanda = ?", 2);
             var page = Open(101, 1);
             Assert.False(In<Grid>(page, 12).IsVisible);
 
@@ -124,8 +125,8 @@ namespace AuditManager.Tests
 
             var picker = In<AuditManager.Controls.CustomDatePicker>(page, 4);
             Click(In<ImageButton>(page, 4, b => b.Parent == picker.Parent));
-            PickDate(picker, "05", 3);
-            AppHarness.RunUntil(() => Row(app, 101, 4).Risposta == "05/03/2026");
+            PickDate(picker, "20", 3);
+            AppHarness.RunUntil(() => Row(app, 101, 4).Risposta == "20/03/2026");
 
             Tap((View)In<HtmlLabel>(page, 1, l => ((View)l.Parent).GestureRecognizers.Count > 0).Parent);
             var note = Popup<PopupNotePage>();
@@ -154,12 +155,19 @@ namespace AuditManager.Tests
             Click(In<ImageButton>(page, 5, b => b.Command != null && b.IsVisible));
             var cal = Popup<PopupCalendarPage>();
             var calendar = AppHarness.Descendants(cal).OfType<SfCalendar>().First();
-            calendar.TapDate(new DateTime(2026, 3, 6));
+            calendar.TapDate(new DateTime(2026, 3, 16));
             calendar.TapDate(new DateTime(2026, 3, 2));
             Click(AppHarness.Descendants(cal).OfType<Button>().Last());
             AppHarness.RunUntil(() => PopupNavigation.Instance.PopupStack.Count == 0);
-            Assert.Equal("02/03/2026 - 06/03/2026", Row(app, 101, 5).Risposta);
+            Assert.Equal("02/03/2026 - 16/03/2026", Row(app, 101, 5).Risposta);
+            // Stored dates read back on a device whose language is not Italian.
+            Click(In<ImageButton>(page, 5, b => b.Command != null && b.IsVisible));
+            var range = (SelectionRange)AppHarness.Descendants(Popup<PopupCalendarPage>()).OfType<SfCalendar>().First().SelectedRange;
+            Assert.Equal((new DateTime(2026, 3, 2), new DateTime(2026, 3, 16)), (range.StartDate, range.EndDate));
+            PopupNavigation.Instance.PopAllAsync();
             Open(101, 3);
+            page = Open(101, 1);
+            Assert.Equal(new object[] { "20", "Mar", "2026" }, ((ViewAuditDomandeRisposte)In<AuditManager.Controls.CustomDatePicker>(page, 4).BindingContext).RispostaAsDate);
         }
 
         // Taps the question's action icon, then the entry of the actions popup (PopupOperazioniPage).
@@ -178,7 +186,7 @@ namespace AuditManager.Tests
             var app = Home();
             var db = app.Db;
             var q1 = Row(app, 101, 1);
-            db.Execute("UPDATE AuditDomandeRisposte SET Risposta = '0' WHERE IdAudit = 101 AND IdDomanda = 1");
+            db.Execute("UPDATE AuditDomandeRisposte SET Risposta = ? WHERE IdAudit = ? AND IdDomanda = ?", "0", 101, 1);
             db.Insert(new AuditRisposteDettaglio { IdAudit = 101, IdRispostaGuid = q1.IdRispostaGuid, IdRispostaDettaglioGuid = Guid.NewGuid(), Testo = "nc", IdStatoNC = 1, Attivo = true, IdRisposteDettaglioMacroAttributo1 = 1, IdRisposteDettaglioAttributo1 = 11 });
             var file = System.IO.Path.Combine(app.DataFolder, "verbale.pdf");
             System.IO.File.WriteAllText(file, "pdf");
@@ -223,8 +231,8 @@ namespace AuditManager.Tests
         {
             var app = Home();
             var db = app.Db;
-            db.Execute("UPDATE AuditDomandeRisposte SET Risposta = '1' WHERE IdAudit = 101 AND IdDomanda = 1");
-            db.Execute("UPDATE AuditDomandeRisposte SET Risposta = '2' WHERE IdAudit = 101 AND IdDomanda = 2");
+            db.Execute("UPDATE AuditDomandeRisposte SET Risposta = ? WHERE IdAudit = ? AND IdDomanda = ?", "1", 101, 1);
+            db.Execute("UPDATE AuditDomandeRisposte SET Risposta = ? WHERE IdAudit = ? AND IdDomanda = ?", "2", 101, 2);
             db.Insert(new AuditRisposteDettaglio { IdAudit = 101, IdRispostaGuid = Row(app, 101, 4).IdRispostaGuid, IdRispostaDettaglioGuid = Guid.NewGuid(), Testo = "nc", IdStatoNC = 2, Attivo = true });
             var page = Open(101, 1);
             Assert.Equal(new[] { 1, 2, 3, 4, 12 }, Shown(page));
@@ -296,6 +304,8 @@ namespace AuditManager.Tests
 
             add.SendBackgroundClick().Wait();
             AppHarness.RunUntil(() => AppHarness.Descendants(page).OfType<Domanda2ViewCell>().Any(c => c.BindingContext is ViewAuditDomandeRisposte d && d.DomandaCustom));
+            Click(In<Button>(page, null, b => b.Text == "OK"));
+            AppHarness.RunUntil(() => app.Db.Table<AuditDomandeRisposte>().Single(r => r.DomandaCustom).Risposta == "1");
             Op(page, null, AppResources.StringCancellaDomanda);
             AppHarness.RunUntil(() => !Shown(page).Contains(0));
             Assert.False(app.Db.Table<AuditDomandeRisposte>().Single(r => r.DomandaCustom).Attivo);
@@ -382,6 +392,7 @@ namespace AuditManager.Tests
             AppHarness.Descendants(nc).OfType<Syncfusion.XForms.RichTextEditor.SfRichTextEditor>().First().Text = "Etichette sbiadite sul lotto 42";
             nc.FindByName<Editor>("entry1").Text = "Etichetta illeggibile";
             nc.FindByName<Entry>("entry2").Text = "Rietichettare";
+            Pick(nc.FindByName<SfComboBox>("comboAttributi4"), a => ((RisposteDettaglioAttributo)a).DescRisposteDettaglioAttributo == "Controllo qualità");
             Tap(nc, AppResources.StringSave);
             AppHarness.RunUntil(() => db.Table<AuditRisposteDettaglio>().Count() == 1);
             var d = db.Table<AuditRisposteDettaglio>().Single();
@@ -390,7 +401,14 @@ namespace AuditManager.Tests
             AppHarness.RunUntil(() => Row(app, 103, 13).Risposta == "0");
             GoBack(page);
 
+            // The user in charge of the NC's attribute 4 may close it.
             var edit = OpenNc(page, 13, d.Testo);
+            Pick(edit.FindByName<SfComboBox>("comboStati"), s => ((StatiDomandeRisposteDettaglio)s).DescStatoNC == "Chiusa");
+            Tap(edit, AppResources.StringSave);
+            Back(page);
+            Assert.Equal(3, db.Table<AuditRisposteDettaglio>().Single().IdStatoNC);
+
+            edit = OpenNc(page, 13, d.Testo);
             Click(AppHarness.Descendants(edit).OfType<Button>().First(b => b.Text == AppResources.StringCancellaDettaglio));
             Back(page);
             Assert.False(db.Table<AuditRisposteDettaglio>().Single().Attivo);
@@ -402,7 +420,7 @@ namespace AuditManager.Tests
         {
             var app = Home();
             var db = app.Db;
-            db.Execute("UPDATE AuditTipiAudit SET TipoInserimentoNC = 3 WHERE IdAudit = 102");
+            db.Execute("UPDATE AuditTipiAudit SET TipoInserimentoNC = ? WHERE IdAudit = ?", 3, 102);
             db.InsertAll(new[] { 11, 12 }.Select(a => new RisposteDettaglioAttributoCodificato { IdDomanda = 1, IdRisposteDettaglioMacroAttributo1 = 1, IdRisposteDettaglioAttributo1 = a }));
             var page = Open(102, 1);
             Click(In<Button>(page, 1, b => b.Text == "KO"));
@@ -433,7 +451,7 @@ namespace AuditManager.Tests
             var app = Home();
             var db = app.Db;
             var q9 = Row(app, 101, 9);
-            db.Execute("UPDATE AuditDomandeRisposte SET Risposta = '0' WHERE IdAudit = 101 AND IdDomanda IN (9, 10)");
+            db.Execute("UPDATE AuditDomandeRisposte SET Risposta = ? WHERE IdAudit = ? AND IdDomanda IN (?, ?)", "0", 101, 9, 10);
             var nc = new AuditRisposteDettaglio { IdAudit = 101, IdRispostaGuid = q9.IdRispostaGuid, IdRispostaDettaglioGuid = Guid.NewGuid(), IdStatoNC = 1, Attivo = true };
             db.Insert(nc);
             db.Insert(new AuditRisposteDettaglio { IdAudit = 101, IdRispostaGuid = Row(app, 101, 10).IdRispostaGuid, IdRispostaDettaglioGuid = Guid.NewGuid(), IdStatoNC = 1, Attivo = false });
@@ -448,7 +466,7 @@ namespace AuditManager.Tests
             }
             // An inactive NC does not count.
             Refused(AppResources.StringAlertNcMancanti);
-            db.Execute("UPDATE AuditDomandeRisposte SET Risposta = '2' WHERE IdAudit = 101 AND IdDomanda = 10");
+            db.Execute("UPDATE AuditDomandeRisposte SET Risposta = ? WHERE IdAudit = ? AND IdDomanda = ?", "2", 101, 10);
             Refused(AppResources.StringAlertFlagMultimediale);
             // A document is not a picture; a picture from the file system is.
             var doc = new AuditAllegatiRisposta { IdAudit = 101, IdRispostaGuid = q9.IdRispostaGuid, IdAllegatoGuid = Guid.NewGuid(), TipoAllegato = "FileSystem", PathAllegato = "Attach/a.pdf", Attivo = true };
@@ -462,12 +480,12 @@ namespace AuditManager.Tests
             db.Insert(new AuditAllegatiRisposta { IdAudit = 101, IdRispostaGuid = q9.IdRispostaGuid, IdAllegatoGuid = Guid.NewGuid(), TipoAllegato = "Photo", PathAllegato = "Attach/p.jpg", Attivo = true });
             Assert.True(App.Database.VerificaFlagMultimediale(101, 3));
             // Answers outside the parameter's list need no media; a completed audit is not checked.
-            db.Execute("UPDATE AuditAllegatiRisposta SET Attivo = 0");
-            db.Execute("UPDATE AuditDomandeRisposte SET Risposta = '1' WHERE IdAudit = 101 AND IdDomanda = 9");
+            db.Execute("UPDATE AuditAllegatiRisposta SET Attivo = ?", 0);
+            db.Execute("UPDATE AuditDomandeRisposte SET Risposta = ? WHERE IdAudit = ? AND IdDomanda = ?", "1", 101, 9);
             Assert.True(App.Database.VerificaFlagMultimediale(101, 3));
-            db.Execute("UPDATE AuditDomandeRisposte SET Risposta = '0' WHERE IdAudit = 101 AND IdDomanda = 9");
-            db.Execute("UPDATE AuditRisposteDettaglio SET Attivo = 0");
-            db.Execute("UPDATE Audit SET IdStato = 4 WHERE IdAudit = 101");
+            db.Execute("UPDATE AuditDomandeRisposte SET Risposta = ? WHERE IdAudit = ? AND IdDomanda = ?", "0", 101, 9);
+            db.Execute("UPDATE AuditRisposteDettaglio SET Attivo = ?", 0);
+            db.Execute("UPDATE Audit SET IdStato = ? WHERE IdAudit = ?", 4, 101);
             Assert.True(App.Database.VerificaRisposteNC(101, 3) && App.Database.VerificaFlagMultimediale(101, 3));
             AppHarness.MainPage.SendBackButtonPressed();
             AppHarness.RunUntil(() => HeadlessPlatform.CurrentPage is AuditListPage);
@@ -479,8 +497,8 @@ namespace AuditManager.Tests
             var app = Home();
             var db = app.Db;
             var q1 = Row(app, 101, 1);
-            db.Execute("UPDATE AuditDomandeRisposte SET Risposta = '0' WHERE IdAudit = 101 AND IdDomanda = 1");
-            db.Execute("UPDATE AuditDomandeRisposte SET RisposteNcDft = NULL WHERE IdAudit = 101 AND IdDomanda = 2");
+            db.Execute("UPDATE AuditDomandeRisposte SET Risposta = ? WHERE IdAudit = ? AND IdDomanda = ?", "0", 101, 1);
+            db.Execute("UPDATE AuditDomandeRisposte SET RisposteNcDft = NULL WHERE IdAudit = ? AND IdDomanda = ?", 101, 2);
             db.Insert(new AuditRisposteDettaglio { IdAudit = 101, IdRispostaGuid = q1.IdRispostaGuid, IdRispostaDettaglioGuid = Guid.NewGuid(), IdStatoNC = 2, Attivo = true });
             var page = Open(101, 1);
 

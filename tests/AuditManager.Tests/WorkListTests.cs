@@ -187,11 +187,19 @@ namespace AuditManager.Tests
         public void NotifyItemSendsTheSyncedWorkListToTheAuditsRecipient()
         {
             var app = Start("gverdi", "verdi2026");
+            // The side menu's My Audits rebuilds the home page; the page it replaces stops answering.
+            var home = (HomePage)AppHarness.MainPage;
+            var menu = AppHarness.Descendants(home.Master).OfType<ListView>().First();
+            Do(() => home.IsPresented = true);
+            Tap(((ViewCell)menu.TemplatedItems[0]).View);
+            Current<AuditListPage>(p => AppHarness.MainPage != home && Tabs().Items.Count > 0);
             RecordNc(106, "Parapetto mancante");
             BackToCategories();
             Sync(app);
+            var dialogs = HeadlessPlatform.Dialogs.Count;
             Notify(106, AppResources.StringMessageSendListaOK);
-            var sent = string.Concat(Directory.GetFiles(Path.Combine(AppHarness.ServerData, "outbox"), "lista_106_*").Select(File.ReadAllText));
+            Assert.Single(HeadlessPlatform.Dialogs.Skip(dialogs), d => d.Contains(AppResources.StringMessageSendListaAttesa));
+            var sent = File.ReadAllText(Assert.Single(Directory.GetFiles(Path.Combine(AppHarness.ServerData, "outbox"), "lista_106_*")));
             Assert.Contains("To: sicurezza@example.com", sent);
             Assert.Contains("Parapetto mancante", sent);
         }

@@ -621,7 +621,7 @@ namespace AuditManager.Data
         /// Synchronous twin of UpdateSignaturesAsync with the same selection and field changes;
         /// both should be changed together.
         /// </summary>
-        public void UpdateSignatures(System.Guid idRispostaGuid, bool isEnabled = true)
+        public void UpdateSignatures(System.Guid idRispostaGuid, bool isEnabled = false)
         {
             List<AuditRisposteFirme> listFirme = database.Table<AuditRisposteFirme>()
                 .Where(w => w.IdRispostaGuid == idRispostaGuid && w.IsValid != isEnabled)?

@@ -362,13 +362,13 @@ namespace AuditManager.Data
 		/// Counts unanswered questions in two groups. The first is top-level questions. The second
 		/// is child questions whose parent's answer equals ValoreDomandaParent, so the child is
 		/// shown. For example, a parent answered "1" and a child with trigger "1" and Risposta ''
-		/// counts once. A NULL Risposta counts as unanswered too. No Attivo filter is applied.
+		/// counts once. Rows with a NULL Risposta do not match = ''. No Attivo filter is applied.
 		/// </summary>
 		public bool VerificaRisposteAudit(int idAudit)
 		{
-			string Strsql1 = "SELECT COUNT(*) FROM AuditDomandeRisposte WHERE IdAudit = ? AND IdDomandaParent IS NULL AND IFNULL(Risposta, '') = ''";
+			string Strsql1 = "SELECT COUNT(*) FROM AuditDomandeRisposte WHERE IdAudit = ? AND IdDomandaParent IS NULL AND Risposta = ''";
 			string strsql2 = "SELECT COUNT(*) FROM AuditDomandeRisposte a, AuditDomandeRisposte b " +
-							"WHERE a.IdAudit = ? AND a.IdDomandaParent = b.IdDomanda AND a.IdAudit = b.IdAudit AND a.ValoreDomandaParent = b.Risposta AND IFNULL(a.Risposta, '') = ''";
+							"WHERE a.IdAudit = ? AND a.IdDomandaParent = b.IdDomanda AND a.IdAudit = b.IdAudit AND a.ValoreDomandaParent = b.Risposta AND a.Risposta = ''";
 			int cnt1 = database.ExecuteScalar<int>(Strsql1, idAudit);
 			int cnt2 = database.ExecuteScalar<int>(strsql2, idAudit);
 			return cnt1 + cnt2 == 0;

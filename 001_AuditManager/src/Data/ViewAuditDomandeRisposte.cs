@@ -287,9 +287,8 @@ namespace AuditManager.Data
                 if (!string.IsNullOrEmpty(Risposta))
                 {
 
-                    // DateTime.Parse uses the current culture and throws on text it cannot read,
-                    // so a stored date must be in a format that culture accepts.
-                    var date = DateTime.Parse(Risposta);
+                    // A stored date is written in Constants.DateTimeFormat, whatever the culture.
+                    var date = DateTime.ParseExact(Risposta, Constants.DateTimeFormat, CultureInfo.CurrentCulture);
                     // Pads the day to two digits, so 5 becomes "05" and 23 stays "23".
                     if (date.Day < 10)
                         rispostaAsDate.Add("0" + date.Day.ToString());

@@ -14,8 +14,7 @@ namespace AuditManager.Extensions
         {
             String command = desc ? "OrderByDescending" : "OrderBy";
             var type = typeof(TEntity);
-            // A name that does not match a public instance property returns null, and the next
-            // line throws.
+            // Matched by name, since GetProperty is ambiguous for a property hidden with new.
             var property = type.GetProperties().First(p => p.Name == orderByProperty);
             Type propType = property.PropertyType;
             var parameter = Expression.Parameter(type, "p");

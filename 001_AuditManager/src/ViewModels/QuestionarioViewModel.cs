@@ -732,7 +732,7 @@ namespace AuditManager.ViewModels
         /// </summary>
         void ToggleRisposteFiglie()
         {
-            var figlie = App.Database.GetAuditDomandeFiglie(DomandaSelezionata.IdAudit, DomandaSelezionata.IdDomanda.Value);
+            var figlie = App.Database.GetAuditDomandeFiglie(DomandaSelezionata.IdAudit, DomandaSelezionata.IdDomanda.GetValueOrDefault());
             foreach (var item in figlie)
             {
                 var figlia = ListaDomande.Where(w => w.IdRispostaGuid == item.IdRispostaGuid).FirstOrDefault();

@@ -74,6 +74,8 @@ namespace AuditManager.Views
         {
             MessagingCenter.Unsubscribe<HomePageMasterViewModel, ConfirmModel>(this, Messages.DisplayLogoutMessage.ToString());
             MessagingCenter.Unsubscribe<HomePageMasterViewModel>(this, Messages.HomePage.ToString());
+            MessagingCenter.Unsubscribe<object, (int idAudit, int? idCategoria)>(this, Messages.NotificaListaLavori.ToString());
+            MessagingCenter.Unsubscribe<HomePageMasterViewModel>(this, Messages.Settings.ToString());
             MessagingCenter.Unsubscribe<AuditRisposteDettaglio>(this, NavigationMessage.AddNC.ToString());
 
             // This removes the same set of names the OnAppearing loop registered.

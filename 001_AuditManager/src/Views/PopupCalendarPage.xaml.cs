@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Threading.Tasks;
 
 using Xamarin.Forms;
@@ -42,9 +43,8 @@ namespace AuditManager.Views
                 // The separator must match the " - " written on save. Risposta needs two parts
                 // here, or Dates[1] throws.
                 string[] Dates = Parametro.Risposta.Split(new string[] { " - " }, StringSplitOptions.RemoveEmptyEntries);
-                // DateTime.Parse uses the current culture, so the saved format must parse back
-                // under it.
-                RispostaAsSelectedRange = new SelectionRange(DateTime.Parse(Dates[0]), DateTime.Parse(Dates[1]));
+                // Both dates are read in the Constants.DateTimeFormat that Button_Clicked writes.
+                RispostaAsSelectedRange = new SelectionRange(DateTime.ParseExact(Dates[0], Shared.Constants.Constants.DateTimeFormat, CultureInfo.CurrentCulture), DateTime.ParseExact(Dates[1], Shared.Constants.Constants.DateTimeFormat, CultureInfo.CurrentCulture));
             }
             else
             {
