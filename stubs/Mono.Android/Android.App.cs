@@ -89,13 +89,10 @@ namespace Android.App
 
         public Application Application => Application.Instance;
 
-        public int ThemeResId { get; private set; }
-
         public bool IsFinishing { get; private set; }
 
         public virtual void SetTheme(int resid)
         {
-            ThemeResId = resid;
         }
 
         // What Android does to start an activity: OnCreate, then the started and resumed

@@ -56,7 +56,6 @@ namespace Android.Graphics
 
             public static CompressFormat Png { get; } = new CompressFormat(SKEncodedImageFormat.Png);
 
-            public static CompressFormat Webp { get; } = new CompressFormat(SKEncodedImageFormat.Webp);
         }
     }
 

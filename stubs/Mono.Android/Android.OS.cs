@@ -26,24 +26,18 @@ namespace Android.OS
 
     public sealed class StrictMode
     {
-        public static VmPolicy CurrentVmPolicy { get; private set; }
-
         public static void SetVmPolicy(VmPolicy policy)
         {
-            CurrentVmPolicy = policy;
         }
 
         public sealed class VmPolicy : Java.Lang.Object
         {
-            public bool DeathOnFileUriExposure { get; private set; }
-
             public sealed class Builder : Java.Lang.Object
             {
                 readonly VmPolicy policy = new VmPolicy();
 
                 public Builder PenaltyDeathOnFileUriExposure()
                 {
-                    policy.DeathOnFileUriExposure = true;
                     return this;
                 }
 

@@ -13,11 +13,8 @@ namespace Android.Views
 
     public class Window : Java.Lang.Object
     {
-        public WindowFeatures Features { get; private set; }
-
         public bool RequestFeature(WindowFeatures featureId)
         {
-            Features |= featureId;
             return true;
         }
     }
@@ -79,14 +76,11 @@ namespace Android.Views.InputMethods
         None = 0
     }
 
-    // The soft keyboard: there is none to show, only whether it would be up.
+    // The soft keyboard: there is none to show.
     public class InputMethodManager : Java.Lang.Object
     {
-        public static bool IsSoftInputShown { get; private set; }
-
         public void ToggleSoftInput(ShowFlags showFlags, HideSoftInputFlags hideFlags)
         {
-            IsSoftInputShown = !IsSoftInputShown;
         }
     }
 }

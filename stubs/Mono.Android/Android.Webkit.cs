@@ -54,13 +54,9 @@ namespace Android.Webkit
 
         public WebSettings Settings { get; } = new WebSettings();
 
-        public string Url { get; private set; }
-
         public string Data { get; private set; }
 
         public Dictionary<string, Java.Lang.Object> JavascriptInterfaces { get; } = new Dictionary<string, Java.Lang.Object>();
-
-        public List<string> EvaluatedScripts { get; } = new List<string>();
 
         public void SetWebViewClient(WebViewClient webViewClient)
         {
@@ -79,7 +75,6 @@ namespace Android.Webkit
 
         public void LoadDataWithBaseURL(string baseUrl, string data, string mimeType, string encoding, string historyUrl)
         {
-            Url = baseUrl;
             Data = data;
             Looper.MainLooper.Post(() =>
             {
@@ -90,7 +85,6 @@ namespace Android.Webkit
 
         public void EvaluateJavascript(string script, IValueCallback resultCallback)
         {
-            EvaluatedScripts.Add(script);
             var load = Regex.Match(script, @"^javascript:\s*load\('([^'\\]*)'\)$");
             if (load.Success && JavascriptInterfaces.TryGetValue("jsBridge", out var bridge))
             {

@@ -39,13 +39,10 @@ namespace Shiny.Jobs
 
     public class JobRunResult
     {
-        public JobRunResult(JobInfo job, Exception exception)
+        public JobRunResult(Exception exception)
         {
-            Job = job;
             Exception = exception;
         }
-
-        public JobInfo Job { get; }
 
         public Exception Exception { get; }
 
@@ -54,8 +51,6 @@ namespace Shiny.Jobs
 
     public interface IJobManager
     {
-        IEnumerable<JobInfo> GetJobs();
-
         // Runs the job now and completes when it has finished; a run already going is joined.
         Task<JobRunResult> Run(string jobIdentifier, CancellationToken cancelToken = default);
     }
@@ -74,14 +69,6 @@ namespace Shiny.Jobs
             this.jobs = jobs.ToList();
         }
 
-        public IEnumerable<JobInfo> GetJobs()
-        {
-            lock (running)
-            {
-                return jobs.ToList();
-            }
-        }
-
         public void Start()
         {
             foreach (var job in jobs.Where(j => j.RunOnForeground && j.PeriodicTime > TimeSpan.Zero))
@@ -97,7 +84,7 @@ namespace Shiny.Jobs
                 var job = jobs.FirstOrDefault(j => j.Identifier == jobIdentifier);
                 if (job == null)
                 {
-                    return Task.FromResult(new JobRunResult(null, new ArgumentException("No job " + jobIdentifier)));
+                    return Task.FromResult(new JobRunResult(new ArgumentException("No job " + jobIdentifier)));
                 }
                 if (!running.TryGetValue(jobIdentifier, out var run) || run.IsCompleted)
                 {
@@ -131,7 +118,7 @@ namespace Shiny.Jobs
                     jobs.Remove(job);
                 }
             }
-            return new JobRunResult(job, error);
+            return new JobRunResult(error);
         }
 
         public void Dispose()

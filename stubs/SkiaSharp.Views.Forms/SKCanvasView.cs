@@ -24,13 +24,12 @@ namespace SkiaSharp.Views.Forms
 
     public class SKTouchEventArgs : EventArgs
     {
-        public SKTouchEventArgs(long id, SKTouchAction type, SKTouchDeviceType deviceType, SKPoint location, bool inContact)
+        public SKTouchEventArgs(long id, SKTouchAction type, SKTouchDeviceType deviceType, SKPoint location)
         {
             Id = id;
             ActionType = type;
             DeviceType = deviceType;
             Location = location;
-            InContact = inContact;
         }
 
         public long Id { get; }
@@ -40,8 +39,6 @@ namespace SkiaSharp.Views.Forms
         public SKTouchDeviceType DeviceType { get; }
 
         public SKPoint Location { get; }
-
-        public bool InContact { get; }
 
         public bool Handled { get; set; }
     }
@@ -115,7 +112,7 @@ namespace SkiaSharp.Views.Forms
             {
                 return false;
             }
-            var args = new SKTouchEventArgs(0, action, deviceType, location, action == SKTouchAction.Pressed || action == SKTouchAction.Moved);
+            var args = new SKTouchEventArgs(0, action, deviceType, location);
             Touch?.Invoke(this, args);
             return args.Handled;
         }

@@ -1,7 +1,6 @@
 // Stand-in for Syncfusion SfChart (Syncfusion.SfChart.XForms): a chart view holding its series,
-// legend and axes. Each series reads its points from ItemsSource through XBindingPath and
-// YBindingPath (GetDataPoints); colours, markers, legend and axes are plain settings. Nothing is
-// drawn, so suspending and resuming series notifications has nothing to hold back.
+// legend and axes. Each series holds its ItemsSource, XBindingPath and YBindingPath; colours,
+// markers, legend and axes are plain settings. Nothing is drawn, so suspending and resuming series notifications has nothing to hold back.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -92,22 +91,6 @@ namespace Syncfusion.SfChart.XForms
         public bool ListenPropertyChange { get; set; }
         public ChartLegendIcon LegendIcon { get; set; }
         public bool IsVisibleOnLegend { get; set; }
-
-        // What the series shows: one (x, y) point per item of ItemsSource.
-        public IList<KeyValuePair<object, double>> GetDataPoints()
-        {
-            var points = new List<KeyValuePair<object, double>>();
-            foreach (var item in ItemsSource as IEnumerable ?? new object[0])
-            {
-                points.Add(new KeyValuePair<object, double>(Read(item, XBindingPath), Convert.ToDouble(Read(item, YBindingPath))));
-            }
-            return points;
-        }
-
-        static object Read(object item, string path)
-        {
-            return string.IsNullOrEmpty(path) ? item : item?.GetType().GetProperty(path)?.GetValue(item);
-        }
     }
 
     public abstract class CircularSeries : ChartSeries

@@ -59,15 +59,13 @@ namespace Syncfusion.ListView.XForms
 
         internal virtual int Columns => 1;
 
-        // Rows are the list's DisplayItems (group headers included); the index is checked and kept
-        // in the list's ScrolledRowIndex.
+        // Rows are the list's DisplayItems (group headers included); the index is checked.
         public void ScrollToRowIndex(int rowIndex, ScrollToPosition position, bool disableAnimation)
         {
             if (ListView == null || rowIndex < 0 || rowIndex >= ListView.DataSource.DisplayItems.Count)
             {
                 throw new ArgumentOutOfRangeException(nameof(rowIndex));
             }
-            ListView.ScrolledRowIndex = rowIndex;
         }
     }
 
@@ -163,12 +161,7 @@ namespace Syncfusion.ListView.XForms
             }
         }
 
-        // Row last asked for through LayoutManager.ScrollToRowIndex (-1: none).
-        public int ScrolledRowIndex { get; internal set; } = -1;
-
         internal VisualContainer Container => container;
-
-        public void ExpandAll() => SetExpanded(true);
 
         public void CollapseAll() => SetExpanded(false);
 

@@ -38,17 +38,13 @@ namespace Xamarin.Forms.Platform.Android
         // Each dialog answered, as written to standard output, oldest first.
         public static List<string> Dialogs { get; } = new List<string>();
 
-        // The pages on screen, outermost first (the last is the one the user sees).
-        public static IReadOnlyList<Page> VisiblePages => visible;
-
+        // The page the user sees (the last of the pages on screen, outermost first).
         public static Page CurrentPage => visible.LastOrDefault();
 
         // True once the app asked to quit (Device quit / activity finished).
         public static bool QuitRequested => quit || (Activity?.IsFinishing ?? false);
 
         public static event Action<Page> PageAppeared;
-
-        public static event Action<Page> PageDisappeared;
 
         // Runs the main-thread queue until it is empty; returns how many items ran.
         public static int RunUntilIdle()
@@ -113,7 +109,6 @@ namespace Xamarin.Forms.Platform.Android
                 {
                     visible = visible.Where(p => p != gone).ToList();
                     gone.SendDisappearing();
-                    PageDisappeared?.Invoke(gone);
                     continue;
                 }
                 var came = now.FirstOrDefault(p => !visible.Contains(p));
