@@ -12,8 +12,7 @@ namespace Acr.UserDialogs
 
     public enum ToastPosition
     {
-        Bottom,
-        Top
+        Bottom
     }
 
     public class ToastConfig
@@ -25,35 +24,23 @@ namespace Acr.UserDialogs
 
         public string Message { get; }
 
-        public TimeSpan Duration { get; private set; } = TimeSpan.FromSeconds(3);
-
-        public ToastPosition Position { get; private set; }
-
-        public Color BackgroundColor { get; private set; }
-
-        public Color MessageTextColor { get; private set; }
-
         public ToastConfig SetDuration(TimeSpan duration)
         {
-            Duration = duration;
             return this;
         }
 
         public ToastConfig SetPosition(ToastPosition position)
         {
-            Position = position;
             return this;
         }
 
         public ToastConfig SetBackgroundColor(Color color)
         {
-            BackgroundColor = color;
             return this;
         }
 
         public ToastConfig SetMessageTextColor(Color color)
         {
-            MessageTextColor = color;
             return this;
         }
     }

@@ -64,14 +64,6 @@ namespace Android.App
             void OnActivityStarted(Activity activity);
 
             void OnActivityResumed(Activity activity);
-
-            void OnActivityPaused(Activity activity);
-
-            void OnActivityStopped(Activity activity);
-
-            void OnActivitySaveInstanceState(Activity activity, Bundle outState);
-
-            void OnActivityDestroyed(Activity activity);
         }
     }
 

@@ -47,15 +47,12 @@ namespace Android.Bluetooth
             this.device = device;
         }
 
-        public bool IsConnected { get; private set; }
-
         public Stream InputStream { get; } = new MemoryStream();
 
         public Stream OutputStream => new SentStream(sent);
 
         public void Connect()
         {
-            IsConnected = true;
         }
 
         public void Close()
@@ -65,7 +62,6 @@ namespace Android.Bluetooth
                 return;
             }
             closed = true;
-            IsConnected = false;
             if (sent.Length > 0)
             {
                 Console.WriteLine("BLUETOOTH " + device.Name + ": " + Encoding.UTF8.GetString(sent.ToArray()));

@@ -213,8 +213,6 @@ namespace Android.Content.Res
 
         public Android.Util.DisplayMetrics DisplayMetrics { get; } = new Android.Util.DisplayMetrics();
 
-        public Configuration Configuration { get; } = new Configuration();
-
         public int GetIdentifier(string name, string defType, string defPackage)
         {
             return defType == "dimen" && defPackage == "android" && dimens.Contains(name) ? DimenBase + dimens.IndexOf(name) : 0;

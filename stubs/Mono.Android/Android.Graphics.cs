@@ -53,9 +53,6 @@ namespace Android.Graphics
             internal SKEncodedImageFormat Format { get; }
 
             public static CompressFormat Jpeg { get; } = new CompressFormat(SKEncodedImageFormat.Jpeg);
-
-            public static CompressFormat Png { get; } = new CompressFormat(SKEncodedImageFormat.Png);
-
         }
     }
 

@@ -6,9 +6,7 @@ namespace Android.Runtime
 {
     public enum JniHandleOwnership
     {
-        DoNotTransfer = 0,
-        TransferLocalRef = 1,
-        TransferGlobalRef = 2
+        DoNotTransfer = 0
     }
 
     [AttributeUsage(AttributeTargets.Parameter | AttributeTargets.ReturnValue | AttributeTargets.Field | AttributeTargets.Property)]
@@ -20,10 +18,7 @@ namespace Android.Runtime
     {
         public RaiseThrowableEventArgs(Exception exception)
         {
-            Exception = exception;
         }
-
-        public Exception Exception { get; }
 
         public bool Handled { get; set; }
     }

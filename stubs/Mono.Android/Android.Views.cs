@@ -41,11 +41,8 @@ namespace Android.Views
 
         public int Height { get; set; }
 
-        public bool IsFocused { get; private set; }
-
         public bool RequestFocus()
         {
-            IsFocused = true;
             return true;
         }
 

@@ -1,8 +1,7 @@
-// Stand-in for Android.Webkit (Mono.Android): a web view that runs no page and no script. It keeps
-// the page it was given and each script it was asked to run, and tells its clients the page
-// finished loading, as the real view does once it has. Of the rich text editor's page it plays
-// load('html'): the page shows the html and reports its text and html to the "jsBridge" interface
-// (invokeText, invokeHtmlText), as the page's script does on each change.
+// Stand-in for Android.Webkit (Mono.Android): a web view that runs no page and no script. It tells
+// its clients the page finished loading, as the real view does once it has. Of the rich text
+// editor's page it plays load('html'): the page shows the html and reports its text and html to the
+// "jsBridge" interface (invokeText, invokeHtmlText), as the page's script does on each change.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -16,7 +15,6 @@ namespace Android.Webkit
 {
     public interface IValueCallback
     {
-        void OnReceiveValue(Java.Lang.Object value);
     }
 
     [AttributeUsage(AttributeTargets.Method)]
@@ -54,8 +52,6 @@ namespace Android.Webkit
 
         public WebSettings Settings { get; } = new WebSettings();
 
-        public string Data { get; private set; }
-
         public Dictionary<string, Java.Lang.Object> JavascriptInterfaces { get; } = new Dictionary<string, Java.Lang.Object>();
 
         public void SetWebViewClient(WebViewClient webViewClient)
@@ -75,7 +71,6 @@ namespace Android.Webkit
 
         public void LoadDataWithBaseURL(string baseUrl, string data, string mimeType, string encoding, string historyUrl)
         {
-            Data = data;
             Looper.MainLooper.Post(() =>
             {
                 chromeClient?.OnProgressChanged(this, 100);

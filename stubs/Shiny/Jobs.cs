@@ -39,7 +39,7 @@ namespace Shiny.Jobs
 
     public class JobRunResult
     {
-        public JobRunResult(Exception exception)
+        public JobRunResult(JobInfo job, Exception exception)
         {
             Exception = exception;
         }
@@ -84,7 +84,7 @@ namespace Shiny.Jobs
                 var job = jobs.FirstOrDefault(j => j.Identifier == jobIdentifier);
                 if (job == null)
                 {
-                    return Task.FromResult(new JobRunResult(new ArgumentException("No job " + jobIdentifier)));
+                    return Task.FromResult(new JobRunResult(null, new ArgumentException("No job " + jobIdentifier)));
                 }
                 if (!running.TryGetValue(jobIdentifier, out var run) || run.IsCompleted)
                 {
@@ -118,7 +118,7 @@ namespace Shiny.Jobs
                     jobs.Remove(job);
                 }
             }
-            return new JobRunResult(error);
+            return new JobRunResult(job, error);
         }
 
         public void Dispose()

@@ -11,28 +11,23 @@ namespace SkiaSharp.Views.Forms
     {
         Pressed,
         Moved,
-        Released,
-        Cancelled
+        Released
     }
 
     public enum SKTouchDeviceType
     {
         Touch,
-        Mouse,
-        Pen
+        Mouse
     }
 
     public class SKTouchEventArgs : EventArgs
     {
-        public SKTouchEventArgs(long id, SKTouchAction type, SKTouchDeviceType deviceType, SKPoint location)
+        public SKTouchEventArgs(long id, SKTouchAction type, SKTouchDeviceType deviceType, SKPoint location, bool inContact)
         {
-            Id = id;
             ActionType = type;
             DeviceType = deviceType;
             Location = location;
         }
-
-        public long Id { get; }
 
         public SKTouchAction ActionType { get; }
 
@@ -48,12 +43,9 @@ namespace SkiaSharp.Views.Forms
         public SKPaintSurfaceEventArgs(SKSurface surface, SKImageInfo info)
         {
             Surface = surface;
-            Info = info;
         }
 
         public SKSurface Surface { get; }
-
-        public SKImageInfo Info { get; }
     }
 
     public class SKCanvasView : View
@@ -112,7 +104,7 @@ namespace SkiaSharp.Views.Forms
             {
                 return false;
             }
-            var args = new SKTouchEventArgs(0, action, deviceType, location);
+            var args = new SKTouchEventArgs(0, action, deviceType, location, action == SKTouchAction.Pressed || action == SKTouchAction.Moved);
             Touch?.Invoke(this, args);
             return args.Handled;
         }

@@ -7,8 +7,7 @@ namespace Syncfusion.XForms.TextInputLayout
     public enum ContainerType
     {
         Filled,
-        Outlined,
-        None
+        Outlined
     }
 
     public class LabelStyle

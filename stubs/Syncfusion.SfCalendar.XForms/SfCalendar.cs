@@ -21,8 +21,7 @@ namespace Syncfusion.SfCalendar.XForms
 
     public enum ViewMode
     {
-        MonthView,
-        YearView
+        MonthView
     }
 
     public class SelectionRange

@@ -1,9 +1,7 @@
 // Stand-in for Syncfusion SfChart (Syncfusion.SfChart.XForms): a chart view holding its series,
-// legend and axes. Each series holds its ItemsSource, XBindingPath and YBindingPath; colours,
-// markers, legend and axes are plain settings. Nothing is drawn, so suspending and resuming series notifications has nothing to hold back.
-using System;
-using System.Collections;
-using System.Collections.Generic;
+// legend and axes. Each series keeps its ItemsSource, XBindingPath and YBindingPath; colours,
+// markers, legend and axes are plain settings. Nothing is drawn, so suspending and resuming series
+// notifications has nothing to hold back.
 using System.Collections.ObjectModel;
 using Xamarin.Forms;
 
@@ -13,7 +11,7 @@ namespace Syncfusion.SfChart.XForms
 
     public enum ChartLegendIcon { SeriesType, Circle }
 
-    public enum LabelContent { YValue, Percentage }
+    public enum LabelContent { YValue }
 
     public enum DataMarkerType { None, Ellipse }
 

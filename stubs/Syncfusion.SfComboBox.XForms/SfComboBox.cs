@@ -11,8 +11,7 @@ namespace Syncfusion.XForms.ComboBox
     public enum MultiSelectMode
     {
         None,
-        Delimiter,
-        Token
+        Delimiter
     }
 
     public class SelectionChangedEventArgs : EventArgs

@@ -33,7 +33,6 @@ namespace Syncfusion.ListView.XForms
     public class ItemSelectionChangingEventArgs : EventArgs
     {
         public IList<object> AddedItems { get; internal set; }
-        public IList<object> RemovedItems { get; internal set; }
         public bool Cancel { get; set; }
     }
 
@@ -283,7 +282,7 @@ namespace Syncfusion.ListView.XForms
                     removed.AddRange(SelectedItems);
                 }
             }
-            var changing = new ItemSelectionChangingEventArgs { AddedItems = added, RemovedItems = removed };
+            var changing = new ItemSelectionChangingEventArgs { AddedItems = added };
             SelectionChanging?.Invoke(this, changing);
             if (changing.Cancel)
             {

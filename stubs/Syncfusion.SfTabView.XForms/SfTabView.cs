@@ -17,8 +17,7 @@ namespace Syncfusion.XForms.TabView
 
     public enum TabHeaderPosition
     {
-        Top,
-        Bottom
+        Top
     }
 
     public enum SelectionIndicatorPosition
@@ -174,14 +173,6 @@ namespace Syncfusion.XForms.TabView
         {
             SelectionChanged?.Invoke(this, new SelectionChangedEventArgs { Index = index, Name = Items.ElementAtOrDefault(index)?.Title });
         }
-    }
-}
-
-namespace Syncfusion.SfTabView.XForms
-{
-    // Only named in a using directive.
-    internal static class TabViewNamespace
-    {
     }
 }
 

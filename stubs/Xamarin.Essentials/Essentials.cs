@@ -13,7 +13,6 @@ namespace Xamarin.Essentials
     public enum PermissionStatus
     {
         Unknown,
-        Denied,
         Granted
     }
 
@@ -65,17 +64,11 @@ namespace Xamarin.Essentials
     {
         public DisplayInfo(double width, double height, double density)
         {
-            Width = width;
             Height = height;
-            Density = density;
         }
 
         // In pixels.
-        public double Width { get; }
-
         public double Height { get; }
-
-        public double Density { get; }
     }
 
     public static class DeviceDisplay
@@ -89,11 +82,6 @@ namespace Xamarin.Essentials
         {
             Console.WriteLine("OPEN: " + uri);
             return Task.CompletedTask;
-        }
-
-        public static Task OpenAsync(Uri uri)
-        {
-            return OpenAsync(uri?.OriginalString);
         }
     }
 

@@ -29,9 +29,6 @@ namespace Xamarin.Forms.Platform.Android
         static List<Page> visible = new List<Page>();
         static bool quit;
 
-        // The main-thread queue.
-        public static Looper MainLooper => Looper.MainLooper;
-
         // The activity hosting the app (set by LoadApplication).
         public static FormsAppCompatActivity Activity { get; internal set; }
 
