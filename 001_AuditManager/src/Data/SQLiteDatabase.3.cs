@@ -723,8 +723,7 @@ namespace AuditManager.Data
         {
             // Returns the link rows whose type is in the array, which may include several rows per
             // audit.
-            // Enumerable.Contains, as an array's Contains binds to a span method sqlite-net cannot translate.
-            return await databaseAsync.Table<AuditTipiAudit>().Where(w => Enumerable.Contains(idTipoAuditArr, w.IdTipoAudit)).ToListAsync();
+            return await databaseAsync.Table<AuditTipiAudit>().Where(w => idTipoAuditArr.Contains(w.IdTipoAudit)).ToListAsync();
         }
 
         /// <summary>
@@ -751,7 +750,7 @@ namespace AuditManager.Data
         {
             // Returns the reason links whose IdMotivazione is in the array. GetAuditFilteredAsync
             // uses this to collect the matching audit ids.
-            return await databaseAsync.Table<AuditMotivi>().Where(w => Enumerable.Contains(idMotivazioneArr, w.IdMotivazione)).ToListAsync();
+            return await databaseAsync.Table<AuditMotivi>().Where(w => idMotivazioneArr.Contains(w.IdMotivazione)).ToListAsync();
         }
 
         /// <summary>
