@@ -32,14 +32,7 @@ namespace AuditManager.Tests
             return app;
         }
 
-        // A user's action runs on the main thread, so the work it awaits continues there.
-        internal static void Do(Action action)
-        {
-            Android.OS.Looper.MainLooper.Post(action);
-            HeadlessPlatform.RunUntilIdle();
-        }
-
-        internal static void Click(Element button) => Do(() => ((IButtonController)button).SendClicked());
+        internal static void Click(Element button) => AppHarness.Ui(() => ((IButtonController)button).SendClicked());
 
         internal static SfTabView Tabs() => AppHarness.Descendants(HeadlessPlatform.CurrentPage).OfType<SfTabView>().First();
 
@@ -54,14 +47,14 @@ namespace AuditManager.Tests
 
         internal static string[] Texts(Element view) => AppHarness.Descendants(view).OfType<Label>().Select(l => l.FormattedText?.ToString() ?? l.Text).ToArray();
 
-        internal static void Toolbar(string text) => Do(() => ((IMenuItemController)HeadlessPlatform.CurrentPage.ToolbarItems.First(t => t.Text == text)).Activate());
+        internal static void Toolbar(string text) => AppHarness.Ui(() => ((IMenuItemController)HeadlessPlatform.CurrentPage.ToolbarItems.First(t => t.Text == text)).Activate());
 
-        internal static void Tap(View v) => Do(() => v.GestureRecognizers.OfType<TapGestureRecognizer>().First().SendTapped(v));
+        internal static void Tap(View v) => AppHarness.Ui(() => v.GestureRecognizers.OfType<TapGestureRecognizer>().First().SendTapped(v));
 
         internal static T Open<T>(int idAudit) where T : Page
         {
             var (list, audit) = Card(idAudit);
-            Do(() => list.Tap(audit));
+            AppHarness.Ui(() => list.Tap(audit));
             AppHarness.RunUntil(() => HeadlessPlatform.CurrentPage is T page && AppHarness.Descendants(page).OfType<SfListView>().First().DataSource.DisplayItems.Count > 0);
             return (T)HeadlessPlatform.CurrentPage;
         }
@@ -149,7 +142,7 @@ namespace AuditManager.Tests
         {
             var app = Start();
             var (list, audit) = Card(102);
-            Do(() => list.Hold(audit));
+            AppHarness.Ui(() => list.Hold(audit));
             Assert.IsType<AuditListPage>(HeadlessPlatform.CurrentPage);
             var dialogs = HeadlessPlatform.Dialogs.Count;
             Toolbar(AppResources.StringCancellaAudit);
@@ -190,7 +183,7 @@ namespace AuditManager.Tests
             Pick(page, "F", "KO");
             AppHarness.RunUntil(() => list.DataSource.DisplayItems.Count == 1);
             Assert.Contains("CK-SIC - Sicurezza in cantiere", Texts(Row(list, c => true)));
-            Do(() => list.Tap(list.DataSource.DisplayItems[0]));
+            AppHarness.Ui(() => list.Tap(list.DataSource.DisplayItems[0]));
             AppHarness.RunUntil(() => HeadlessPlatform.CurrentPage is CategoriePage p && List(p).DataSource.DisplayItems.Count > 0);
             Assert.Equal(new[] { 1 }, List(HeadlessPlatform.CurrentPage).DataSource.DisplayItems.OfType<ViewAuditCategorie>().Select(c => c.IdCategoria));
         }
@@ -259,11 +252,11 @@ namespace AuditManager.Tests
             // An attachment is downloaded on its first tap and handed to the viewer.
             var files = (SfListView)tabs.Items[1].Content;
             var started = Android.Content.Intent.Started.Count;
-            Do(() => files.Tap(files.DataSource.DisplayItems.Single()));
+            AppHarness.Ui(() => files.Tap(files.DataSource.DisplayItems.Single()));
             AppHarness.RunUntil(() => Android.Content.Intent.Started.Count == started + 1);
             Assert.EndsWith("/Attach/verbale.txt", Viewed());
 
-            Do(() => tabs.SelectedIndex = 5);
+            AppHarness.Ui(() => tabs.SelectedIndex = 5);
             var charts = AppHarness.Descendants(tabs.Items[5].Content).OfType<Syncfusion.SfChart.XForms.SfChart>().First();
             AppHarness.RunUntil(() => charts.Series.Count > 0);
             Assert.Equal(app.Db.Table<AuditDomandeRisposte>().Count(r => r.IdAudit == 101 && r.IdDomandaParent == null && r.Attivo), ((System.Collections.IEnumerable)charts.Series[0].ItemsSource).Cast<ChartDataModel>().Sum(d => d.YValue));

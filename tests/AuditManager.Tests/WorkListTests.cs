@@ -23,7 +23,7 @@ namespace AuditManager.Tests
     /// <summary>The work list of an audit's NCs, sending it, and the NCs on a map.</summary>
     public class WorkListTests
     {
-        static void Back() => Do(() => AppHarness.MainPage.SendBackButtonPressed());
+        static void Back() => AppHarness.Ui(() => AppHarness.MainPage.SendBackButtonPressed());
 
         static T Current<T>(Func<T, bool> ready = null) where T : Page
         {
@@ -36,7 +36,7 @@ namespace AuditManager.Tests
         static DettaglioPage RecordNc(int idAudit, string text)
         {
             var categories = List(Open<CategoriePage>(idAudit));
-            Do(() => categories.Tap(categories.DataSource.DisplayItems[0]));
+            AppHarness.Ui(() => categories.Tap(categories.DataSource.DisplayItems[0]));
             Click(AppHarness.Descendants(Current<QuestionarioPage>(q => AppHarness.Descendants(q).OfType<Button>().Any(b => b.Text == "KO"))).OfType<Button>().First(b => b.Text == "KO"));
             var nc = Current<DettaglioPage>();
             AppHarness.Descendants(nc).OfType<Editor>().First().Text = text;
@@ -110,7 +110,7 @@ namespace AuditManager.Tests
             var row = list.CreateRowView(Ncs(page).Single());
             Click(AppHarness.Descendants(row).OfType<Button>().First(b => b.Command == ((ListaLavoriViewModel)page.BindingContext).ListaAllegatiCommand));
             AppHarness.RunUntil(() => PopupNavigation.Instance.PopupStack.LastOrDefault() is PopupListaAllegatiPage);
-            Do(() => PopupNavigation.Instance.PopAsync());
+            AppHarness.Ui(() => PopupNavigation.Instance.PopAsync());
             Tap(row);
             Assert.Equal("Scala non protetta", AppHarness.Descendants(Current<DettaglioPage>()).OfType<Editor>().First().Text);
         }
@@ -130,9 +130,9 @@ namespace AuditManager.Tests
             Click(AppHarness.Descendants(Row(menu, b => ((BottoneDomanda)b).TestoBottone == AppResources.StringAddMaps)).OfType<ImageButton>().First());
             var add = Current<AddMappaturaPage>();
             var maps = List(add);
-            Do(() => maps.Tap(maps.DataSource.DisplayItems.Single()));
+            AppHarness.Ui(() => maps.Tap(maps.DataSource.DisplayItems.Single()));
             var canvas = AppHarness.Descendants(add).OfType<SKCanvasView>().First();
-            Do(() => canvas.SendTouch(SKTouchAction.Released, new SKPoint(canvas.CanvasSize.Width / 2, canvas.CanvasSize.Height / 4)));
+            AppHarness.Ui(() => canvas.SendTouch(SKTouchAction.Released, new SKPoint(canvas.CanvasSize.Width / 2, canvas.CanvasSize.Height / 4)));
             Click(AppHarness.Descendants(add).OfType<Button>().First(b => b.Text == AppResources.StringSave));
             AppHarness.RunUntil(() => app.Db.Table<AuditRisposteDettaglio>().Single().IsMappata == true);
             var point = app.Db.Table<AuditRisposteDettaglio>().Single();
@@ -143,7 +143,7 @@ namespace AuditManager.Tests
             var tabs = AppHarness.Descendants(Current<AuditDetailPage>()).OfType<Syncfusion.XForms.TabView.SfTabView>().First();
             var mapList = (SfListView)tabs.Items.First(t => t.Title == AppResources.StringDetailAuditsDisegni).Content;
             Assert.Equal("pianta ( 1 )", Texts(mapList.CreateRowView(mapList.DataSource.DisplayItems.Single())).Single());
-            Do(() => mapList.Tap(mapList.DataSource.DisplayItems.Single()));
+            AppHarness.Ui(() => mapList.Tap(mapList.DataSource.DisplayItems.Single()));
             AppHarness.RunUntil(() => PopupNavigation.Instance.PopupStack.LastOrDefault() is PopupDetailMappaturaPage);
             var popup = PopupNavigation.Instance.PopupStack.Last();
             var view = AppHarness.Descendants(popup).OfType<SKCanvasView>().First();
@@ -153,10 +153,10 @@ namespace AuditManager.Tests
             var (scale, x, y) = AttachHelper.GetConversionInfo(bitmap, view);
             var at = new SKPoint(x + scale * (float)point.CoordinataX, y + scale * (float)point.CoordinataY);
             AppHarness.RunUntil(() => view.LastFrame != null && Pixel(view.LastFrame, at) == SKColor.Parse("#C62828"));
-            Do(() => view.SendTouch(SKTouchAction.Released, at));
+            AppHarness.Ui(() => view.SendTouch(SKTouchAction.Released, at));
             Assert.Contains("Estintore assente", Texts(popup));
             Assert.True(AppHarness.Descendants(popup).OfType<ScrollView>().Single().IsVisible);
-            Do(() => PopupNavigation.Instance.PopAsync());
+            AppHarness.Ui(() => PopupNavigation.Instance.PopAsync());
         }
 
         static SKColor Pixel(SKImage image, SKPoint at)
@@ -172,7 +172,7 @@ namespace AuditManager.Tests
             if (item)
                 Toolbar(AppResources.StringNotificaListaLavori);
             else
-                Do(() => MessagingCenter.Send<object, (int, int?)>(new object(), Messages.NotificaListaLavori.ToString(), (idAudit, null)));
+                AppHarness.Ui(() => MessagingCenter.Send<object, (int, int?)>(new object(), Messages.NotificaListaLavori.ToString(), (idAudit, null)));
             AppHarness.RunUntil(() => HeadlessPlatform.Dialogs.Skip(dialogs).Any(d => d.Contains("| " + answer + " |")));
         }
 
@@ -190,7 +190,7 @@ namespace AuditManager.Tests
             // The side menu's My Audits rebuilds the home page; the page it replaces stops answering.
             var home = (HomePage)AppHarness.MainPage;
             var menu = AppHarness.Descendants(home.Master).OfType<ListView>().First();
-            Do(() => home.IsPresented = true);
+            AppHarness.Ui(() => home.IsPresented = true);
             Tap(((ViewCell)menu.TemplatedItems[0]).View);
             Current<AuditListPage>(p => AppHarness.MainPage != home && Tabs().Items.Count > 0);
             RecordNc(106, "Parapetto mancante");
