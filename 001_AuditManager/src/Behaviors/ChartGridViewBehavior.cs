@@ -2,7 +2,7 @@
  * Fills the four charts of a ChartGridView from the ChartViewModel of a categories or audit detail
  * view model given to the constructor. On attach it sets that view model as the view's binding
  * context, looks up charts and series by name and subscribes to the OperationFinished message;
- * each message then runs PopolaGrafici. Detaching clears the references and removes the
+ * each message then runs PopolaGrafici when a chart view model is set. Detaching clears the references and removes the
  * subscription, so attaching must come before any message the charts should react to.
  */
 using System;
@@ -85,7 +85,10 @@ namespace AuditManager.Behaviors
             // The sender is ignored, so any ChartViewModel sending OperationFinished refreshes
             // these charts, not only the one bound here.
             MessagingCenter.Subscribe<ChartViewModel>(this, Messages.OperationFinished.ToString(), delegate (ChartViewModel sender) {
-                this.PopolaGrafici();
+                if (this.chartViewModel != null)
+                {
+                    this.PopolaGrafici();
+                }
             });
         }
 
