@@ -8,6 +8,7 @@ namespace AuditManager.Behaviors
     public partial class SfDataFormLoginBehavior : Behavior<SfDataForm>
     {
         SfDataForm dataForm;
+        INotifyPropertyChanged subscribedDataObject;
 
         protected override void OnAttachedTo(SfDataForm bindable)
         {
@@ -29,9 +30,15 @@ namespace AuditManager.Behaviors
         {
             // The cast assumes the data object implements INotifyPropertyChanged; if it doesn't,
             // the subscription throws.
+            if (subscribedDataObject != null)
+            {
+                subscribedDataObject.PropertyChanged -= OnPropertyChanged;
+                subscribedDataObject = null;
+            }
             if (dataForm.DataObject != null)
             {
-                (this.dataForm.DataObject as INotifyPropertyChanged).PropertyChanged += OnPropertyChanged;
+                subscribedDataObject = this.dataForm.DataObject as INotifyPropertyChanged;
+                subscribedDataObject.PropertyChanged += OnPropertyChanged;
             }
         }
 
@@ -47,11 +54,12 @@ namespace AuditManager.Behaviors
         {
             base.OnDetachingFrom(bindable);
             this.dataForm.AutoGeneratingDataFormItem -= OnAutoGeneratingDataFormItem;
-            var notifier = this.dataForm.DataObject as INotifyPropertyChanged;
+            var notifier = subscribedDataObject;
             if (notifier != null)
             {
                 notifier.PropertyChanged -= OnPropertyChanged;
             }
+            subscribedDataObject = null;
             this.dataForm.BindingContextChanged -= this.OnBindingContextChanged;
             dataForm = null;
         }
