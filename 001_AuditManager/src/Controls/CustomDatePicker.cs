@@ -21,7 +21,7 @@ namespace AuditManager.Controls
     {
         #region --- Internal properties ---
         /// <summary>
-        /// Maps the first three letters of each current-culture month name to the full name; filled
+        /// Maps the first three letters (or all, if fewer) of each current-culture month name to the full name; filled
         /// once in PopulateDateCollection.
         /// </summary>
         internal Dictionary<string, string> Months
@@ -93,16 +93,16 @@ namespace AuditManager.Controls
         #region --- Private helpers ---
         void PopulateDateCollection()
         {
-            // Month options are the first three letters of the full current-culture month name,
+            // Month options are the first three letters (or all, if fewer) of the full current-culture month name,
             // e.g. "January" gives "Jan"; the guard keeps Months.Add from throwing if two names
             // share those letters, while the Month column still gets both.
             for (int monthCount = 1; monthCount < 13; monthCount++)
             {
-                if (!this.Months.ContainsKey(CultureInfo.CurrentCulture.DateTimeFormat.GetMonthName(monthCount).Substring(0, 3)))
+                if (!this.Months.ContainsKey(MonthKey(monthCount)))
                 {
-                    this.Months.Add(CultureInfo.CurrentCulture.DateTimeFormat.GetMonthName(monthCount).Substring(0, 3), CultureInfo.CurrentCulture.DateTimeFormat.GetMonthName(monthCount));
+                    this.Months.Add(MonthKey(monthCount), CultureInfo.CurrentCulture.DateTimeFormat.GetMonthName(monthCount));
                 }
-                this.Month.Add(CultureInfo.CurrentCulture.DateTimeFormat.GetMonthName(monthCount).Substring(0, 3));
+                this.Month.Add(MonthKey(monthCount));
             }
 
             // The bound is exclusive, so years run from 1990 to 2049.
@@ -128,6 +128,20 @@ namespace AuditManager.Controls
             Date.Add(Day);
             Date.Add(Month);
             Date.Add(Year);
+        }
+
+        internal static string MonthKey(int month)
+        {
+            string name = CultureInfo.CurrentCulture.DateTimeFormat.GetMonthName(month);
+            return name.Length > 3 ? name.Substring(0, 3) : name;
+        }
+
+        /// <summary>
+        /// The date of a day, month key and year selection, the month found by its key.
+        /// </summary>
+        internal static DateTime ToDate(object day, object month, object year)
+        {
+            return new DateTime(int.Parse(year.ToString()), Enumerable.Range(1, 12).First(m => MonthKey(m) == month.ToString()), int.Parse(day.ToString()));
         }
 
         void CustomDatePicker_SelectionChanged(object sender, SelectionChangedEventArgs e)
@@ -167,9 +181,9 @@ namespace AuditManager.Controls
                     if (isChangedYearOrMonth)
                     {
                         ObservableCollection<object> NewDayList = new ObservableCollection<object>();
-                        // The month text is parsed back with the culture's "MMM" format to get its
+                        // The month text is looked up in the Month column to get its
                         // number.
-                        int month = DateTime.ParseExact((e.NewValue as System.Collections.IList)[1].ToString(), "MMM", CultureInfo.CurrentCulture).Month;
+                        int month = this.Month.IndexOf((e.NewValue as System.Collections.IList)[1]) + 1;
                         int year = int.Parse((e.NewValue as System.Collections.IList)[2].ToString());
                         for (int count = 1; count <= DateTime.DaysInMonth(year, month); count++)
                         {

@@ -295,10 +295,9 @@ namespace AuditManager.Data
                     else
                         rispostaAsDate.Add(date.Day.ToString());
 
-                    // Keeps the first three letters of the month name in the current culture, e.g.
-                    // "March" becomes "Mar". This relies on every month name being at least three
-                    // characters long.
-                    rispostaAsDate.Add(CultureInfo.CurrentCulture.DateTimeFormat.GetMonthName(date.Month).Substring(0, 3));
+                    // Keeps at most the first three letters of the month name in the current
+                    // culture, e.g. "March" becomes "Mar", as the date picker's month column does.
+                    rispostaAsDate.Add(Controls.CustomDatePicker.MonthKey(date.Month));
                     rispostaAsDate.Add(date.Year.ToString());
 
                 }
@@ -312,7 +311,7 @@ namespace AuditManager.Data
                     else
                         rispostaInsAsDate.Add(DateTime.Now.Date.Day.ToString());
 
-                    rispostaInsAsDate.Add(CultureInfo.CurrentCulture.DateTimeFormat.GetMonthName(DateTime.Now.Date.Month).Substring(0, 3));
+                    rispostaInsAsDate.Add(Controls.CustomDatePicker.MonthKey(DateTime.Now.Date.Month));
                     rispostaInsAsDate.Add(DateTime.Now.Date.Year.ToString());
 
 

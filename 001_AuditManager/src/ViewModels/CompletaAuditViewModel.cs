@@ -356,10 +356,10 @@ namespace AuditManager.ViewModels
 
         void ExecuteDataNuovoCommand(ObservableCollection<object> obj)
         {
-            // The three picker values are joined as "day month year" and parsed with the current
-            // culture, then stored in Constants.DateTimeFormat. The save step parses this same
+            // The three picker values (day, month key, year) are read as a date, then stored in
+            // Constants.DateTimeFormat. The save step parses this same
             // string back, so both formats must stay compatible.
-            DataNuovoAsString = DateTime.Parse(obj[0] + " " + obj[1] + " " + obj[2]).ToString(Constants.DateTimeFormat);
+            DataNuovoAsString = Controls.CustomDatePicker.ToDate(obj[0], obj[1], obj[2]).ToString(Constants.DateTimeFormat);
         }
 
         /// <summary>
@@ -542,7 +542,7 @@ namespace AuditManager.ViewModels
                 DataNuovo.Add(CultureInfo.CurrentCulture.DateTimeFormat.GetMonthName(dataNuovoValue.Month).Substring(0, 3));
                 DataNuovo.Add(dataNuovoValue.Year.ToString());
 
-                DataNuovoAsString = DateTime.Parse(DataNuovo[0] + " " + DataNuovo[1] + " " + DataNuovo[2]).ToString(Constants.DateTimeFormat);
+                DataNuovoAsString = Controls.CustomDatePicker.ToDate(DataNuovo[0], DataNuovo[1], DataNuovo[2]).ToString(Constants.DateTimeFormat);
             }
 
             PathFirma = null;

@@ -934,9 +934,9 @@ namespace AuditManager.ViewModels
                 Oggi.Add(DateTime.Now.Date.Day.ToString());
             }
 
-            // Substring(0, 3) takes the month name in the current culture. The same culture must
-            // be used by DateTime.Parse later, or the round trip fails.
-            Oggi.Add(CultureInfo.CurrentCulture.DateTimeFormat.GetMonthName(DateTime.Now.Date.Month).Substring(0, 3));
+            // The month key is the date picker's (at most three letters of the month name in the
+            // current culture); CustomDatePicker.ToDate reads it back.
+            Oggi.Add(Controls.CustomDatePicker.MonthKey(DateTime.Now.Date.Month));
             Oggi.Add(DateTime.Now.Date.Year.ToString());
 
             if (DettaglioAperto != null &&
@@ -953,12 +953,12 @@ namespace AuditManager.ViewModels
                     DataPrevistaRisoluzioneAsDate.Add(dataPrevistaRisoluzione.Day.ToString());
                 }
 
-                DataPrevistaRisoluzioneAsDate.Add(CultureInfo.CurrentCulture.DateTimeFormat.GetMonthName(dataPrevistaRisoluzione.Month).Substring(0, 3));
+                DataPrevistaRisoluzioneAsDate.Add(Controls.CustomDatePicker.MonthKey(dataPrevistaRisoluzione.Month));
                 DataPrevistaRisoluzioneAsDate.Add(dataPrevistaRisoluzione.Year.ToString());
                 // The date is rebuilt by parsing the picker parts, then formatted with
                 // Constants.DateTimeFormat. The result replaces that same format token inside the
                 // localized "by date" label.
-                DataPrevistaRisoluzioneAsString = AppResources.StringEntroData.Replace(Constants.DateTimeFormat, DateTime.Parse(String.Format("{0} {1} {2}", DataPrevistaRisoluzioneAsDate[0], DataPrevistaRisoluzioneAsDate[1], DataPrevistaRisoluzioneAsDate[2])).ToString(Constants.DateTimeFormat));
+                DataPrevistaRisoluzioneAsString = AppResources.StringEntroData.Replace(Constants.DateTimeFormat, Controls.CustomDatePicker.ToDate(DataPrevistaRisoluzioneAsDate[0], DataPrevistaRisoluzioneAsDate[1], DataPrevistaRisoluzioneAsDate[2]).ToString(Constants.DateTimeFormat));
             }
             else
             {
@@ -989,11 +989,11 @@ namespace AuditManager.ViewModels
                 Oggi.Add(risoluzione.Date.Day.ToString());
             }
 
-            Oggi.Add(CultureInfo.CurrentCulture.DateTimeFormat.GetMonthName(risoluzione.Date.Month).Substring(0, 3));
+            Oggi.Add(Controls.CustomDatePicker.MonthKey(risoluzione.Date.Month));
             Oggi.Add(risoluzione.Date.Year.ToString());
 
             DataPrevistaRisoluzioneAsDate = Oggi;
-            DataPrevistaRisoluzioneAsString = AppResources.StringEntroData.Replace(Constants.DateTimeFormat, DateTime.Parse(String.Format("{0} {1} {2}", DataPrevistaRisoluzioneAsDate[0], DataPrevistaRisoluzioneAsDate[1], DataPrevistaRisoluzioneAsDate[2])).ToString(Constants.DateTimeFormat));
+            DataPrevistaRisoluzioneAsString = AppResources.StringEntroData.Replace(Constants.DateTimeFormat, Controls.CustomDatePicker.ToDate(DataPrevistaRisoluzioneAsDate[0], DataPrevistaRisoluzioneAsDate[1], DataPrevistaRisoluzioneAsDate[2]).ToString(Constants.DateTimeFormat));
         }
 
         /// <summary>
@@ -1031,7 +1031,7 @@ namespace AuditManager.ViewModels
             // the attributes' default resolution days used.
             if (!String.IsNullOrEmpty(DataPrevistaRisoluzioneAsString))
             {
-                dettaglio.DataPrevistaRisoluzione = DateTime.Parse(String.Format("{0} {1} {2}", DataPrevistaRisoluzioneAsDate[0], DataPrevistaRisoluzioneAsDate[1], DataPrevistaRisoluzioneAsDate[2]));
+                dettaglio.DataPrevistaRisoluzione = Controls.CustomDatePicker.ToDate(DataPrevistaRisoluzioneAsDate[0], DataPrevistaRisoluzioneAsDate[1], DataPrevistaRisoluzioneAsDate[2]);
             }
             else
             {
@@ -1043,7 +1043,7 @@ namespace AuditManager.ViewModels
                     // This also updates the visible picker and label as a side effect, so the form
                     // shows the computed date after saving.
                     UpdateDataRisoluzione(giorni.Value);
-                    dettaglio.DataPrevistaRisoluzione = DateTime.Parse(String.Format("{0} {1} {2}", DataPrevistaRisoluzioneAsDate[0], DataPrevistaRisoluzioneAsDate[1], DataPrevistaRisoluzioneAsDate[2]));
+                    dettaglio.DataPrevistaRisoluzione = Controls.CustomDatePicker.ToDate(DataPrevistaRisoluzioneAsDate[0], DataPrevistaRisoluzioneAsDate[1], DataPrevistaRisoluzioneAsDate[2]);
                 }
             }
 
@@ -1789,7 +1789,7 @@ namespace AuditManager.ViewModels
         {
             // The picked date is the one saved.
             DataPrevistaRisoluzioneAsDate = obj;
-            DataPrevistaRisoluzioneAsString = AppResources.StringEntroData.Replace(Constants.DateTimeFormat, DateTime.Parse(String.Format("{0} {1} {2}", obj[0], obj[1], obj[2])).ToString(Constants.DateTimeFormat));
+            DataPrevistaRisoluzioneAsString = AppResources.StringEntroData.Replace(Constants.DateTimeFormat, Controls.CustomDatePicker.ToDate(obj[0], obj[1], obj[2]).ToString(Constants.DateTimeFormat));
 
             // The attachment list appears only once the form would pass validation and at least
             // one attachment button exists.

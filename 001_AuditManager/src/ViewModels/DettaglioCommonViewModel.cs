@@ -1143,20 +1143,20 @@ namespace AuditManager.ViewModels
             // The day is padded to two digits so the picker value has the same format as the items
             // it selects.
             Oggi.Add(DateTime.Now.Date.Day < 10 ? "0" + DateTime.Now.Date.Day.ToString() : DateTime.Now.Date.Day.ToString());
-            // The three-letter month comes from the current culture, so the later DateTime.Parse
-            // depends on that same culture to read it back.
-            Oggi.Add(CultureInfo.CurrentCulture.DateTimeFormat.GetMonthName(DateTime.Now.Date.Month).Substring(0, 3));
+            // The month key comes from the current culture; CustomDatePicker.ToDate reads it back
+            // under that same culture.
+            Oggi.Add(Controls.CustomDatePicker.MonthKey(DateTime.Now.Date.Month));
             Oggi.Add(DateTime.Now.Date.Year.ToString());
 
             if (DettaglioAperto != null && DettaglioAperto?.DataPrevistaRisoluzione != null)
             {
                 DateTime data = (DateTime)DettaglioAperto.DataPrevistaRisoluzione;
                 DataPrevistaRisoluzioneAsDate.Add(data.Day < 10 ? "0" + data.Day.ToString() : data.Day.ToString());
-                DataPrevistaRisoluzioneAsDate.Add(CultureInfo.CurrentCulture.DateTimeFormat.GetMonthName(data.Month).Substring(0, 3));
+                DataPrevistaRisoluzioneAsDate.Add(Controls.CustomDatePicker.MonthKey(data.Month));
                 DataPrevistaRisoluzioneAsDate.Add(data.Year.ToString());
-                // The picker's parts are joined as "dd MMM yyyy", parsed back, and formatted with
+                // The picker's parts ("dd", month key, "yyyy") are read back and formatted with
                 // Constants.DateTimeFormat in place of that token in StringEntroData.
-                DataPrevistaRisoluzioneAsString = AppResources.StringEntroData.Replace(Constants.DateTimeFormat, DateTime.Parse(DataPrevistaRisoluzioneAsDate[0].ToString() + " " + DataPrevistaRisoluzioneAsDate[1].ToString() + " " + DataPrevistaRisoluzioneAsDate[2].ToString()).ToString(Constants.DateTimeFormat));
+                DataPrevistaRisoluzioneAsString = AppResources.StringEntroData.Replace(Constants.DateTimeFormat, Controls.CustomDatePicker.ToDate(DataPrevistaRisoluzioneAsDate[0], DataPrevistaRisoluzioneAsDate[1], DataPrevistaRisoluzioneAsDate[2]).ToString(Constants.DateTimeFormat));
             }
             else
             {
@@ -1196,10 +1196,10 @@ namespace AuditManager.ViewModels
             Oggi = new ObservableCollection<object>();
             DateTime data = DateTime.Now.AddDays(giorni);
             Oggi.Add(data.Date.Day < 10 ? "0" + data.Date.Day.ToString() : data.Date.Day.ToString());
-            Oggi.Add(CultureInfo.CurrentCulture.DateTimeFormat.GetMonthName(data.Date.Month).Substring(0, 3));
+            Oggi.Add(Controls.CustomDatePicker.MonthKey(data.Date.Month));
             Oggi.Add(data.Date.Year.ToString());
             DataPrevistaRisoluzioneAsDate = Oggi;
-            DataPrevistaRisoluzioneAsString = AppResources.StringEntroData.Replace(Constants.DateTimeFormat, DateTime.Parse(DataPrevistaRisoluzioneAsDate[0].ToString() + " " + DataPrevistaRisoluzioneAsDate[1].ToString() + " " + DataPrevistaRisoluzioneAsDate[2].ToString()).ToString(Constants.DateTimeFormat));
+            DataPrevistaRisoluzioneAsString = AppResources.StringEntroData.Replace(Constants.DateTimeFormat, Controls.CustomDatePicker.ToDate(DataPrevistaRisoluzioneAsDate[0], DataPrevistaRisoluzioneAsDate[1], DataPrevistaRisoluzioneAsDate[2]).ToString(Constants.DateTimeFormat));
         }
 
         public void GetAllegati()

@@ -251,10 +251,9 @@ namespace AuditManager.ViewModels
 
                 if (DataPrevistaRisoluzioneAsString != null && DataPrevistaRisoluzioneAsString != "")
                 {
-                    // The picked date arrives as three parts joined with spaces and parsed with
-                    // the current culture. For example 12, 3, 2024 becomes "12 3 2024". A culture
-                    // that cannot parse that order throws here.
-                    dettaglioModificato.DataPrevistaRisoluzione = DateTime.Parse(DataPrevistaRisoluzioneAsDate[0].ToString() + " " + DataPrevistaRisoluzioneAsDate[1].ToString() + " " + DataPrevistaRisoluzioneAsDate[2].ToString());
+                    // The picked date arrives as three parts: day, month key and year, for example
+                    // "12", "Mar", "2024".
+                    dettaglioModificato.DataPrevistaRisoluzione = Controls.CustomDatePicker.ToDate(DataPrevistaRisoluzioneAsDate[0], DataPrevistaRisoluzioneAsDate[1], DataPrevistaRisoluzioneAsDate[2]);
                 }
 
                 insertRows = App.Database.UpdateAuditRispostaDettaglio(dettaglioModificato);
@@ -366,7 +365,7 @@ namespace AuditManager.ViewModels
 
                     if (DataPrevistaRisoluzioneAsString != null && DataPrevistaRisoluzioneAsString != "")
                     {
-                        nuovoDettaglio.DataPrevistaRisoluzione = DateTime.Parse(DataPrevistaRisoluzioneAsDate[0].ToString() + " " + DataPrevistaRisoluzioneAsDate[1].ToString() + " " + DataPrevistaRisoluzioneAsDate[2].ToString());
+                        nuovoDettaglio.DataPrevistaRisoluzione = Controls.CustomDatePicker.ToDate(DataPrevistaRisoluzioneAsDate[0], DataPrevistaRisoluzioneAsDate[1], DataPrevistaRisoluzioneAsDate[2]);
                     }
 
                     // When attribute 4 is visible and "in charge of" is "M", one detail is cloned
@@ -600,7 +599,7 @@ namespace AuditManager.ViewModels
         {
             // The picked date is the one saved.
             DataPrevistaRisoluzioneAsDate = obj;
-            DataPrevistaRisoluzioneAsString = AppResources.StringEntroData.Replace(Constants.DateTimeFormat, DateTime.Parse(obj[0].ToString() + " " + obj[1].ToString() + " " + obj[2].ToString()).ToString(Constants.DateTimeFormat));
+            DataPrevistaRisoluzioneAsString = AppResources.StringEntroData.Replace(Constants.DateTimeFormat, Controls.CustomDatePicker.ToDate(obj[0], obj[1], obj[2]).ToString(Constants.DateTimeFormat));
             if (Dettaglio != null && Dettaglio.Count() > 0)
             {
                 ListaAllegatiVisibile = CheckFormEvidenzaUpdate() && AllegatiDisponibili.Count() > 0;

@@ -165,10 +165,9 @@ namespace AuditManager.ViewModels
 
                 if (!string.IsNullOrEmpty(this.DataPrevistaRisoluzioneAsString))
                 {
-                    // The date is rebuilt from the three picker parts joined by spaces and parsed
-                    // with the current culture. This branch runs only when a date label has been
-                    // set.
-                    dettaglioModificato.DataPrevistaRisoluzione = DateTime.Parse(DataPrevistaRisoluzioneAsDate[0].ToString() + " " + DataPrevistaRisoluzioneAsDate[1].ToString() + " " + DataPrevistaRisoluzioneAsDate[2].ToString());
+                    // The date is rebuilt from the three picker parts. This branch runs only when a
+                    // date label has been set.
+                    dettaglioModificato.DataPrevistaRisoluzione = Controls.CustomDatePicker.ToDate(DataPrevistaRisoluzioneAsDate[0], DataPrevistaRisoluzioneAsDate[1], DataPrevistaRisoluzioneAsDate[2]);
                 }
 
                 // A return of zero rows is treated as failure further down.
@@ -269,7 +268,7 @@ namespace AuditManager.ViewModels
 
                 if (!string.IsNullOrEmpty(this.DataPrevistaRisoluzioneAsString))
                 {
-                    nuovoDettaglio.DataPrevistaRisoluzione = DateTime.Parse(DataPrevistaRisoluzioneAsDate[0].ToString() + " " + DataPrevistaRisoluzioneAsDate[1].ToString() + " " + DataPrevistaRisoluzioneAsDate[2].ToString());
+                    nuovoDettaglio.DataPrevistaRisoluzione = Controls.CustomDatePicker.ToDate(DataPrevistaRisoluzioneAsDate[0], DataPrevistaRisoluzioneAsDate[1], DataPrevistaRisoluzioneAsDate[2]);
                 }
 
                 // When attribute 4 is shown and assignment mode is "M", one row is inserted per
@@ -511,10 +510,9 @@ namespace AuditManager.ViewModels
             // The picked date is the one saved.
             DataPrevistaRisoluzioneAsDate = obj;
             // The formatted date replaces the Constants.DateTimeFormat token inside the localized
-            // label. For example, with token "dd/MM/yyyy", picker parts "5", "3", "2024" give the
-            // label with that token replaced by "05/03/2024" under a culture that parses day
-            // first.
-            this.DataPrevistaRisoluzioneAsString = AppResources.StringEntroData.Replace(Constants.DateTimeFormat, DateTime.Parse(obj[0].ToString() + " " + obj[1].ToString() + " " + obj[2].ToString()).ToString(Constants.DateTimeFormat));
+            // label. For example, with token "dd/MM/yyyy", picker parts "05", "Mar", "2024" give the
+            // label with that token replaced by "05/03/2024".
+            this.DataPrevistaRisoluzioneAsString = AppResources.StringEntroData.Replace(Constants.DateTimeFormat, Controls.CustomDatePicker.ToDate(obj[0], obj[1], obj[2]).ToString(Constants.DateTimeFormat));
 
             if (Dettaglio != null && Dettaglio.Count() > 0)
             {

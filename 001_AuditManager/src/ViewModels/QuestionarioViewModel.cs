@@ -1097,11 +1097,10 @@ namespace AuditManager.ViewModels
             {
                 DomandaSelezionata = ListaDomande.Where(w => w.IdRispostaGuid == obj.IdRispostaGuid).FirstOrDefault();
 
-                // The date picker returns three parts that are joined with spaces and parsed with
-                // the current culture. The result is stored in the app's fixed DateTimeFormat so
-                // the stored text does not depend on the device locale.
-                var dateString = DomandaSelezionata.RispostaAsDate[0].ToString() + " " + DomandaSelezionata.RispostaAsDate[1].ToString() + " " + DomandaSelezionata.RispostaAsDate[2].ToString();
-                DomandaSelezionata.Risposta = DateTime.Parse(dateString).ToString(Constants.DateTimeFormat);
+                // The date picker returns three parts: day, month key and year. The result is
+                // stored in the app's fixed DateTimeFormat so the stored text does not depend on
+                // the device locale.
+                DomandaSelezionata.Risposta = Controls.CustomDatePicker.ToDate(DomandaSelezionata.RispostaAsDate[0], DomandaSelezionata.RispostaAsDate[1], DomandaSelezionata.RispostaAsDate[2]).ToString(Constants.DateTimeFormat);
 
                 DomandaSelezionata.ColoreRisposta = FunctionsHelper.GetColoreRisposta(DomandaSelezionata.Risposta, obj.IdTipoDomanda);
                 DomandaSelezionata.AzzeraRispostaVisible = !string.IsNullOrEmpty(DomandaSelezionata.Risposta);
