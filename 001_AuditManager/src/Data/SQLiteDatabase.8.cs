@@ -293,6 +293,7 @@ namespace AuditManager.Data
             await databaseAsync.QueryAsync<AuditDatiRollPitch>(queryDelete.Replace("Tabella", "AuditDatiRollPitch").Replace("Campo", "IdAudit"));
             await databaseAsync.QueryAsync<AuditGrigliaAllegati>(queryDelete.Replace("Tabella", "AuditGrigliaAllegati").Replace("Campo", "IdAudit"));
             await databaseAsync.QueryAsync<AuditDocumentiEsaminati>(queryDelete.Replace("Tabella", "AuditDocumentiEsaminati").Replace("Campo", "IdAudit"));
+            await databaseAsync.QueryAsync<AuditEvidenze>(queryDelete.Replace("Tabella", "AuditEvidenze").Replace("Campo", "IdAudit"));
         }
 
         public async Task DeleteDatabaseAsync()
