@@ -1,7 +1,7 @@
 /*
  * Brings the on-device SQLite schema in line with the model classes found by reflection in the
- * configured assembly and namespace. It reads the stored CREATE statements from sqlite_master and,
- * for each replicated model, compares them with the model's property names, creating or updating
+ * configured assembly and namespace. It lists the stored tables from sqlite_master and, for each
+ * replicated model, compares the table's columns with the model's property names, creating or updating
  * the table when something is missing. Indexes and views are built only after every model has been
  * checked, and the ready flag in Settings is set last. Async and blocking variants run the same
  * pass over two connections to the same file, and each returns whether any table was created or
@@ -76,8 +76,8 @@ namespace AuditManager.Data
 
             try
             {
-                // Each row's sql column holds the table's CREATE statement, which is what the
-                // column check below searches.
+                // Each row names an existing table. The column check below reads the table's
+                // columns directly.
                 var tables = await databaseAsync.QueryAsync<SqliteMaster>("SELECT * FROM sqlite_master WHERE type = 'table'");
 
                 var objs = await ReflectionHelper.GetTypesByAsync(Constants.DatabaseAssembly, Constants.DatabaseNameSpace);
@@ -114,12 +114,12 @@ namespace AuditManager.Data
                                            .Where(w => w.GetCustomAttributes(typeof(IgnoreAttribute), true).Any())
                                            .Select(s => s.Name)?.ToList();
 
+                                    var cols = (await databaseAsync.GetTableInfoAsync(tableName)).Select(c => c.Name).ToList();
                                     foreach (var item in pn)
                                     {
-                                        // The test is a plain substring search over the whole
-                                        // CREATE text. For example, a property named Id counts as
-                                        // present when the text contains IdAudit.
-                                        if (!sqlco.sql.Contains(item) && !ign.Contains(item))
+                                        // The test compares whole column names read from the
+                                        // table, ignoring case as SQLite does.
+                                        if (!cols.Contains(item, StringComparer.OrdinalIgnoreCase) && !ign.Contains(item))
                                         {
                                             // One SQLite-net create call adds every missing column
                                             // of an existing table, so the loop stops after the
@@ -212,9 +212,10 @@ namespace AuditManager.Data
                                            .Where(w => w.GetCustomAttributes(typeof(IgnoreAttribute), true).Any())
                                            .Select(s => s.Name)?.ToList();
 
+                                    var cols = database.GetTableInfo(tableName).Select(c => c.Name).ToList();
                                     foreach (var item in pn)
                                     {
-                                        if (!sqlco.sql.Contains(item) && !ign.Contains(item))
+                                        if (!cols.Contains(item, StringComparer.OrdinalIgnoreCase) && !ign.Contains(item))
                                         {
                                             database.CreateTables(CreateFlags.None, obj);
                                             FunctionsHelper.Log("CheckDatabaseStructure", "CREATA TABELLA " + tableName);
