@@ -370,9 +370,9 @@ namespace AuditManager.Data
                     valoriDomanda7.Add(valoreDomandaCb);
                     i++;
                     // A multi-select answer is a list of values each followed by ';', so "A;B;"
-                    // selects A and B. The check is a plain substring test: a value "A" also
-                    // matches inside "BA;".
-                    if (!string.IsNullOrEmpty(Risposta) && Risposta.Contains(val + ";"))
+                    // selects A and B. The check compares whole entries, so a value "A" does
+                    // not match inside "BA;".
+                    if (!string.IsNullOrEmpty(Risposta) && Risposta.Split(';').Contains(val))
                         SelectedListValore7.Add(valoreDomandaCb);
                 }
             }
@@ -475,7 +475,7 @@ namespace AuditManager.Data
                 PlaceholderNote = PlaceholderNote + "|";
             }
             var ListaTipiCampi = TipoCampiNote?.Split(new[] { '|' }, StringSplitOptions.RemoveEmptyEntries);
-            var ListaPlaceholders = PlaceholderNote?.Split(new[] { '|' }, StringSplitOptions.RemoveEmptyEntries);
+            var ListaPlaceholders = PlaceholderNote?.Split(new[] { '|' }, StringSplitOptions.None);
             string[] ValoriNote;
             if (!string.IsNullOrEmpty(Note))
             {

@@ -187,12 +187,12 @@ namespace AuditManager.ViewModels
         {
             int max = Audit.NrFirme;
 
-            var placeholderFirme = Audit.PlaceholderFirme.Split(new char[] { '|' }, StringSplitOptions.RemoveEmptyEntries);
+            var placeholderFirme = Audit.PlaceholderFirme.Split(new char[] { '|' }, StringSplitOptions.None);
 
             var firme = new List<ConvalidaFirmaItem>();
 
             // NrFirme drives the slot count and PlaceholderFirme supplies one label per slot.
-            // Empty segments are dropped, so fewer than NrFirme labels throws when the labels are
+            // Empty segments keep their slot; fewer than NrFirme labels throws when the labels are
             // read by index.
             for (int i = 0; i < max; i++)
             {
