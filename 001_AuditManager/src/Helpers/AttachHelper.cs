@@ -16,6 +16,7 @@ using SkiaSharp;
 using SkiaSharp.Views.Forms;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
@@ -427,12 +428,12 @@ namespace AuditManager.Helpers
             // cRqSampsOnFil is tempo * 1000 / frequenza, where frequenza is also written as
             // cMillisBtwSamps. For example, tempo 10 and frequenza 50 give 10000 / 50 = 200. A
             // frequenza of 0 throws DivideByZeroException, and a quotient that is not whole is
-            // written with all of its decimals in the current culture's format.
-            decimal tempoRichiesto = (tempo * 1000) / valore;
+            // rounded to the nearest whole number.
+            decimal tempoRichiesto = Math.Round((tempo * 1000) / valore);
 
             // Writes a single INI [general] section, replacing any existing file; fnCalib is 1 or
             // 0 according to daCalibrare, and the method returns the file's path.
-            System.IO.File.WriteAllText(percorsoFile, $"[general]{System.Environment.NewLine}szSerDevNam={porta}{System.Environment.NewLine}cRqSampsOnFil={tempoRichiesto.ToString()}{System.Environment.NewLine}fnCalib={(daCalibrare ? "1" : "0")}{System.Environment.NewLine}cMillisBtwSamps={valore}{System.Environment.NewLine}szOutputDir={percorsoAppoggioModificato}{System.Environment.NewLine}");
+            System.IO.File.WriteAllText(percorsoFile, $"[general]{System.Environment.NewLine}szSerDevNam={porta}{System.Environment.NewLine}cRqSampsOnFil={tempoRichiesto.ToString(CultureInfo.InvariantCulture)}{System.Environment.NewLine}fnCalib={(daCalibrare ? "1" : "0")}{System.Environment.NewLine}cMillisBtwSamps={valore}{System.Environment.NewLine}szOutputDir={percorsoAppoggioModificato}{System.Environment.NewLine}");
             return percorsoFile;
         }
 
