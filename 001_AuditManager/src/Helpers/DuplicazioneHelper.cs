@@ -492,15 +492,17 @@ namespace AuditManager.Helpers
         }
 
         /// <summary>
-        /// Walks every evidence row of the target answer and writes each one back marked unsynced.
+        /// Copies the edited source evidence's text (Allegato) to every evidence row of the target
+        /// answer and marks each one unsynced.
         /// </summary>
         public static async Task DuplicaModificaEvidenza(int idAudit, Guid idEvidenza, Guid idRispostaTo)
         {
+            var evidenzaFrom = App.Database.GetAuditEvidenzeFromIdEvidenza(idAudit, idEvidenza);
             var evidenzeListToChange = App.Database.GetListAuditEvidenze(idAudit, idRispostaTo);
             foreach (var evidenza in evidenzeListToChange)
             {
                 var evidenzaToChange = App.Database.GetAuditEvidenzeFromIdEvidenza(idAudit, evidenza.IdEvidenza);
-                evidenzaToChange.TestoAllegato = evidenza.TestoAllegato;
+                evidenzaToChange.Allegato = evidenzaFrom.Allegato;
                 evidenzaToChange.Sincronizzato = false;
                 evidenzaToChange.DataSincronizzato = null;
                 await App.Database.UpdateAuditEvidenzaAsync(evidenzaToChange);
