@@ -29,6 +29,7 @@ namespace AuditManager.ViewModels
         /// </summary>
         int seconds;
         int minutes;
+        int counterTimerId;
         #endregion
 
         #region "Properties"
@@ -325,11 +326,17 @@ namespace AuditManager.ViewModels
                     Minuti = "00";
                     Secondi = "00";
                     IsTimerRunning = true;
+                    int timerId = ++counterTimerId;
 
                     // The timer callback keeps rescheduling while it returns true, so clearing
-                    // IsTimerRunning ends the counter on its next tick.
+                    // IsTimerRunning ends the counter on its next tick, and a newer counter ends
+                    // this one.
                     Device.StartTimer(TimeSpan.FromSeconds(1), () =>
                     {
+                        if (timerId != counterTimerId)
+                        {
+                            return false;
+                        }
                         seconds++;
                         // Pads to two digits: 7 becomes "07" and 42 stays "42".
                         if (seconds.ToString().Length == 1)
@@ -400,9 +407,14 @@ namespace AuditManager.ViewModels
                         minutes = 0;
                         Minuti = "00";
                         Secondi = "00";
+                        int timerId = ++counterTimerId;
 
                         Device.StartTimer(TimeSpan.FromSeconds(1), () =>
                         {
+                            if (timerId != counterTimerId)
+                            {
+                                return false;
+                            }
                             seconds++;
                             if (seconds.ToString().Length == 1)
                             {
