@@ -440,7 +440,7 @@ namespace AuditManager.ViewModels
             this.IsEnabled = true;
             this.Testo = string.Empty;
             // Index 0 of every list built here is the placeholder with ID 0, so reset selects the
-            // placeholder rather than a real entry.
+            // placeholder rather than a real entry, except the note count, which returns to one note.
             this.ItemSelectedTipiDomande = this.ListaTipiDomande.FirstOrDefault();
             this.Valori = string.Empty;
             this.ItemSelectedCriticita = this.ListaCriticita.FirstOrDefault();
@@ -459,7 +459,7 @@ namespace AuditManager.ViewModels
             }
             else
             {
-                this.ItemSelectedNumeroNote = this.ListaNumeroNote.FirstOrDefault();
+                this.ItemSelectedNumeroNote = this.ListaNumeroNote.Where(w => w.ID == 1).FirstOrDefault();
                 this.PlaceholderNote = string.Empty;
             }
 
@@ -628,9 +628,9 @@ namespace AuditManager.ViewModels
         /// </summary>
         private bool CheckForm()
         {
-            // Null means nothing is selected. The placeholder entry is not null, so it is not
-            // caught here.
-            if (this.ItemSelectedTipiDomande == null)
+            // Null means nothing is selected. The placeholder entry (ID 0) is treated the same
+            // way.
+            if (this.ItemSelectedTipiDomande == null || this.ItemSelectedTipiDomande.ID == 0)
             {
                 this.OutputMessage = AuditManager.Resx.AppResources.StringMessaggioErroreTipologia;
                 this.IsEnabled = true;
