@@ -261,12 +261,17 @@ namespace AuditManager.ViewModels
                         await DuplicazioneHelper.CercaEvidenzeDaDuplicare(Evidenza.IdAudit, Evidenza.IdEvidenza, Evidenza.IdRispostaGuid, "MOD");
                     }
                     // Both insert and update report affected rows; zero skips the state change and
-                    // navigation, and the screen stays disabled, with no OperationFinished sent.
+                    // navigation, ends the operation and re-enables the screen.
                     if (insertedRows > 0)
                     {
                         await FunctionsHelper.UpdateStatoAudit(Audit, 3);
                         await App.Database.UpdateSignaturesAsync(Domanda.IdRispostaGuid, false);
                         MessagingCenter.Send(this, Messages.GoBack.ToString());
+                    }
+                    else
+                    {
+                        MessagingCenter.Send(this, Messages.OperationFinished.ToString());
+                        IsEnabled = true;
                     }
                 }
 
@@ -275,6 +280,7 @@ namespace AuditManager.ViewModels
             {
                 await FunctionsHelper.Log(nameof(ExecuteSaveAttachCommand), ex.Message);
                 MessagingCenter.Send(this, Messages.OperationFinished.ToString());
+                IsEnabled = true;
             }
         }
 
