@@ -270,12 +270,15 @@ namespace AuditManager.ViewModels
                 X = (float)DettaglioAperto.CoordinataX.Value;
                 Y = (float)DettaglioAperto.CoordinataY.Value;
                 // Matched by attachment name, so if the saved map was renamed or removed this is
-                // null and the next line throws.
+                // null and no picture is loaded.
                 MappaSelezionata = ListaMappe.Where(w => w.NomeAllegato == DettaglioAperto.NomeMappa).FirstOrDefault();
                 
-                ImmagineSelezionata = MappaSelezionata.PathAllegato;
-                // The view listens for this message to reload the picture and redraw the marker.
-                MessagingCenter.Send(this, Models.Messages.ImmagineSelezionata.ToString());
+                if (MappaSelezionata != null)
+                {
+                    ImmagineSelezionata = MappaSelezionata.PathAllegato;
+                    // The view listens for this message to reload the picture and redraw the marker.
+                    MessagingCenter.Send(this, Models.Messages.ImmagineSelezionata.ToString());
+                }
             }
         }
 
