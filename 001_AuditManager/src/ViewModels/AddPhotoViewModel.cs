@@ -232,10 +232,11 @@ namespace AuditManager.ViewModels
         private async Task ExecuteSaveAttachCommand(Stream stream)
         {
             MessagingCenter.Send(this, Models.Messages.OperationStarted.ToString());
+            try
+            {
             await FunctionsHelper.Log("ExecuteSaveAttachCommand", string.Empty);
 
-            // An empty path means no mode was chosen; the method then returns without sending
-            // OperationFinished.
+            // An empty path means no mode was chosen; the method then saves nothing.
             if (!string.IsNullOrEmpty(PathImageFile))
             {
                 byte[] bytes = AttachHelper.GetBytesFromStream(stream);
@@ -268,6 +269,11 @@ namespace AuditManager.ViewModels
                     };
                     MessagingCenter.Send(this, Models.Messages.DisplayAlertMessage.ToString(), d);
                 }
+            }
+            }
+            finally
+            {
+                MessagingCenter.Send(this, Models.Messages.OperationFinished.ToString());
             }
         }
 
