@@ -305,8 +305,8 @@ namespace AuditManager.ViewModels
             await FunctionsHelper.Log("ExecuteAddGalleryCommand", string.Empty);
 
             MediaFile file = null;
-            // The picker also opens when only photo taking is reported as supported.
-            if (CrossMedia.Current.IsPickPhotoSupported || CrossMedia.Current.IsTakePhotoSupported)
+            // The picker opens only when picking is reported as supported.
+            if (CrossMedia.Current.IsPickPhotoSupported)
             {
                 file = await CrossMedia.Current.PickPhotoAsync();
                 if (file != null)

@@ -211,7 +211,7 @@ namespace AuditManager.ViewModels
         {
             IsRecordEnabled = true;
             IsPlayEnabled = true;
-            IsEnabled = true;
+            IsEnabled = Audit.IdStato < 4 && !Categoria.Readonly;
         }
 
         /// <summary>
@@ -240,12 +240,13 @@ namespace AuditManager.ViewModels
                 // File.Move throws if the target already exists, which is why recording deletes
                 // any old file at NameVideoFile first. After a successful move the source no
                 // longer exists, so the following delete has nothing to remove.
-                File.Move(FinalPathVideoFile, NameVideoFile);
+                if (File.Exists(FinalPathVideoFile)) {File.Move(FinalPathVideoFile, NameVideoFile);}
                 DeleteFile(FinalPathVideoFile);
 
                 // A result of zero or less leaves the audit state and signatures untouched and
-                // keeps the user on this page.
-                int res = await AttachHelper.SaveAttachFile(NameVideoFile, EnumTipoAllegato.Video, Audit.IdAudit,Domanda.IdRispostaGuid, Dettaglio);
+                // keeps the user on this page. With no take on disk (capture cancelled) nothing is
+                // stored.
+                int res = File.Exists(NameVideoFile) ? await AttachHelper.SaveAttachFile(NameVideoFile, EnumTipoAllegato.Video, Audit.IdAudit,Domanda.IdRispostaGuid, Dettaglio) : 0;
 
                 if (res > 0)
                 {
@@ -275,9 +276,9 @@ namespace AuditManager.ViewModels
             // be read.
             await CrossMedia.Current.Initialize();
             SetNomeFile();
-            // Recording is attempted if either a camera exists or video capture is reported as
+            // Recording is attempted only if a camera exists and video capture is reported as
             // supported; otherwise the command does nothing.
-            if (CrossMedia.Current.IsCameraAvailable || CrossMedia.Current.IsTakeVideoSupported)
+            if (CrossMedia.Current.IsCameraAvailable && CrossMedia.Current.IsTakeVideoSupported)
             {
                 DisableButtons();
                 // Clears leftovers from an earlier take, so a second recording does not collide
@@ -291,10 +292,13 @@ namespace AuditManager.ViewModels
                     Directory = "Attach",
                     Quality = VideoQuality.Low,
                 });
-                // A cancelled capture returns null and the method exits without re-enabling the
-                // buttons, so record, play and save stay disabled.
+                // A cancelled capture returns null; only recording is re-enabled, so play and save
+                // stay disabled until a new take finishes.
                 if (file == null)
+                {
+                    IsRecordEnabled = true;
                     return;
+                }
                 // The plugin may store the file somewhere other than the requested name, so the
                 // real path is kept for the later move.
                 FinalPathVideoFile = file.Path;
