@@ -360,10 +360,11 @@ namespace AuditManager.ViewModels
                 foreach (var mappa in temp.Where(w => w.TipoDocumento == "Mappa"))
                 {
                     mappa.Icona = mappa.GetImmagine();
-                    // Drops the extension from the map's file name. A name without '.' makes
-                    // LastIndexOf return -1 and Substring throw; for example "plan.v2.png" becomes
+                    // Drops the extension from the map's file name. A name without '.' is kept
+                    // whole; for example "plan.v2.png" becomes
                     // "plan.v2".
-                    mappa.NomeAllegatoSemplice = mappa.NomeAllegato.Substring(0, mappa.NomeAllegato.LastIndexOf('.'));
+                    var indicePunto = mappa.NomeAllegato.LastIndexOf('.');
+                    mappa.NomeAllegatoSemplice = indicePunto >= 0 ? mappa.NomeAllegato.Substring(0, indicePunto) : mappa.NomeAllegato;
                     // Counts the answer details linked to this map through its file name, with one
                     // database query per map.
                     mappa.ContaDettagli = App.Database.GetListRisposteDettaglioFromMappatura(mappa.IdAudit, mappa.NomeAllegato).Count;
