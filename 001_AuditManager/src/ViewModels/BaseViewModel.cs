@@ -1062,7 +1062,7 @@ namespace AuditManager.ViewModels
 			// updates unless it subscribes again.
 			MessagingCenter.Subscribe<App>(this, Messages.ConnectionMessage.ToString(), sender =>
 			{
-				IsOnline = Settings.IsDeviceConnected;
+				IsOnline = Settings.IsAppOnline && Settings.IsDeviceConnected;
                 // The app counts as online only if it was online and the device still has a
                 // connection. Losing the connection forces the app offline, but regaining it does
                 // not switch the app back on by itself. Only ToggleOffline turns the app back
