@@ -339,11 +339,10 @@ namespace AuditManager.ViewModels
 
                 TotaleTerzoGraficoNoIQ = datiChart.Where(w => w.IsNoIQ == true).Sum(s => s.Conteggio);
                 TotaleQuartoGraficoNoIQ = datiChart.Where(w => w.IsNoIQ == true).Sum(s => s.Valore);
-                // After loading, both flags follow only whether any rows came back, overriding the
-                // global parameters. A chart switched off by its parameter becomes visible, with
-                // no series, if the other one is on and rows exist.
-                IsThirdChartVisible = datiChart.Count > 0;
-                IsFourthChartVisible = datiChart.Count > 0;
+                // After loading, a chart stays visible only if its global parameter enables it
+                // and rows came back.
+                IsThirdChartVisible = IsThirdChartVisible && datiChart.Count > 0;
+                IsFourthChartVisible = IsFourthChartVisible && datiChart.Count > 0;
                 IsSecondLineChartVisible = IsThirdChartVisible || IsFourthChartVisible;
             }
 
