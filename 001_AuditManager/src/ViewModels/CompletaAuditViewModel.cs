@@ -536,10 +536,9 @@ namespace AuditManager.ViewModels
                 DataNuovo.Clear();
                 // The day is zero-padded, so 5 becomes "05", to match the picker's items.
                 DataNuovo.Add(dataNuovoValue.Day < 10 ? "0" + dataNuovoValue.Day : dataNuovoValue.Day.ToString());
-                // Only the first three letters of the current culture's month name are kept, for
-                // the picker's month column. The parse in ExecuteDataNuovoCommand has to accept
-                // this abbreviation.
-                DataNuovo.Add(CultureInfo.CurrentCulture.DateTimeFormat.GetMonthName(dataNuovoValue.Month).Substring(0, 3));
+                // At most the first three letters of the current culture's month name are kept, for
+                // the picker's month column. ExecuteDataNuovoCommand reads it back by the same key.
+                DataNuovo.Add(Controls.CustomDatePicker.MonthKey(dataNuovoValue.Month));
                 DataNuovo.Add(dataNuovoValue.Year.ToString());
 
                 DataNuovoAsString = Controls.CustomDatePicker.ToDate(DataNuovo[0], DataNuovo[1], DataNuovo[2]).ToString(Constants.DateTimeFormat);
