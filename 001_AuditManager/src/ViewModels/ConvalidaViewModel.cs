@@ -134,14 +134,14 @@ namespace AuditManager.ViewModels
                     {
                         var campi = item.PlaceholderTestoNc?.Split(new string[] { "|" }, StringSplitOptions.RemoveEmptyEntries);
 
-                        var valori = item.TestoDettaglio?.Split(new string[] { "|" }, StringSplitOptions.RemoveEmptyEntries);
+                        var valori = item.TestoDettaglio?.Split(new string[] { "|" }, StringSplitOptions.None);
 
                         // There are four slots because the switch renders at most four fields.
-                        // Counts above four leave TestoCompleto unset. Because empty segments are
-                        // removed, a blank value shifts later values left, and missing values
-                        // render as empty.
+                        // Counts above four leave TestoCompleto unset. Empty segments are kept so
+                        // values stay under their labels, values beyond four are ignored, and
+                        // missing values render as empty.
                         var valoriCodificati = new string[4];
-                        for (int i = 0; i < valori.Length; i++)
+                        for (int i = 0; i < Math.Min(valori.Length, valoriCodificati.Length); i++)
                         {
                             // Values are HTML-encoded because TestoCompleto is built with HTML
                             // markup. The labels in campi are inserted without encoding.
@@ -225,9 +225,9 @@ namespace AuditManager.ViewModels
                 item.NomeCognome = $"{item.Nome} {item.Cognome}";
             }
 
-            // Only people with a Firma other than string.Empty are listed, sorted by the display
-            // name built just above. A null Firma still passes this filter.
-            FirmeAuditPersone = new ObservableCollection<AuditPersone>(persone.Where(w => w.Firma != string.Empty).OrderBy(o => o.NomeCognome).ToList());
+            // Only people with a Firma that is neither null nor empty are listed, sorted by the
+            // display name built just above.
+            FirmeAuditPersone = new ObservableCollection<AuditPersone>(persone.Where(w => !string.IsNullOrEmpty(w.Firma)).OrderBy(o => o.NomeCognome).ToList());
         }
 
         #endregion

@@ -893,9 +893,8 @@ namespace AuditManager.ViewModels
             IsVisibleTestoNc3 = false;
             IsVisibleTestoNc4 = false;
 
-            // The placeholder text and the stored Testo both use "|" as a separator.
-            // RemoveEmptyEntries drops empty segments, so an empty middle field shifts the ones
-            // after it one slot to the left.
+            // The placeholder text and the stored Testo both use "|" as a separator. Empty
+            // segments of Testo are kept, so an empty middle field keeps its slot.
             var testoPlaceholder = TipoAudit.PlaceholderTestoNc?.Split(new string[] { "|" }, StringSplitOptions.RemoveEmptyEntries);
             // A fixed four slots match the largest NrCampiTestoNc handled below; slots with no
             // text stay null.
@@ -903,10 +902,9 @@ namespace AuditManager.ViewModels
 
             if (!string.IsNullOrEmpty(DettaglioAperto.Testo))
             {
-                var testi = DettaglioAperto.Testo.Split(new string[] { "|" }, StringSplitOptions.RemoveEmptyEntries);
-                // A stored Testo with more than four segments would overflow testoEsistente. The
-                // loop assumes at most four are present.
-                for (int i = 0; i < testi.Length; i++)
+                var testi = DettaglioAperto.Testo.Split(new string[] { "|" }, StringSplitOptions.None);
+                // Segments beyond the four slots are ignored.
+                for (int i = 0; i < Math.Min(testi.Length, testoEsistente.Length); i++)
                 {
                     testoEsistente[i] = testi[i];
                 }

@@ -321,11 +321,12 @@ namespace AuditManager.ViewModels
                 if (dettaglio.NrCampiTestoNc > 1)
                 {
                     string[] ph = dettaglio.PlaceholderTestoNc?.Split(new string[] { "|" }, StringSplitOptions.RemoveEmptyEntries);
-                    string[] ts = dettaglio.Testo.Split(new string[] { "|" }, StringSplitOptions.RemoveEmptyEntries);
+                    string[] ts = dettaglio.Testo.Split(new string[] { "|" }, StringSplitOptions.None);
                     // tss holds four slots, so a text with fewer parts than NrCampiTestoNc leaves
-                    // the missing values null, and they interpolate as empty text.
+                    // the missing values null, and they interpolate as empty text. Empty parts keep
+                    // their slot, and parts beyond four are ignored.
                     string[] tss = new string[4];
-                    for (int i = 0; i < ts.Length; i++)
+                    for (int i = 0; i < Math.Min(ts.Length, tss.Length); i++)
                     {
                         tss[i] = ts[i];
                     }
