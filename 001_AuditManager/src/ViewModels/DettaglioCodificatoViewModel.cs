@@ -852,11 +852,14 @@ namespace AuditManager.ViewModels
 
             if (Dettaglio != null && Dettaglio.Count() > 0)
             {
-                // On an existing detail, the saved attribute 1 must still be in the filtered list.
-                // If it is not, dat is null and the next line throws.
+                // On an existing detail, the saved attribute 1 is preselected when it is still in
+                // the filtered list. If it is not, dat is null and nothing is preselected.
                 var dat = RisposteDettaglioAttributoList.FirstOrDefault(w => w.IdRisposteDettaglioAttributo == DettaglioAperto.IdRisposteDettaglioAttributo1);
-                dat.IsSelected = true;
-                SelectedAttributi.Add(dat);
+                if (dat != null)
+                {
+                    dat.IsSelected = true;
+                    SelectedAttributi.Add(dat);
+                }
                 SelectedAttributo2 = RisposteDettaglioAttributoList2.FirstOrDefault(w => w.IdRisposteDettaglioAttributo == DettaglioAperto.IdRisposteDettaglioAttributo2);
                 SelectedAttributo3 = RisposteDettaglioAttributoList3.FirstOrDefault(w => w.IdRisposteDettaglioAttributo == DettaglioAperto.IdRisposteDettaglioAttributo3);
                 SelectedAttributo4 = RisposteDettaglioAttributoList4.FirstOrDefault(w => w.IdRisposteDettaglioAttributo == DettaglioAperto.IdRisposteDettaglioAttributo4);
@@ -1112,8 +1115,9 @@ namespace AuditManager.ViewModels
             }
             else
             {
-                // A failed save or a refused validation only closes the busy indicator. IsEnabled
-                // has already been restored in the validation branch.
+                // A failed save or a refused validation closes the busy indicator and restores
+                // IsEnabled.
+                IsEnabled = true;
                 MessagingCenter.Send(this, Models.Messages.OperationFinished.ToString(), true);
             }
 
@@ -1207,6 +1211,7 @@ namespace AuditManager.ViewModels
             }
             else
             {
+                IsEnabled = true;
                 MessagingCenter.Send(this, Models.Messages.OperationFinished.ToString(), true);
             }
 
@@ -2045,7 +2050,7 @@ namespace AuditManager.ViewModels
                             await CercaDettagliDaDuplicare(DettaglioAperto.IdAudit, DettaglioAperto.IdRispostaDettaglioGuid, DettaglioAperto.IdRispostaGuid, "DEL_DETT");
 
                             await UpdateStatoAudit(Audit, (int)StatoAudit.Lavorazione);
-                            await App.Database.UpdateSignaturesAsync(auditAllegatiRisposta.IdRispostaGuid, false);
+                            await App.Database.UpdateSignaturesAsync(DettaglioAperto.IdRispostaGuid, false);
 
                             GetAllegati();
                         }

@@ -279,6 +279,7 @@ namespace AuditManager.ViewModels
             }
             else
             {
+                IsEnabled = true;
                 MessagingCenter.Send(this, Messages.OperationFinished.ToString(), true);
             }
 
@@ -461,6 +462,7 @@ namespace AuditManager.ViewModels
             }
             else
             {
+                IsEnabled = true;
                 MessagingCenter.Send(this, Messages.OperationFinished.ToString(), true);
             }
 

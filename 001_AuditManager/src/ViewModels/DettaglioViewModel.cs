@@ -179,6 +179,7 @@ namespace AuditManager.ViewModels
                 await DuplicazioneHelper.CercaDettagliDaDuplicare(dettaglioModificato.IdAudit, dettaglioModificato.IdRispostaDettaglioGuid, dettaglioModificato.IdRispostaGuid, "MOD_DETT");
 
                 DettagliInseriti = new AuditRisposteDettaglio[] { dettaglioModificato };
+                IsTextEnabled = enabled;
             }
 
             if (insertRows > 0)
@@ -213,7 +214,8 @@ namespace AuditManager.ViewModels
             }
             else
             {
-                // On failure IsEnabled stays false. Only the busy indicator is released.
+                // On failure the busy indicator is released and IsEnabled restored.
+                IsEnabled = true;
                 MessagingCenter.Send(this, Messages.OperationFinished.ToString(), true);
             }
 
@@ -372,6 +374,7 @@ namespace AuditManager.ViewModels
             }
             else
             {
+                IsEnabled = true;
                 MessagingCenter.Send(this, Messages.OperationFinished.ToString(), true);
             }
 

@@ -48,6 +48,9 @@ namespace AuditManager.Views
             {
                 content.IsVisible = true;
                 busyindicator.IsBusy = false;
+                // InitCombobox may have rebuilt the status list (sync).
+                comboStati.DataSource = Modello.ListaStati;
+                comboStati.SelectedItem = Modello.Stato;
                 if (test)
                 {
                     HideAttachmentMenu();
@@ -224,6 +227,7 @@ namespace AuditManager.Views
             comboAttributi3.SelectedItem = Modello.SelectedAttributo3;
             comboAttributi4.SelectedItem = Modello.SelectedAttributo4;
             comboAttributi5.SelectedItem = Modello.SelectedAttributo5;
+            comboStati.DataSource = Modello.ListaStati;
             comboStati.SelectedItem = Modello.Stato;
         }
 
