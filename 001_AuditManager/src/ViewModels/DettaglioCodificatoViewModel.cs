@@ -2047,7 +2047,7 @@ namespace AuditManager.ViewModels
                             DettaglioAperto.CoordinataY = null;
 
                             App.Database.UpdateAuditRispostaDettaglio(DettaglioAperto);
-                            await CercaDettagliDaDuplicare(DettaglioAperto.IdAudit, DettaglioAperto.IdRispostaDettaglioGuid, DettaglioAperto.IdRispostaGuid, "DEL_DETT");
+                            await CercaDettagliDaDuplicare(DettaglioAperto.IdAudit, DettaglioAperto.IdRispostaDettaglioGuid, DettaglioAperto.IdRispostaGuid, "MOD_DETT");
 
                             await UpdateStatoAudit(Audit, (int)StatoAudit.Lavorazione);
                             await App.Database.UpdateSignaturesAsync(DettaglioAperto.IdRispostaGuid, false);

@@ -262,6 +262,7 @@ namespace AuditManager.ViewModels
                 // using the "MOD_DETT" operation code.
                 await DuplicazioneHelper.CercaDettagliDaDuplicare(dettaglioModificato.IdAudit, dettaglioModificato.IdRispostaDettaglioGuid, dettaglioModificato.IdRispostaGuid, "MOD_DETT");
                 DettagliInseriti = new AuditRisposteDettaglio[] { dettaglioModificato };
+                IsTextEnabled = currentTextEnabled;
             }
 
             // When validation fails, insertRows stays 0 and this branch reports OperationFinished.
@@ -467,7 +468,7 @@ namespace AuditManager.ViewModels
             }
 
             IsTextEnabled = true;
-            IsEnabledEvidenza = true;
+            IsEnabledEvidenza = Evidenza == null;
 
             return (insertRows > 0);
         }
@@ -838,10 +839,10 @@ namespace AuditManager.ViewModels
 
                             App.Database.UpdateAuditRispostaDettaglio(DettaglioAperto);
                         
-                            await DuplicazioneHelper.CercaDettagliDaDuplicare(DettaglioAperto.IdAudit, DettaglioAperto.IdRispostaDettaglioGuid, DettaglioAperto.IdRispostaGuid, "DEL_DETT");
+                            await DuplicazioneHelper.CercaDettagliDaDuplicare(DettaglioAperto.IdAudit, DettaglioAperto.IdRispostaDettaglioGuid, DettaglioAperto.IdRispostaGuid, "MOD_DETT");
 
                             await FunctionsHelper.UpdateStatoAudit(Audit, 3);
-                            await App.Database.UpdateSignaturesAsync(allegato.IdRispostaGuid, false);
+                            await App.Database.UpdateSignaturesAsync(DettaglioAperto.IdRispostaGuid, false);
                             GetAllegati();
                         }
                     }

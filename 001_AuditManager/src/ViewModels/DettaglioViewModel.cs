@@ -777,11 +777,11 @@ namespace AuditManager.ViewModels
 
                             App.Database.UpdateAuditRispostaDettaglio(DettaglioAperto);
 
-                            // The cleared map is propagated with the "DEL_DETT" action.
-                            await DuplicazioneHelper.CercaDettagliDaDuplicare(DettaglioAperto.IdAudit, DettaglioAperto.IdRispostaDettaglioGuid, DettaglioAperto.IdRispostaGuid, "DEL_DETT");
+                            // The cleared map is propagated with the "MOD_DETT" action.
+                            await DuplicazioneHelper.CercaDettagliDaDuplicare(DettaglioAperto.IdAudit, DettaglioAperto.IdRispostaDettaglioGuid, DettaglioAperto.IdRispostaGuid, "MOD_DETT");
 
                             await FunctionsHelper.UpdateStatoAudit(Audit, (int)eStatoAudit.willBeCompleted);
-                            await App.Database.UpdateSignaturesAsync(allegato.IdRispostaGuid);
+                            await App.Database.UpdateSignaturesAsync(DettaglioAperto.IdRispostaGuid);
                             GetAllegati();
                         }
                     }

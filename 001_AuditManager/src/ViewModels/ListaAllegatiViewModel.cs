@@ -358,9 +358,9 @@ namespace AuditManager.ViewModels
                             Dettaglio.CoordinataY = null;
                             App.Database.UpdateAuditRispostaDettaglio(Dettaglio);
 
-                            await DuplicazioneHelper.CercaDettagliDaDuplicare(Dettaglio.IdAudit, Dettaglio.IdRispostaDettaglioGuid, Dettaglio.IdRispostaGuid, "DEL_DETT");
+                            await DuplicazioneHelper.CercaDettagliDaDuplicare(Dettaglio.IdAudit, Dettaglio.IdRispostaDettaglioGuid, Dettaglio.IdRispostaGuid, "MOD_DETT");
                             await FunctionsHelper.UpdateStatoAudit(Audit, 3);
-                            await App.Database.UpdateSignaturesAsync(auditAllegatiRisposta.IdRispostaGuid,false);
+                            await App.Database.UpdateSignaturesAsync(Dettaglio.IdRispostaGuid,false);
                             if (Domanda != null)
                             {
                                 GetAllegati();
