@@ -307,20 +307,21 @@ namespace AuditManager.ViewModels
                             // other fields come from the template.
                             dettToInsert.IdRisposteDettaglioAttributo4 = (int?)(item as RisposteDettaglioAttributo).IdRisposteDettaglioAttributo;
 
-                            insertRows += await App.Database.InsertAuditRispostaDettaglio(dettToInsert);
+                            var righe = await App.Database.InsertAuditRispostaDettaglio(dettToInsert);
+                            insertRows += righe;
 
                             await DuplicazioneHelper.CercaDettagliDaDuplicare(dettToInsert.IdAudit, dettToInsert.IdRispostaDettaglioGuid, dettToInsert.IdRispostaGuid, "INS_DETT");
 
-                            // insertRows is cumulative. Once one insert succeeds, every later row
-                            // is stored even if its own insert returned zero, and a slot stays
-                            // null only while nothing has succeeded yet.
-                            if (insertRows > 0)
+                            // Only rows whose own insert succeeded are stored, packed from the
+                            // start of the array.
+                            if (righe > 0)
                             {
                                 this.DettagliInseriti[i] = dettToInsert;
+                                i++;
                             }
-
-                            i++;
                         }
+
+                        this.DettagliInseriti = this.DettagliInseriti.Take(i).ToArray();
                     }
                 }
                 else
