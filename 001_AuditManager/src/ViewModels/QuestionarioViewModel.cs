@@ -333,10 +333,16 @@ namespace AuditManager.ViewModels
                 if (domanda.IdDomandaParent.HasValue)
                 {
                     // A follow-up question is visible only when the stored answer of its parent
-                    // equals the value that triggers it. The comparison is exact, case- and
-                    // format-sensitive string equality.
+                    // equals the value that triggers it or, for a multi-choice (type 7) parent, is
+                    // one of its ";"-joined values, as in ToggleRisposteFiglie. The comparison is
+                    // case- and format-sensitive.
                     var risposta = App.Database.GetAuditDomandaFromParent(domanda.IdAudit, domanda.IdDomandaParent);
-                    domanda.IsDomandaVisibile = risposta.Risposta == domanda.ValoreDomandaParent;
+                    if (risposta == null)
+                        domanda.IsDomandaVisibile = false;
+                    else if (risposta.IdTipoDomanda == 7)
+                        domanda.IsDomandaVisibile = (risposta.Risposta ?? string.Empty).Split(new string[] { ";" }, StringSplitOptions.RemoveEmptyEntries).Contains(domanda.ValoreDomandaParent);
+                    else
+                        domanda.IsDomandaVisibile = risposta.Risposta == domanda.ValoreDomandaParent;
                     // A follow-up takes its parent's id as Ordine and a top-level question takes
                     // its own id. An ordering on Ordine therefore keeps each follow-up with its
                     // parent instead of placing it by its own id.
@@ -743,7 +749,7 @@ namespace AuditManager.ViewModels
                     // follow-ups for "A" and for "B".
                     if (DomandaSelezionata.IdTipoDomanda == 7)
                     {
-                        var arr = DomandaSelezionata.Risposta.Split(new string[] { ";" }, StringSplitOptions.RemoveEmptyEntries);
+                        var arr = (DomandaSelezionata.Risposta ?? string.Empty).Split(new string[] { ";" }, StringSplitOptions.RemoveEmptyEntries);
                         figlia.IsDomandaVisibile = arr.Contains(item.ValoreDomandaParent);
                     }
                     else
