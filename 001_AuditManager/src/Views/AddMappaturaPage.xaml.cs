@@ -76,6 +76,7 @@ namespace AuditManager.Views
                         if (file != null)
                         {
                             
+                            bitmap?.Dispose();
                             bitmap = SKBitmap.Decode(file); 
                             puntoNC = null;
                             canvasView.InvalidateSurface();
@@ -157,6 +158,14 @@ namespace AuditManager.Views
         {
             if (e.ActionType == SKTouchAction.Released)
             {
+                // Ignore off-picture touches
+                if (bitmap == null
+                    || e.Location.X < conversionInfo.adjustedX || e.Location.X > conversionInfo.adjustedX + conversionInfo.scale * bitmap.Width
+                    || e.Location.Y < conversionInfo.adjustedY || e.Location.Y > conversionInfo.adjustedY + conversionInfo.scale * bitmap.Height)
+                {
+                    e.Handled = true;
+                    return;
+                }
                 touchedPoint = e.Location;
                 ConvertiCoordinate(touchedPoint, 0);
                 puntoNC = new SKPaint
@@ -208,6 +217,8 @@ namespace AuditManager.Views
 
         private void SaveImageButton_Clicked(object sender, EventArgs e)
         {
+            if (bitmap == null)
+                return;
             using (SKImage img = SKImage.FromBitmap(bitmap))
             {
                 Stream imgStreamContent = img.Encode().AsStream();
