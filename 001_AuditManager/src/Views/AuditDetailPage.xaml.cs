@@ -68,6 +68,10 @@ namespace AuditManager.Views
                     sfTabView.Items.Remove(item);
                 }
             }
+            else
+            {
+                chartGridView.Behaviors.Add(new ChartGridViewBehavior(Modello));
+            }
 
             // This runs after the tab removals, so on tablet and desktop the header count equals
             // the tabs left and every header fits.
