@@ -91,20 +91,20 @@ namespace AuditManager.Views
 
             filtersListView.OnAnnullaFilter += OnAnnullaFilterListener;
 
-            SettaTuttiIFiltri();
-            SettaCellaFiltri();
-
             filterMenu.IsVisible = false;
             filterMenu.InputTransparent = true;
+
+            await SettaTuttiIFiltri();
+            SettaCellaFiltri();
         }
 
         private void SettaCellaFiltri()
         {
-            FilterListCell filterListCell = new FilterListCell();
-
             filtersListView.ItemTemplate = new DataTemplate(
                 () =>
                 {
+                    FilterListCell filterListCell = new FilterListCell();
+
                     SwipeItem swipeItem = new SwipeItem();
                     swipeItem.SetBinding(SwipeItem.CommandProperty,
                         new Binding("BindingContext.SwipeCommand",
@@ -184,13 +184,20 @@ namespace AuditManager.Views
                 {
                     isGetAuditOk = await DataProvider.Instance.GetAudit(null, (o) =>
                     {
-                        new System.Threading.Tasks.Task(async () =>
+                        Device.BeginInvokeOnMainThread(async () =>
                         {
-                            if (o is Int16)
-                                await ShowErroreCaricamento(Resx.AppResources.String_Error_Audits);
-                            else
-                                await ShowMessageBack(o);
-                        }).Start();
+                            try
+                            {
+                                if (o is Int16)
+                                    await ShowErroreCaricamento(Resx.AppResources.String_Error_Audits);
+                                else
+                                    await ShowMessageBack(o);
+                            }
+                            catch (Exception ex)
+                            {
+                                Debug.WriteLine("AuditListPage -> LoadAudit: " + ex);
+                            }
+                        });
                     });
                 }
 
@@ -231,7 +238,7 @@ namespace AuditManager.Views
                     }
                 }
 
-                LoadItemsDaStampare();
+                await LoadItemsDaStampare();
 
                 if (isGetAuditOk)
                 {
@@ -259,18 +266,20 @@ namespace AuditManager.Views
                     DistinctAudit();
                 }
 
-                LoadSideDataAudit();
+                await LoadSideDataAudit();
 
                 if (isGetAuditOk)
                 {
-                    LoadContent();
+                    await LoadContent();
                 }
 
                 await AnimationUtils.OnApplicationIdle(busyindicator);
             }
             catch (Exception e)
             {
+                Debug.WriteLine("AuditListPage -> LoadAudit: " + e);
                 await AnimationUtils.OnApplicationIdle(busyindicator);
+                await ShowErroreCaricamento(Resx.AppResources.String_Error_Audits);
             }
         }
 
@@ -320,7 +329,7 @@ namespace AuditManager.Views
                         Models.Tables.Audit audit = Globals.Audit.Where(w => w.IdStato == Globals.Status.SelectedAudit.IdStato).SingleOrDefault(w => w.Token == Globals.Status.SelectedAudit.Token);
                         if (audit == null)
                         {
-                            LoadItemsDaStampare();
+                            await LoadItemsDaStampare();
                             audit = Globals.AuditDaStampare.Where(w => w.IdStato == Globals.Status.SelectedAudit.IdStato).SingleOrDefault(w => w.Token == Globals.Status.SelectedAudit.Token);
 
                             if (audit != null)
@@ -337,6 +346,7 @@ namespace AuditManager.Views
             }
             catch (Exception e)
             {
+                Debug.WriteLine("AuditListPage -> LoadContent: " + e);
                 await AnimationUtils.OnApplicationIdle(busyindicator);
             }
 
@@ -488,7 +498,8 @@ namespace AuditManager.Views
 
                 Globals.Status.SelectedAudit = Globals.Audit.Where(w => w.IdStato == SfTabViewUtils.GetCustomTabItem(sender).IdStato).FirstOrDefault(w => w.Equals(e.CurrentSelection.FirstOrDefault()));
 
-                (sender as ListView).SelectedItem = null;
+                if (sender is ListView listView)
+                    listView.SelectedItem = null;
 
                 PushModalWithLoading(new AuditMainPage(new AuditMainViewModel()));
             }
@@ -581,12 +592,10 @@ namespace AuditManager.Views
 
         protected override async Task OnVoceChiudiRapportino(Rapportino rapportino)
         {
-            base.OnVoceChiudiRapportino(rapportino);
+            await base.OnVoceChiudiRapportino(rapportino);
             await Task.Run(() =>
             {
-                LoadItemsDaStampare();
-
-                return Task.CompletedTask;
+                return LoadItemsDaStampare();
             });
         }
 
