@@ -154,6 +154,8 @@ namespace AuditManager.Views
                 Legend = CreateLegend()
             };
             FirstStackChart.Children.Add(FirstChart);
+            AbsoluteLayout.SetLayoutBounds(FirstStackChart, new Rectangle(0, 0, 0.5, 1));
+            AbsoluteLayout.SetLayoutFlags(FirstStackChart, AbsoluteLayoutFlags.All);
             FirstLineCharts.Children.Add(FirstStackChart);
 
             SecondStackChart = new StackLayout { Orientation = StackOrientation.Vertical };
@@ -189,6 +191,8 @@ namespace AuditManager.Views
             };
             SecondChart.Series.Add(SecondChartSeries);
             SecondStackChart.Children.Add(SecondChart);
+            AbsoluteLayout.SetLayoutBounds(SecondStackChart, new Rectangle(1, 0, 0.5, 1));
+            AbsoluteLayout.SetLayoutFlags(SecondStackChart, AbsoluteLayoutFlags.All);
             FirstLineCharts.Children.Add(SecondStackChart);
 
             gridContainer.Children.Add(FirstLineCharts);
@@ -221,6 +225,8 @@ namespace AuditManager.Views
             ThirdChartSeries = CreateColumnSeries();
             ThirdChart = CreateColumnChart(ThirdChartSeries);
             ThirdStackChart.Children.Add(ThirdChart);
+            AbsoluteLayout.SetLayoutBounds(ThirdStackChart, new Rectangle(0, 0, 0.5, 1));
+            AbsoluteLayout.SetLayoutFlags(ThirdStackChart, AbsoluteLayoutFlags.All);
             SecondLineCharts.Children.Add(ThirdStackChart);
 
             FourthStackChart = CreateHiddenStack("IsFourthChartVisible");
@@ -235,6 +241,8 @@ namespace AuditManager.Views
             FourthChartSeries = CreateColumnSeries();
             FourthChart = CreateColumnChart(FourthChartSeries);
             FourthStackChart.Children.Add(FourthChart);
+            AbsoluteLayout.SetLayoutBounds(FourthStackChart, new Rectangle(1, 0, 0.5, 1));
+            AbsoluteLayout.SetLayoutFlags(FourthStackChart, AbsoluteLayoutFlags.All);
             SecondLineCharts.Children.Add(FourthStackChart);
 
             gridContainer.Children.Add(SecondLineCharts);
