@@ -159,7 +159,7 @@ namespace AuditManager.Views
             MessagingCenter.Unsubscribe<DettaglioCodificatoViewModel, bool>(this, Messages.GoBack.ToString());
             MessagingCenter.Unsubscribe<DettaglioCodificatoViewModel>(this, QuestionMessages.AggiungiAllegato.ToString());
             MessagingCenter.Unsubscribe<DettaglioCodificatoViewModel>(this, Messages.OperationStarted.ToString());
-            MessagingCenter.Unsubscribe<DettaglioCodificatoViewModel>(this, Messages.OperationFinished.ToString());
+            MessagingCenter.Unsubscribe<DettaglioCodificatoViewModel, bool>(this, Messages.OperationFinished.ToString());
             MessagingCenter.Unsubscribe<DettaglioCodificatoViewModel>(this, Messages.Reset.ToString());
 
             Modello.OnDisappearing();
