@@ -76,7 +76,7 @@ namespace AuditManager.Views
 
                         // A state missing from the refreshed list is dropped so the page never
                         // keeps a state that can't be chosen.
-                        if (!Modello.ListaStati.Any(a => a.IdStatoNC == Modello.Stato.IdStatoNC))
+                        if (Modello.Stato != null && !Modello.ListaStati.Any(a => a.IdStatoNC == Modello.Stato.IdStatoNC))
                         {
                             Modello.Stato = null;
                         }
@@ -86,9 +86,9 @@ namespace AuditManager.Views
 
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
+                System.Diagnostics.Debug.WriteLine(ex);
             }
 
             // This sits outside the try, so attachment visibility is recomputed even when a step
