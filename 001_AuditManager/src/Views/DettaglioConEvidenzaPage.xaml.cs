@@ -194,7 +194,7 @@ namespace AuditManager.Views
             MessagingCenter.Unsubscribe<DettaglioConEvidenzaViewModel, bool>(this, Models.Messages.GoBack.ToString());
             MessagingCenter.Unsubscribe<DettaglioConEvidenzaViewModel>(this, QuestionMessages.AggiungiAllegato.ToString());
             MessagingCenter.Unsubscribe<DettaglioConEvidenzaViewModel>(this, Models.Messages.OperationStarted.ToString());
-            MessagingCenter.Unsubscribe<DettaglioConEvidenzaViewModel>(this, Models.Messages.OperationFinished.ToString());
+            MessagingCenter.Unsubscribe<DettaglioConEvidenzaViewModel, bool>(this, Models.Messages.OperationFinished.ToString());
             MessagingCenter.Unsubscribe<object>(this, Models.Messages.Reset.ToString());
             Modello.OnDisappearing();
             base.OnDisappearing();
