@@ -65,7 +65,7 @@ namespace AuditManager.Views
                 if(sender == comboAttributi4 && Modello.IsVisibleStato)
                     {
                         Modello.GestStati((e.Value as RisposteDettaglioAttributo).IdRisposteDettaglioAttributo);
-                        if(!Modello.ListaStati.Any(a=> a.IdStatoNC == Modello.Stato.IdStatoNC))
+                        if(Modello.Stato != null && !Modello.ListaStati.Any(a=> a.IdStatoNC == Modello.Stato.IdStatoNC))
                         {
                             Modello.Stato = null;
                         }
