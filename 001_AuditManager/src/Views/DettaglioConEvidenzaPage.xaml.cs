@@ -325,6 +325,11 @@ namespace AuditManager.Views
 
                     Modello.SelectedListAttributo4 = collection;
                 }
+                else
+                {
+                    collection.Add((RisposteDettaglioAttributo)e.Value);
+                    Modello.SelectedListAttributo4 = collection;
+                }
             }
             else
             {

@@ -338,6 +338,11 @@ namespace AuditManager.Views
                     // view model receives a fresh value through its setter.
                     Modello.SelectedListAttributo4 = res;
                 }
+                else
+                {
+                    res.Add((RisposteDettaglioAttributo)e.Value);
+                    Modello.SelectedListAttributo4 = res;
+                }
             }
             else
             {
