@@ -65,10 +65,13 @@ namespace Xamarin.Essentials
         public DisplayInfo(double width, double height, double density)
         {
             Height = height;
+            Density = density;
         }
 
         // In pixels.
         public double Height { get; }
+
+        public double Density { get; }
     }
 
     public static class DeviceDisplay

@@ -63,9 +63,9 @@ namespace AuditManager.Views
 
             var displayInfo = Xamarin.Essentials.DeviceDisplay.MainDisplayInfo;
            
-            // The canvas takes two fifths of the display height in raw pixels, unscaled by
-            // density.
-            canvasView.HeightRequest = (displayInfo.Height / 5) * 2; 
+            // The canvas takes two fifths of the display height, converted from pixels to
+            // device-independent units.
+            canvasView.HeightRequest = (displayInfo.Height / displayInfo.Density / 5) * 2; 
         }
         async Task GetDettagli()
         {
@@ -190,8 +190,8 @@ namespace AuditManager.Views
             }
             else
             {
-                // Direction 1 divides by the scale, so a scale of zero gives infinities, which
-                // then fail the decimal casts in OnTouch.
+                // Direction 1 divides by the scale, so a scale of zero gives infinities; OnTouch
+                // ignores touches until a scale is known.
                 puntoX = (coordinataX - conversionInfo.Item2) / conversionInfo.Item1;
                 puntoY = (coordinataY - conversionInfo.Item3) / conversionInfo.Item1;
             }
@@ -199,7 +199,7 @@ namespace AuditManager.Views
         }
         void OnTouch(object sender, SKTouchEventArgs e)
         {
-            if (e.ActionType == SKTouchAction.Released)
+            if (e.ActionType == SKTouchAction.Released && conversionInfo.Item1 != 0)
             {
                 var punto = e.Location;
                 // Direction 1 is the inverse of the drawing transform. Assuming the scale and
