@@ -24,21 +24,30 @@ namespace AuditManager.Views.Questionario.Popup
             this.scannerOverlay.BottomText = AppResources.ReadQRCodeStandardMessage;
         }
 
+        private bool _ncFound;
+
         private async void Scanner_OnScanResult(Result result)
         {
-            var idRispostaDettaglioGuidString = result.Text.Replace("\r", "").Replace("\n", "");
-            Guid idRispostaDettaglioGuid;
-            var nc = Guid.TryParse(idRispostaDettaglioGuidString, out idRispostaDettaglioGuid)
-                ? App.Database.GetAuditRispostaDettaglioFromIdRispostaDettaglioGuid(idRispostaDettaglioGuid)
-                : null;
-
-            if (nc == null)
-                this.scannerOverlay.BottomText = AppResources.ReadQRCodeNCNotFound;
-            else
+            Device.BeginInvokeOnMainThread(async () =>
             {
-                MessagingCenter.Send(nc, NavigationMessage.AddNC.ToString());
-                await PopupNavigation.Instance.PopAsync(true);
-            }
+                if (_ncFound)
+                    return;
+
+                var idRispostaDettaglioGuidString = result.Text.Replace("\r", "").Replace("\n", "");
+                Guid idRispostaDettaglioGuid;
+                var nc = Guid.TryParse(idRispostaDettaglioGuidString, out idRispostaDettaglioGuid)
+                    ? App.Database.GetAuditRispostaDettaglioFromIdRispostaDettaglioGuid(idRispostaDettaglioGuid)
+                    : null;
+
+                if (nc == null)
+                    this.scannerOverlay.BottomText = AppResources.ReadQRCodeNCNotFound;
+                else
+                {
+                    _ncFound = true;
+                    MessagingCenter.Send(nc, NavigationMessage.AddNC.ToString());
+                    await PopupNavigation.Instance.PopAsync(true);
+                }
+            });
         }
 
         private async void ResetButton_Clicked(object sender, EventArgs e)
