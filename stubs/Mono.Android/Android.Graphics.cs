@@ -38,6 +38,11 @@ namespace Android.Graphics
             }
         }
 
+        public void Recycle()
+        {
+            bitmap.Dispose();
+        }
+
         protected override void Dispose(bool disposing)
         {
             bitmap.Dispose();

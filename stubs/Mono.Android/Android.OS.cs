@@ -49,11 +49,6 @@ namespace Android.OS
         }
     }
 
-    public static class Environment
-    {
-        public static Java.IO.File DataDirectory => new Java.IO.File("/data");
-    }
-
     // The main thread's queue. The thread that pumps it (Loop or RunUntilIdle) is the main
     // thread; while it pumps, awaits on it continue through the queue as on Android.
     public sealed class Looper

@@ -10,11 +10,11 @@ namespace AuditManager.Droid.Helpers
     public class FileHelper : IFileHelper
     {
         /// <summary>
-        /// Gives a path under the system data directory, not the app's private storage.
+        /// Gives a path under the app's private storage.
         /// </summary>
         public string GetDatabaseFilePath(string filename)
         {
-            string path = Android.OS.Environment.DataDirectory.AbsolutePath;
+            string path = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal);
             return Path.Combine(path, filename);
         }
 
@@ -48,6 +48,10 @@ namespace AuditManager.Droid.Helpers
             {
                 // Quality 100 keeps the most detail but gives the largest JPEG.
                 resizedImage.Compress(Android.Graphics.Bitmap.CompressFormat.Jpeg, 100, ms);
+                resizedImage.Recycle();
+                originalImage.Recycle();
+                resizedImage.Dispose();
+                originalImage.Dispose();
                 return ms.ToArray();
             }
         }
