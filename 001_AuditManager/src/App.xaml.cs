@@ -127,6 +127,7 @@ namespace AuditManager
             // The stored flag is set from the current state before the handler is attached, so it
             // is correct before the first change event.
             Settings.IsDeviceConnected = CrossConnectivity.Current.IsConnected;
+            CrossConnectivity.Current.ConnectivityChanged -= CurrentConnectivityChanged;
             CrossConnectivity.Current.ConnectivityChanged += CurrentConnectivityChanged;
 
             // The device identity is captured only on first run; once DeviceId is non-empty it is
@@ -160,7 +161,7 @@ namespace AuditManager
         }
         #endregion
         #region CONNECTION CHANGED EVENT
-        private void CurrentConnectivityChanged(object sender, ConnectivityChangedEventArgs e)
+        private static void CurrentConnectivityChanged(object sender, ConnectivityChangedEventArgs e)
         {
             Settings.IsDeviceConnected = CrossConnectivity.Current.IsConnected;
             // Subscribers listen for ConnectionMessage's string form; they read

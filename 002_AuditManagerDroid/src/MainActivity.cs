@@ -112,6 +112,12 @@ namespace AuditManager.Droid
         {
         }
 
+        protected override void OnDestroy()
+        {
+            AndroidEnvironment.UnhandledExceptionRaiser -= AndroidEnvironmentUnhandledExceptionRaiser;
+            base.OnDestroy();
+        }
+
         public override void OnRequestPermissionsResult(int requestCode, string[] permissions, [GeneratedEnum] Permission[] grantResults)
         {
             // Every plugin gets the same result, so whichever one made the request can finish its

@@ -101,6 +101,10 @@ namespace Android.App
             Application?.Dispatch(c => c.OnActivityCreated(this, savedInstanceState));
         }
 
+        protected virtual void OnDestroy()
+        {
+        }
+
         public virtual void Finish()
         {
             IsFinishing = true;
