@@ -169,9 +169,8 @@ namespace AuditManager.Models.Tables
         {
             IdAudit = e.IdAudit;
             IdRispostaGuid = e.IdRispostaGuid;
-            // This goes through the decoding setter, so already-decoded text is decoded a second
-            // time.
-            Testo = e.Testo;
+            // Assigns the backing field directly, so already-decoded text is copied as is.
+            testo = e.testo;
             IdRisposteDettaglioMacroAttributo1 = e.IdRisposteDettaglioMacroAttributo1;
             IdRisposteDettaglioMacroAttributo2 = e.IdRisposteDettaglioMacroAttributo2;
             IdRisposteDettaglioMacroAttributo3 = e.IdRisposteDettaglioMacroAttributo3;
@@ -183,7 +182,7 @@ namespace AuditManager.Models.Tables
             IdRisposteDettaglioAttributo4 = e.IdRisposteDettaglioAttributo4;
             IdRisposteDettaglioAttributo5 = e.IdRisposteDettaglioAttributo5;
             IdStatoNC = e.IdStatoNC;
-            Nota = e.Nota;
+            nota = e.nota;
             DataPrevistaRisoluzione = e.DataPrevistaRisoluzione;
             IdUtenteModifica = e.IdUtenteModifica;
             DataModifica = e.DataModifica;
@@ -194,7 +193,7 @@ namespace AuditManager.Models.Tables
             CoordinataY = e.CoordinataY;
             NomeMappa = e.NomeMappa;
             IsMappata = e.IsMappata;
-            TestoTradotto = e.TestoTradotto;
+            testoTradotto = e.testoTradotto;
             // Assigns the backing field directly, so this value is copied as is and does not pass
             // through the decoding setter.
             noteTradotte = e.noteTradotte;
