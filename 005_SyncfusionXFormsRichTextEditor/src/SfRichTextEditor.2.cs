@@ -167,6 +167,7 @@ namespace Syncfusion.XForms.RichTextEditor
         {
             this.ClearValue(ToolbarItemsProperty);
             this.Children.Clear();
+            prevGroupName = string.Empty;
             ToolbarItems = new SfToolbarItemCollection();
             ToolbarItems.CollectionChanged += OnItemsChanged;
         }
@@ -243,7 +244,10 @@ namespace Syncfusion.XForms.RichTextEditor
                 }
             }
             else if (e.Action == System.Collections.Specialized.NotifyCollectionChangedAction.Reset)
+            {
                 this.Children.Clear();
+                prevGroupName = string.Empty;
+            }
         }
         #endregion
 
