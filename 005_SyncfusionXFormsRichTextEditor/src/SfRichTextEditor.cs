@@ -850,7 +850,7 @@ namespace Syncfusion.XForms.RichTextEditor
         protected override void OnPropertyChanged([CallerMemberName] string propertyName = null)
         {
             base.OnPropertyChanged(propertyName);
-            // When the flow direction changes, the toolbar is rebuilt with all options and the sub
+            // When the flow direction changes, the toolbar is rebuilt from ToolbarOptions and the sub
             // toolbar is emptied. The native view is then told whether right-to-left is in effect.
             // Nothing happens while the toolbar has no items yet.
             if(propertyName == FlowDirectionProperty.PropertyName)
@@ -859,7 +859,7 @@ namespace Syncfusion.XForms.RichTextEditor
                 if (this.Toolbar.ToolbarItems.Count > 0)
                 {
                     this.Toolbar.ToolbarItems.Clear();
-                    ToolbarHelper.InitializeParentToolbar(Syncfusion.XForms.RichTextEditor.ToolbarOptions.All, this.Toolbar);
+                    ToolbarHelper.InitializeParentToolbar(this.ToolbarOptions, this.Toolbar);
                     this.toolbarContainer.SubToolbar.ToolbarItems.Clear();
 
                     if (this.EffectiveFlowDirection == Xamarin.Forms.EffectiveFlowDirection.RightToLeft)
