@@ -58,13 +58,18 @@ namespace Syncfusion.XForms.RichTextEditor
             if (color != null && color.Contains("rgb"))
             {
                 color = color.Replace(" ", "");
+                color = color.Replace("rgba", "");
                 color = color.Replace("rgb", "");
                 color = color.Replace("(", "");
                 color = color.Replace(")", "");
                 // Each part must parse as an int, or int.Parse throws. Fewer than three parts
-                // throws IndexOutOfRange, and FromArgb throws for values outside 0 to 255. An
-                // "rgba" value leaves "a" in the text, so parsing fails.
-                var c = color.Split(',').Select(item => int.Parse(item)).ToArray();
+                // throws IndexOutOfRange, and FromArgb throws for values outside 0 to 255. The
+                // alpha part of an "rgba" value is ignored, except that a fully transparent one
+                // means no colour, like a missing value.
+                var parts = color.Split(',');
+                if (parts.Length > 3 && double.Parse(parts[3], System.Globalization.CultureInfo.InvariantCulture) == 0)
+                    return string.Empty;
+                var c = parts.Take(3).Select(item => int.Parse(item)).ToArray();
                 var m = System.Drawing.Color.FromArgb(c[0], c[1], c[2]);
                 string htmlColor = m.R.ToString("X2") + m.G.ToString("X2") + m.B.ToString("X2");
                 // "333333" is mapped to empty, just like a value that is missing.
