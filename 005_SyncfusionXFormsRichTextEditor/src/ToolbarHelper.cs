@@ -425,8 +425,8 @@ namespace Syncfusion.XForms.RichTextEditor
 
         private void EditHyperlinkButton_Clicked(object sender, EventArgs e)
         {
-            // The literal "UPDATE" contains no "INSERT", so InsertHyperlink will edit rather than
-            // insert.
+            // The literal "UPDATE" differs from the Insert label, so InsertHyperlink will edit
+            // rather than insert.
             this.HyperlinkLayout.PopupView.HeaderTitle = "Edit Link";
             this.HyperlinkLayout.PopupView.DeclineButtonText = "UPDATE";
             this.HyperLinkUrlEntry.Text = this.richTextEditor.URLString;
@@ -1883,7 +1883,7 @@ namespace Syncfusion.XForms.RichTextEditor
         /// </summary>
         private void UpdateHyperlinkToolbar(bool createlink)
         {
-            if (createlink)
+            if (createlink && this.HyperLinkTextEntry != null)
             {
                 this.HyperLinkTextEntry.Text = this.richTextEditor.TitleText;
                 this.HyperLinkUrlEntry.Text = this.richTextEditor.URLString;
@@ -2267,10 +2267,10 @@ namespace Syncfusion.XForms.RichTextEditor
 
         internal void InsertHyperlink()
         {
-            // Insert versus edit is decided by the decline button's label. Only a label containing
-            // the upper-case "INSERT" inserts; any other label, such as "UPDATE" from
+            // Insert versus edit is decided by the decline button's label. Only the localized
+            // Insert label inserts; any other label, such as "UPDATE" from
             // EditHyperlinkButton_Clicked, edits the existing link.
-            if (this.HyperlinkLayout.PopupView.DeclineButtonText.Contains("INSERT"))
+            if (this.HyperlinkLayout.PopupView.DeclineButtonText == RichTextEditorResourceManager.Insert)
             {
                 this.richTextEditor.InsertHyperlink(this.HyperLinkUrlEntry.Text, this.HyperLinkTextEntry.Text);
             }
