@@ -19,7 +19,7 @@ namespace Syncfusion.XForms.Android.RichTextEditor
             if (nativeObject != null)
             {
                 var webView = nativeObject as global::Android.Webkit.WebView;
-                webView.EvaluateJavascript("javascript: load('" + data + "')", null);
+                webView.EvaluateJavascript("javascript: load('" + EscapeJavaScriptString(data) + "')", null);
             }
         }
 
@@ -161,7 +161,7 @@ namespace Syncfusion.XForms.Android.RichTextEditor
         public void PlaceHolder(object nativeObject, string data)
         {
             var webView = nativeObject as global::Android.Webkit.WebView;
-            webView.EvaluateJavascript("javascript: placeHolder('" + data + "')", null);
+            webView.EvaluateJavascript("javascript: placeHolder('" + EscapeJavaScriptString(data) + "')", null);
         }
 
         [SecuritySafeCritical]
@@ -199,7 +199,7 @@ namespace Syncfusion.XForms.Android.RichTextEditor
             webView.EvaluateJavascript("javascript: editHyperlink('" + EscapeJavaScriptString(url) + "','" + EscapeJavaScriptString(text) + "')", null);
         }
 
-        private static string EscapeJavaScriptString(string value)
+        internal static string EscapeJavaScriptString(string value)
         {
             if (string.IsNullOrEmpty(value))
             {

@@ -80,10 +80,11 @@ namespace Android.Webkit
 
         public void EvaluateJavascript(string script, IValueCallback resultCallback)
         {
-            var load = Regex.Match(script, @"^javascript:\s*load\('([^'\\]*)'\)$");
+            // The argument is a quoted script string: its escapes (\' \\ \n \uXXXX) are read back.
+            var load = Regex.Match(script, @"^javascript:\s*load\('((?:[^'\\]|\\.)*)'\)$");
             if (load.Success && JavascriptInterfaces.TryGetValue("jsBridge", out var bridge))
             {
-                var html = load.Groups[1].Value;
+                var html = Regex.Unescape(load.Groups[1].Value);
                 var text = WebUtility.HtmlDecode(Regex.Replace(Regex.Replace(html, @"<br\s*/?>|</p>\s*<p>", "\n"), "<[^>]*>", ""));
                 Looper.MainLooper.Post(() =>
                 {

@@ -223,7 +223,7 @@ namespace AuditManager.Tests
             Walk.Questions(app, 101, 0);
             var page = Walk.Attach<AddEvidenzaPage>(1, R.StringAddEvidenza);
             var editor = Walk.Find<SfRichTextEditor>(page);
-            foreach (var (text, html) in new[] { ("a\r\nb", "<p>a<br>b</p>"), ("a\n\rb", "<p>a<br><br>b</p>"), ("a\\nb", "<p>a<br>b</p>"), ("ab", "ab"), ("", "") })
+            foreach (var (text, html) in new[] { ("a\r\nb", "<p>a<br>b</p>"), ("a\n\rb", "<p>a<br><br>b</p>"), ("a\\nb", "<p>a<br>b</p>"), ("ab", "ab"), ("dell'estintore", "dell'estintore"), ("", "") })
             {
                 editor.Text = text;
                 AppHarness.RunUntil(() => editor.GetHtmlString() == html);
