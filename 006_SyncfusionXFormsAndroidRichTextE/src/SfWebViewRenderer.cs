@@ -51,6 +51,11 @@ namespace Syncfusion.XForms.Android.RichTextEditor
         [SecuritySafeCritical]
         protected override void OnElementChanged(ElementChangedEventArgs<SfRichTextEditorView> e)
         {
+            if (e.OldElement != null)
+            {
+                e.OldElement.SizeChanged -= FormWebView_SizeChanged;
+            }
+
             if (e.NewElement == null)
             {
                 return;
@@ -77,13 +82,18 @@ namespace Syncfusion.XForms.Android.RichTextEditor
             if (e.NewElement != null || e.OldElement != null)
             {
                 this.FormWebView.NativeObject = this.Control;
-                string text = new StreamReader(OpenResource(this.FormWebView.Uri)).ReadToEnd();
+                string text;
+                using (var reader = new StreamReader(OpenResource(this.FormWebView.Uri)))
+                {
+                    text = reader.ReadToEnd();
+                }
                 this.Control.Settings.JavaScriptEnabled = true;
                 this.Control.AddJavascriptInterface(new JSBridge(this), "jsBridge");
                 this.Control.LoadDataWithBaseURL("file:///android_asset/", text, "text/html", null, null);
                 this.Control.SetWebChromeClient((global::Android.Webkit.WebChromeClient)new WebClientExtenstion(this.FormWebView));
             }
 
+            this.FormWebView.SizeChanged -= FormWebView_SizeChanged;
             this.FormWebView.SizeChanged += FormWebView_SizeChanged;
         }
 
@@ -95,6 +105,11 @@ namespace Syncfusion.XForms.Android.RichTextEditor
         [SecuritySafeCritical]
         protected override void Dispose(bool disposing)
         {
+            if (this.FormWebView != null)
+            {
+                this.FormWebView.SizeChanged -= FormWebView_SizeChanged;
+            }
+
             base.Dispose(disposing);
             if (webView != null)
             {
@@ -281,11 +296,11 @@ namespace Syncfusion.XForms.Android.RichTextEditor
                 var hex = formWebView.SfRichTextEditor.GetHexString(color);
                 view.EvaluateJavascript("javascript: fitHeight('" + (int)(view.Height /
                     view.Resources.DisplayMetrics.Density) + "px')", null);
-                view.EvaluateJavascript("javascript: load('" + formWebView.SfRichTextEditor.
-                    FormatInputValue(formWebView.SfRichTextEditor.CurrentString) + "')", null);
+                view.EvaluateJavascript("javascript: load('" + SfRTEFormatter.EscapeJavaScriptString(formWebView.SfRichTextEditor.
+                    FormatInputValue(formWebView.SfRichTextEditor.CurrentString)) + "')", null);
                 view.EvaluateJavascript("javascript: setBackgroundColor('" + hex + "')", null);
-                view.EvaluateJavascript("javascript: placeHolder('" + formWebView.
-                    SfRichTextEditor.PlaceHolder + "')", null);
+                view.EvaluateJavascript("javascript: placeHolder('" + SfRTEFormatter.EscapeJavaScriptString(formWebView.
+                    SfRichTextEditor.PlaceHolder) + "')", null);
                 if (formWebView.SfRichTextEditor.EffectiveFlowDirection ==
                     EffectiveFlowDirection.RightToLeft)
                 {
