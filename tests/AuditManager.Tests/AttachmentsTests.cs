@@ -203,10 +203,18 @@ namespace AuditManager.Tests
             AppHarness.RunUntil(() => Walk.Current is AddMappaturaPage);
             var page = Walk.Current;
             var maps = (AddMappaturaViewModel)page.BindingContext;
+            var save = AppHarness.Descendants(page).OfType<Button>().First(b => b.Text == R.StringSave);
+            // Saving before a map is chosen, or after a touch on the canvas beside the picture, saves nothing.
+            Walk.Click(save);
             Walk.Find<Syncfusion.ListView.XForms.SfListView>(page).Tap(maps.ListaMappe.Single());
             var canvas = Walk.Find<SkiaSharp.Views.Forms.SKCanvasView>(page);
+            canvas.SendTouch(SkiaSharp.Views.Forms.SKTouchAction.Released, new SkiaSharp.SKPoint(1, 1));
+            Walk.Click(save);
+            Walk.Wait(1);
+            Assert.DoesNotContain(app.Db.Table<AuditRisposteDettaglio>().ToList(), n => n.IsMappata == true);
+            Assert.Same(page, Walk.Current);
             canvas.SendTouch(SkiaSharp.Views.Forms.SKTouchAction.Released, new SkiaSharp.SKPoint(canvas.CanvasSize.Width / 2, canvas.CanvasSize.Height / 2));
-            Walk.Click(AppHarness.Descendants(page).OfType<Button>().First(b => b.Text == R.StringSave));
+            Walk.Click(save);
             // Back past the NC page, to the questions.
             AppHarness.RunUntil(() => Walk.Current is QuestionarioPage);
 
@@ -232,6 +240,62 @@ namespace AuditManager.Tests
             AppHarness.RunUntil(() => HeadlessPlatform.Dialogs.LastOrDefault()?.Contains(R.StringMissingFieldsFormEvidenza) == true);
             Assert.Empty(app.Db.Table<AuditEvidenze>().Where(e => !e.Sincronizzato));
             Assert.Same(page, Walk.Current);
+        }
+
+        [Fact]
+        public void EditedEvidenceIsCopiedToTheLinkedQuestion()
+        {
+            var app = Walk.Home();
+            app.Db.Insert(new DomandeRelated { IdDomandaRelated = 1, IdDomandaFirst = 1, IdDomandaSecond = 2, Allegati = true });
+            var questions = Walk.Questions(app, 101, 0);
+            foreach (var q in new[] { 1, 2 })
+                app.Db.Insert(new AuditEvidenze { IdAudit = 101, IdEvidenza = Guid.NewGuid(), IdRispostaGuid = Walk.Question(q), Allegato = "Estintore scarico", Attivo = true, Scaricato = true });
+            questions.ListaAllegatiCommand.Execute(Walk.Question(1));
+            var list = (ListaAllegatiViewModel)Walk.Popup<PopupListaAllegatiPage>().BindingContext;
+            list.OpenAttachCommand.Execute(list.ListaAllegati.Single().IdAllegatoGuid);
+            AppHarness.RunUntil(() => Walk.Current is AddEvidenzaPage);
+            var page = Walk.Current;
+            var editor = Walk.Find<SfRichTextEditor>(page);
+            editor.Text = "Estintore ricaricato";
+            AppHarness.RunUntil(() => editor.GetHtmlString() == "Estintore ricaricato");
+            Walk.Tool(page, t => (t.IconImageSource as FileImageSource)?.File == "icon_save_big_light.png");
+            AppHarness.RunUntil(() => Walk.Current is QuestionarioPage);
+
+            Assert.Equal(new[] { "Estintore ricaricato", "Estintore ricaricato" }, app.Db.Table<AuditEvidenze>().ToList().Select(e => e.Allegato));
+        }
+
+        [Fact]
+        public void NcForOneOfSeveralAssigneesIsSaved()
+        {
+            var app = Walk.Home();
+            // Audit 103's type lets an NC be assigned to several people (attribute 4), on the plain NC page.
+            app.Db.Execute("UPDATE AuditTipiAudit SET TipoInCaricoA = ?, TipoInserimentoNC = ? WHERE IdAudit = ?", "M", 1, 103);
+            Walk.Questions(app, 103, 0);
+            var nc = Walk.NewNc(13, "Etichetta illeggibile");
+            var multi = nc.FindByName<Syncfusion.XForms.ComboBox.SfComboBox>("comboAttributi4Multi");
+            var chosen = ((System.Collections.IEnumerable)multi.DataSource).Cast<RisposteDettaglioAttributo>().First(a => a.DescRisposteDettaglioAttributo == "Controllo qualità");
+            multi.SelectedItem = chosen;
+            Walk.Click(AppHarness.Descendants(nc).OfType<Button>().First(b => b.Text == R.StringSave));
+            AppHarness.RunUntil(() => app.Db.Table<AuditRisposteDettaglio>().Count() == 1, 10);
+            Assert.Equal(chosen.IdRisposteDettaglioAttributo, app.Db.Table<AuditRisposteDettaglio>().Single().IdRisposteDettaglioAttributo4);
+        }
+
+        [Fact]
+        public void AfterAnNcWithEvidenceTheNextNcCannotEditThatEvidence()
+        {
+            var app = Walk.Home();
+            Walk.Questions(app, 103, 0);
+            ((QuestionarioViewModel)Walk.Current.BindingContext).AggiungiNCCommand.Execute(Walk.Question(13));
+            AppHarness.RunUntil(() => Walk.Current is DettaglioConEvidenzaPage p && p.BindingContext != null);
+            var nc = Walk.Current;
+            var model = (DettaglioConEvidenzaViewModel)nc.BindingContext;
+            Walk.Find<SfRichTextEditor>(nc).Text = "Etichette sbiadite";
+            nc.FindByName<Editor>("entry1").Text = "Etichetta illeggibile";
+            // Saved, then "another NC?" answered yes: the next NC shares the saved evidence, whose text stays read-only.
+            model.SaveDetailCommand.Execute("S");
+            AppHarness.RunUntil(() => HeadlessPlatform.Dialogs.LastOrDefault()?.Contains(R.StringNuovoDettaglioOK) == true);
+            Assert.Equal("Etichette sbiadite", app.Db.Table<AuditEvidenze>().Single().Allegato);
+            Assert.False(model.IsEnabledEvidenza);
         }
     }
 }

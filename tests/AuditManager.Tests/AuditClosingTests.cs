@@ -60,10 +60,13 @@ namespace AuditManager.Tests
             var row = app.Db.Table<AuditDomandeRisposte>().Where(r => r.IdRispostaGuid == answer.IdRispostaGuid);
             AppHarness.RunUntil(() => row.First().DaFirmare == true);
             Walk.Back<CategoriePage>();
+            // An NC text with more parts than the four fields shown, and a blank middle one.
+            app.Db.Execute("UPDATE AuditTipiAudit SET NrCampiTestoNc = ?, PlaceholderTestoNc = ? WHERE IdAudit = ?", 3, "Difetto|Azione|Nota|", 101);
+            app.Db.Insert(new AuditRisposteDettaglio { IdAudit = 101, IdRispostaGuid = answer.IdRispostaGuid, IdRispostaDettaglioGuid = Guid.NewGuid(), IdStatoNC = 1, Testo = "a||c|d|e|f", Attivo = true });
             Walk.Tool(Walk.Current, t => t.Text == R.StringConvalida);
             AppHarness.RunUntil(() => Walk.Current is ConvalidaPage);
             var page = (ConvalidaViewModel)Walk.Current.BindingContext;
-            Assert.Contains(page.ListaDomande, d => d.IdRispostaGuid == answer.IdRispostaGuid);
+            Assert.Equal("<b>Difetto</b>: a - <b>Azione</b>:  - <b>Nota</b>: c", page.ListaDomande.Single(d => d.IdRispostaGuid == answer.IdRispostaGuid).TestoCompleto);
             foreach (var slot in page.ListaFirmeDisponibili)
             {
                 slot.OpenSignCommand.Execute(slot.Posizione);

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Reflection;
 using System.Threading.Tasks;
 using AuditManager.Helpers;
+using AuditManager.Models.Sync;
 using AuditManager.Models.Tables;
 using AuditManager.Shared.Attributes;
 using SQLite;
@@ -68,6 +69,24 @@ namespace AuditManager.Tests
             Assert.NotEmpty(db.GetTableInfo("DomandeRelated"));
             Assert.Contains(db.GetTableInfo("AuditOreLavorate"), c => c.Name == "SecondiLavoro");
             Assert.Equal(1, db.ExecuteScalar<int>("SELECT COUNT(*) FROM sqlite_master WHERE name = ?", "ViewAuditTotaliRisposte"));
+
+            // A missing column whose name is part of another's (Sincronizzato, DataSincronizzato).
+            db.Execute("ALTER TABLE AuditOreLavorate DROP COLUMN Sincronizzato");
+            Assert.True(App.Database.CheckDatabaseStructure());
+            Assert.Contains(db.GetTableInfo("AuditOreLavorate"), c => c.Name == "Sincronizzato");
+        }
+
+        [Fact]
+        public void DownloadingAStoredAuditAgainReplacesItsRows()
+        {
+            TabellaJson Chain() => new TabellaJson
+            {
+                Audit = { new Audit { IdAudit = A, CodAudit = "A900" } },
+                AuditEvidenze = { new AuditEvidenze { IdAudit = A, IdRispostaGuid = q[0].IdRispostaGuid, Allegato = "e.txt", Sincronizzato = true } },
+            };
+            Assert.Equal(1, Wait(App.Database.InsertCatenaAudit(Chain(), true)));
+            Assert.Equal(1, Wait(App.Database.InsertCatenaAudit(Chain(), true)));
+            Assert.Equal(1, db.Table<AuditEvidenze>().Count(e => e.IdAudit == A));
         }
 
         [Fact]

@@ -439,7 +439,11 @@ namespace AuditManager.Tests
             GoBack(page);
             Assert.Equal("0", Row(app, 102, 1).Risposta);
 
-            Click(AppHarness.Descendants(OpenNc(page, 1, d.Testo)).OfType<Button>().First(b => b.Text == AppResources.StringCancellaDettaglio));
+            // The saved attribute 1 has lost its coded mapping: the NC opens with nothing selected.
+            db.Execute("DELETE FROM RisposteDettaglioAttributoCodificato WHERE IdRisposteDettaglioAttributo1 = ?", 12);
+            var reopened = OpenNc(page, 1, d.Testo);
+            Assert.Empty(((DettaglioCodificatoViewModel)reopened.BindingContext).SelectedAttributi);
+            Click(AppHarness.Descendants(reopened).OfType<Button>().First(b => b.Text == AppResources.StringCancellaDettaglio));
             Back(page);
             Assert.False(db.Table<AuditRisposteDettaglio>().Single().Attivo);
             Assert.Equal("1", Row(app, 102, 1).Risposta);

@@ -147,6 +147,9 @@ namespace AuditManager.Tests
             AppHarness.RunUntil(() => PopupNavigation.Instance.PopupStack.LastOrDefault() is PopupDetailMappaturaPage);
             var popup = PopupNavigation.Instance.PopupStack.Last();
             var view = AppHarness.Descendants(popup).OfType<SKCanvasView>().First();
+            // A touch before the popup has placed the map (it waits 500 ms) is ignored.
+            view.SendTouch(SKTouchAction.Released, new SKPoint(1, 1));
+            Assert.False(((AuditAllegati)popup.BindingContext).IsPointClicked);
 
             // The point is drawn in the NC's state colour where the map puts it on this canvas.
             var bitmap = SKBitmap.Decode(((AuditAllegati)popup.BindingContext).PathAllegato);
