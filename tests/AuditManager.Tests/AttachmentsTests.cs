@@ -222,6 +222,20 @@ namespace AuditManager.Tests
             Assert.Equal(("Uscita di emergenza ostruita", true, "pianta.png", 1), (row.Testo, row.IsMappata, row.NomeMappa, row.IdRisposteDettaglioAttributo1 > 0 ? 1 : 0));
             Assert.InRange(row.CoordinataX.Value, 0.01m, 1000m);
             Assert.InRange(row.CoordinataY.Value, 0.01m, 1000m);
+
+            // Once no map bears the name saved on the NC, its map page opens with no picture.
+            app.Db.Execute("UPDATE AuditRisposteDettaglio SET NomeMappa = ? WHERE PKID = ?", "vecchia.png", row.PKID);
+            ((QuestionarioViewModel)Walk.Current.BindingContext).ListaNCCommand.Execute(Walk.Question(1));
+            AppHarness.RunUntil(() => Walk.Current is ListaLavoriPage p && ((ListaLavoriViewModel)p.BindingContext).ListaDettagli.Count == 1);
+            ((ListaLavoriViewModel)Walk.Current.BindingContext).NavigateCommand.Execute(row.IdRispostaDettaglioGuid);
+            // The NC's attachments list its map first.
+            AppHarness.RunUntil(() => Walk.Current is DettaglioPage p && (p.BindingContext as DettaglioViewModel)?.ListaAllegati.Count > 0);
+            var edit = (DettaglioViewModel)Walk.Current.BindingContext;
+            edit.OpenAttachCommand.Execute(edit.ListaAllegati.Single(a => a.PKID == -1).IdAllegatoGuid);
+            AppHarness.RunUntil(() => Walk.Current is AddMappaturaPage p && p.BindingContext != null);
+            var reopened = (AddMappaturaViewModel)Walk.Current.BindingContext;
+            Assert.Null(reopened.MappaSelezionata);
+            Assert.Empty(reopened.ImmagineSelezionata);
         }
 
         [Fact]

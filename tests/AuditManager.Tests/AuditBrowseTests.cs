@@ -237,6 +237,8 @@ namespace AuditManager.Tests
         {
             var app = Start();
             app.Db.Insert(new AuditAllegati { IdAudit = 101, IdAuditAllegati = 3, PathAllegato = "Allegati/Documenti/istruzioni.txt", NomeAllegato = "verbale.txt", TipoDocumento = "Documento", Attivo = true });
+            // A map whose name has no extension is listed under its whole name.
+            app.Db.Insert(new AuditAllegati { IdAudit = 101, IdAuditAllegati = 4, PathAllegato = "Allegati/Mappe/pianta.png", NomeAllegato = "planimetria", TipoDocumento = "Mappa", Ordine = 3, Attivo = true });
             Open<CategoriePage>(101);
             Toolbar(AppResources.StringDettaglioAudit);
             AppHarness.RunUntil(() => HeadlessPlatform.CurrentPage is AuditDetailPage);
@@ -247,7 +249,7 @@ namespace AuditManager.Tests
             var people = (SfListView)tabs.Items[3].Content;
             Assert.Contains("Giulia Verdi", Texts(people.CreateRowView(people.DataSource.DisplayItems.Single())));
             var maps = (SfListView)tabs.Items[2].Content;
-            Assert.Equal("pianta ( 0 )", Texts(maps.CreateRowView(maps.DataSource.DisplayItems.Single())).Single());
+            Assert.Equal(new[] { "pianta ( 0 )", "planimetria ( 0 )" }, maps.DataSource.DisplayItems.Cast<object>().Select(m => Texts(maps.CreateRowView(m)).Single()));
 
             // An attachment is downloaded on its first tap and handed to the viewer.
             var files = (SfListView)tabs.Items[1].Content;

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using AuditManager.Models.Tables;
@@ -123,10 +124,22 @@ namespace AuditManager.Tests
         {
             var app = Walk.Home();
             Walk.Audit(app, 101);
-            Complete();
-            AppHarness.RunUntil(() => Walk.Current is CompletaAuditPage);
+            // Where month names are shorter than three letters ("3月"), the page still opens with
+            // the proposed date: the audit's start plus its reason's 90 days.
+            var culture = CultureInfo.CurrentCulture;
+            try
+            {
+                CultureInfo.CurrentCulture = new CultureInfo("ja-JP");
+                Complete();
+                AppHarness.RunUntil(() => Walk.Current is CompletaAuditPage);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
             var page = Walk.Current;
             var form = (CompletaAuditViewModel)page.BindingContext;
+            Assert.Contains("14/03/2027", AuditBrowseTests.Texts(page));
             var save = AppHarness.Descendants(page).OfType<Button>().Last();
             Walk.Click(save);
             AppHarness.RunUntil(() => form.OutputMessage == R.StringMessaggioAllegatiObbligatori);
