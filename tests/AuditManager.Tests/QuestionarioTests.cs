@@ -145,7 +145,10 @@ namespace AuditManager.Tests
             AppHarness.RunUntil(() => HeadlessPlatform.Dialogs.LastOrDefault()?.Contains(AppResources.StringAlertNcMancanti) == true);
             Assert.Same(page, HeadlessPlatform.CurrentPage);
 
+            db.Execute("UPDATE AuditDomandeRisposte SET NrCampiNote = ?, PlaceholderNote = ?, TipoCampiNote = ? WHERE IdAudit = ? AND IdDomanda = ?", 2, "|Azioni suggerite|", "T|T|", 101, 6);
             page = Open(101, 2);
+            // An empty placeholder keeps its field, so the second one is labelled by its own.
+            Assert.EndsWith(" - <strong>Azioni suggerite</strong>: </p>", In<HtmlLabel>(page, 6, l => ((View)l.Parent).GestureRecognizers.Count > 0).Text);
             var combo = In<SfComboBox>(page, 6);
             combo.SelectedItem = ((System.Collections.IList)combo.DataSource)[1];
             AppHarness.RunUntil(() => Row(app, 101, 6).Risposta == "Danneggiata");
@@ -168,6 +171,32 @@ namespace AuditManager.Tests
             Open(101, 3);
             page = Open(101, 1);
             Assert.Equal(new object[] { "20", "Mar", "2026" }, ((ViewAuditDomandeRisposte)In<AuditManager.Controls.CustomDatePicker>(page, 4).BindingContext).RispostaAsDate);
+        }
+
+        [Fact]
+        public void DatePickerUnderFrenchRebuildsTheDaysAndStoresTheDate()
+        {
+            var culture = System.Globalization.CultureInfo.CurrentCulture;
+            System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("fr-FR");
+            try
+            {
+                var app = Home();
+                var page = Open(101, 1);
+                var picker = In<AuditManager.Controls.CustomDatePicker>(page, 4);
+                Click(In<ImageButton>(page, 4, b => b.Parent == picker.Parent));
+                AppHarness.RunUntil(() => picker.IsOpen);
+                var months = (System.Collections.IList)picker.Date[1];
+                AppHarness.Ui(() => picker.SelectedItem = new System.Collections.ObjectModel.ObservableCollection<object> { "31", months[0], "2026" });
+                AppHarness.Ui(() => picker.SelectedItem = new System.Collections.ObjectModel.ObservableCollection<object> { "31", months[1], "2026" });
+                Assert.Equal((28, "28"), (((System.Collections.IList)picker.Date[0]).Count, ((System.Collections.IList)picker.SelectedItem)[0]));
+                // "avr" is no month name DateTime.Parse knows (it falls back to English ones, so "mar" would pass).
+                PickDate(picker, "20", 4);
+                AppHarness.RunUntil(() => Row(app, 101, 4).Risposta == "20/04/2026");
+            }
+            finally
+            {
+                System.Globalization.CultureInfo.CurrentCulture = culture;
+            }
         }
 
         // Taps the question's action icon, then the entry of the actions popup (PopupOperazioniPage).
@@ -520,6 +549,16 @@ namespace AuditManager.Tests
             Click(In<Button>(page, 2, b => b.Text == "OK"));
             AppHarness.RunUntil(() => !In<Grid>(page, 12).IsVisible);
             AppHarness.RunUntil(() => Row(app, 101, 12).Risposta == null);
+
+            // A multi-choice answer shows the follow-up of each chosen value and selects whole values only.
+            db.Execute("UPDATE AuditDomandeRisposte SET Valori = ?, Risposta = ? WHERE IdAudit = ? AND IdDomanda = ?", "A;BA;C;", "BA;C;", 101, 7);
+            db.Insert(new AuditDomandeRisposte { IdAudit = 101, IdDomanda = 16, IdTipoDomanda = 3, IdCategoria = 2, Testo = "Dettagli", NrCampiNote = 1, PlaceholderNote = "Note...|", TipoCampiNote = "T|", IdDomandaParent = 7, ValoreDomandaParent = "C", IdRispostaGuid = Guid.NewGuid(), Attivo = true, Risposta = "x" });
+            page = Open(101, 2);
+            Assert.True(In<Grid>(page, 16).IsVisible);
+            Assert.Equal(new[] { "BA", "C" }, ((System.Collections.IEnumerable)In<SfComboBox>(page, 7).SelectedItem).Cast<ValoriComboboxDomanda>().Select(v => v.Testo));
+            Op(page, 7, AppResources.StringAzzeraRisposta);
+            AppHarness.RunUntil(() => !In<Grid>(page, 16).IsVisible);
+            Assert.Null(Row(app, 101, 16).Risposta);
         }
     }
 }
