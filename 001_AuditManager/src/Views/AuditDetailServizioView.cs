@@ -3,7 +3,7 @@ using Xamarin.Forms.Xaml;
 
 namespace AuditManager.Views
 {
-    // Card of the services tab of AuditDetailPage (an AuditServizi); its XAML is AuditDetailPage.2.xaml.
+    // Card of the services tab of AuditDetailPage (an AuditServizi); its XAML is AuditDetailServizioView.xaml.
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class AuditDetailServizioView : ContentView
     {

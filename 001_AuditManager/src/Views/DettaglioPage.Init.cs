@@ -1,6 +1,6 @@
 using Xamarin.Forms.Xaml;
 
-// DettaglioPage.3 already declares the page's named fields and loads DettaglioPage.xaml in
+// DettaglioPage.NamedElements already declares the page's named fields and loads DettaglioPage.xaml in
 // __InitComponentRuntime, so the XAML is kept out of XamlG (the csproj removes it from its inputs)
 // and this names its resource for the type, as XamlG would; XamlC then compiles it.
 [assembly: XamlResourceId("AuditManager.src.Views.DettaglioPage.xaml", "src/Views/DettaglioPage.xaml", typeof(AuditManager.Views.DettaglioPage))]

@@ -156,7 +156,7 @@ namespace AuditManager.Views
             categoryPage = this;
             Content = pageLayout;
 
-            // ConvalidaPage.6's row template finds the list by name, as in a XAML name scope.
+            // ConvalidaPage.DettaglioTemplate's row template finds the list by name, as in a XAML name scope.
             INameScope names = new NameScope();
             NameScope.SetNameScope(this, names);
             names.RegisterName(nameof(listView), listView);
