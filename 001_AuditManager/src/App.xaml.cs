@@ -45,8 +45,8 @@ namespace AuditManager
         /// </summary>
         private static SQLiteDatabase database;
         private static ObservableCollection<ValoriRisposta> listaValoriRisposte;
-        private static TimeSpan innerTimeSpan;
-        private static TimeSpan outerTimeSpan;
+        private static TimeSpan timeSpan;
+        private static TimeSpan timeSpanInner;
 
         public static SQLiteDatabase Database
         {
@@ -79,12 +79,8 @@ namespace AuditManager
             }
         }
 
-        /// <summary>
-        /// TimeSpan reads and writes innerTimeSpan while TimeSpanInner uses outerTimeSpan; the
-        /// pairing is by field, not by name.
-        /// </summary>
-        public static TimeSpan TimeSpan { get => innerTimeSpan; set => innerTimeSpan = value; }
-        public static TimeSpan TimeSpanInner { get => outerTimeSpan; set => outerTimeSpan = value; }
+        public static TimeSpan TimeSpan { get => timeSpan; set => timeSpan = value; }
+        public static TimeSpan TimeSpanInner { get => timeSpanInner; set => timeSpanInner = value; }
         #endregion
 
         #region PROPERTIES SELEZIONI

@@ -25,7 +25,7 @@ namespace AuditManager.Views
 {
     public partial class AuditDetailPage : BasePage
     {
-        private sealed partial class au {
+        private sealed partial class PersonaTemplate {
             /// <summary>
             /// Builds one person card in code: a framed round photo on the left, then name, role
             /// and the optional phone, mail and message lines stacked on the right.

@@ -24,7 +24,7 @@ namespace AuditManager.Views
             this.Parametro = parametro;
             InitializeComponent();
             listViewMappe.ItemTemplate = LoadDataTemplate();
-            listViewPersone.ItemTemplate = new DataTemplate(new au().LoadDataTemplate);
+            listViewPersone.ItemTemplate = new DataTemplate(new PersonaTemplate().LoadDataTemplate);
         }
 
         protected override void OnAppearing()

@@ -5,7 +5,7 @@ namespace AuditManager.Views {
 
     public partial class QuestionarioPage : BasePage {
 
-        private sealed partial class fx {
+        private sealed partial class AttachButtonTemplate {
             internal object[] parentValues;
 
             /// <summary>

@@ -49,7 +49,7 @@ namespace AuditManager.Droid.Helpers
                         // the link is closed.
                         Thread.Sleep(1000);
 
-                        var battheb = bufferedReader.Ready();
+                        bufferedReader.Ready();
                         bufferedReader.Skip(0);
                         bufferedReader.Close();
                         bufferedWriter.Close();
