@@ -321,7 +321,7 @@ namespace AuditManager.Data
 		/// </summary>
 		public bool VerificaFlagMultimediale(int idAudit, int idCategoria)
 		{
-			if (GetAudit(idAudit).IdStato == 4)
+			if (GetAudit(idAudit).IdStato == (int)StatoAudit.Completato)
 				return true;
 
 			var valoriRispostaMultimedia = GetParametroGlobale(Constants.ConstRisposteAttachReq);
@@ -348,7 +348,7 @@ namespace AuditManager.Data
 		/// </summary>
 		public bool VerificaRisposteNC(int idAudit, int idCategoria)
 		{
-			if (GetAudit(idAudit).IdStato == 4)
+			if (GetAudit(idAudit).IdStato == (int)StatoAudit.Completato)
 				return true;
 
 			string Strsql = "SELECT a.* FROM AuditDomandeRisposte a WHERE IdAudit = ? AND IdCategoria = ? " +

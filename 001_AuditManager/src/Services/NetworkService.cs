@@ -770,8 +770,8 @@ namespace AuditManager.Services
 				};
 
 				// Se ci sono allegati o firme risposta da inviare 
-				if (listaAllegati.Count > 0 || listaRisposteFirme.Count > 0 || listaAudit.Where (w => w.IdStato == 4).Count () > 0) {
-					var temp = await UploadFiles (listaAllegati, listaRisposteFirme, listaAudit.Where (w => w.IdStato == 4).ToList ());
+				if (listaAllegati.Count > 0 || listaRisposteFirme.Count > 0 || listaAudit.Where (w => w.IdStato == (int)StatoAudit.Completato).Count () > 0) {
+					var temp = await UploadFiles (listaAllegati, listaRisposteFirme, listaAudit.Where (w => w.IdStato == (int)StatoAudit.Completato).ToList ());
 					resultUploadAllegati = temp.ResultUploadAllegati;
 					resultUploadRisposteFirme = temp.ResultUploadRisposteFirme;
 					resultUploadAuditFirmati = temp.ResultUploadAuditFirmati;

@@ -255,7 +255,7 @@ namespace AuditManager.ViewModels
         {
             // Editing is allowed only while the audit state is below 4 and the category is not
             // read-only.
-            IsEnabled = (Audit.IdStato < 4 && !Categoria.Readonly);
+            IsEnabled = (Audit.IdStato < (int)StatoAudit.Completato && !Categoria.Readonly);
             AllegatoPrincipaleVisible = false;
             AddAuditVisible = false;
             SearchVisible = false;
@@ -481,7 +481,7 @@ namespace AuditManager.ViewModels
                     {
                         // The state change and signature reset come after a successful save, so a
                         // failed save leaves both unchanged.
-                        await FunctionsHelper.UpdateStatoAudit(Audit, 3);
+                        await FunctionsHelper.UpdateStatoAudit(Audit, (int)StatoAudit.Lavorazione);
                         await App.Database.UpdateSignaturesAsync(Domanda.IdRispostaGuid, false);
                         MessagingCenter.Send(this, Messages.GoBack.ToString());
                     }

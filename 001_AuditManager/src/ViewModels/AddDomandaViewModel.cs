@@ -606,7 +606,7 @@ namespace AuditManager.ViewModels
                 {
                     // The audit status is updated only after the row is stored. IsDirty then tells
                     // the caller that a question was added.
-                    await FunctionsHelper.UpdateStatoAudit(audit, 3);
+                    await FunctionsHelper.UpdateStatoAudit(audit, (int)Models.StatoAudit.Lavorazione);
 
                     // The success message is two resource strings joined by a newline.
                     this.OutputMessage = AuditManager.Resx.AppResources.StringMessaggioNuovoQuesito + System.Environment.NewLine + AuditManager.Resx.AppResources.StringMessaggioChiusura;

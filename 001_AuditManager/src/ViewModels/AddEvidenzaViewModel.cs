@@ -144,7 +144,7 @@ namespace AuditManager.ViewModels
         #region "Metodi"
         public void SetVisibilities()
         {
-            IsEnabled = (Audit.IdStato < 4 && !Categoria.Readonly);
+            IsEnabled = (Audit.IdStato < (int)StatoAudit.Completato && !Categoria.Readonly);
             AllegatoPrincipaleVisible = false;
             AddAuditVisible = false;
             SearchVisible = false;
@@ -264,7 +264,7 @@ namespace AuditManager.ViewModels
                     // navigation, ends the operation and re-enables the screen.
                     if (insertedRows > 0)
                     {
-                        await FunctionsHelper.UpdateStatoAudit(Audit, 3);
+                        await FunctionsHelper.UpdateStatoAudit(Audit, (int)StatoAudit.Lavorazione);
                         await App.Database.UpdateSignaturesAsync(Domanda.IdRispostaGuid, false);
                         MessagingCenter.Send(this, Messages.GoBack.ToString());
                     }

@@ -223,7 +223,7 @@ namespace AuditManager.ViewModels
         /// </summary>
         public void SetVisibilities()
         {
-            IsEnabled = Audit.IdStato < 4 && !Categoria.Readonly;
+            IsEnabled = Audit.IdStato < (int)StatoAudit.Completato && !Categoria.Readonly;
 
             AllegatoPrincipaleVisible = false;
             AddAuditVisible = false;
@@ -332,7 +332,7 @@ namespace AuditManager.ViewModels
                 {
                     // The audit is set to state 3 and the answer's signatures are cleared, because
                     // the evidence changed.
-                    await FunctionsHelper.UpdateStatoAudit(Audit, 3);
+                    await FunctionsHelper.UpdateStatoAudit(Audit, (int)StatoAudit.Lavorazione);
                     await App.Database.UpdateSignaturesAsync(Domanda.IdRispostaGuid, false);
                     MessagingCenter.Send(this, Models.Messages.GoBack.ToString());
                 }

@@ -194,7 +194,7 @@ namespace AuditManager.ViewModels
 
         public void SetVisibilities()
         {
-            IsEnabled = Audit.IdStato < 4 && !Categoria.Readonly;
+            IsEnabled = Audit.IdStato < (int)StatoAudit.Completato && !Categoria.Readonly;
             
             AllegatoPrincipaleVisible = false;
             AddAuditVisible = false;
@@ -255,7 +255,7 @@ namespace AuditManager.ViewModels
                 // chooses to add another attachment of the same type, of another type, or go back.
                 if (insertedRows > 0)
                 {
-                    await FunctionsHelper.UpdateStatoAudit(Audit, 3);
+                    await FunctionsHelper.UpdateStatoAudit(Audit, (int)StatoAudit.Lavorazione);
                     await App.Database.UpdateSignaturesAsync(Domanda.IdRispostaGuid, false);
                     ConfirmModel d = new ConfirmModel
                     {

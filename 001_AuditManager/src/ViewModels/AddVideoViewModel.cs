@@ -163,7 +163,7 @@ namespace AuditManager.ViewModels
         {
             // Editing is allowed only while the audit state is below 4 and the category is not
             // read-only.
-            IsEnabled = Audit.IdStato < 4 && !Categoria.Readonly;
+            IsEnabled = Audit.IdStato < (int)StatoAudit.Completato && !Categoria.Readonly;
             AllegatoPrincipaleVisible = false;
             AddAuditVisible = false;
             SearchVisible = false;
@@ -211,7 +211,7 @@ namespace AuditManager.ViewModels
         {
             IsRecordEnabled = true;
             IsPlayEnabled = true;
-            IsEnabled = Audit.IdStato < 4 && !Categoria.Readonly;
+            IsEnabled = Audit.IdStato < (int)StatoAudit.Completato && !Categoria.Readonly;
         }
 
         /// <summary>
@@ -252,7 +252,7 @@ namespace AuditManager.ViewModels
                 {
                     // State 3 is the value this screen writes once an attachment is filed; the
                     // caller-side check treats 4 and above as closed.
-                    await FunctionsHelper.UpdateStatoAudit(Audit, 3);
+                    await FunctionsHelper.UpdateStatoAudit(Audit, (int)StatoAudit.Lavorazione);
                     // Adding an attachment resets the signatures stored for this answer.
                     await App.Database.UpdateSignaturesAsync(Domanda.IdRispostaGuid, false);
                     MessagingCenter.Send(this, Models.Messages.GoBack.ToString());

@@ -308,7 +308,7 @@ namespace AuditManager.ViewModels
         {
             // Completion is offered only while the audit state is below 4, the same limit used for
             // editing.
-            IsEnabled = Audit.IdStato < 4;
+            IsEnabled = Audit.IdStato < (int)StatoAudit.Completato;
             // The user's rights for the audit first (indicators, completion); the flags below override the rest.
             SetVisibilities(Audit.IdAudit);
             AddAuditVisible = false;

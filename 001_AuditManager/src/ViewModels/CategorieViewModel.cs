@@ -439,7 +439,7 @@ namespace AuditManager.ViewModels
         public void SetVisibilities()
         {
             // Editing is enabled only while the audit state is below 4.
-            IsEnabled = Audit.IdStato < 4;
+            IsEnabled = Audit.IdStato < (int)StatoAudit.Completato;
             SetVisibilities(Audit.IdAudit);
             AddAuditVisible = false;
             SearchVisible = false;

@@ -103,7 +103,7 @@ namespace AuditManager.ViewModels
         public void SetVisibilities()
         {
             // Editing is enabled only while the audit's IdStato is below 4.
-            IsEnabled = Audit.IdStato < 4;
+            IsEnabled = Audit.IdStato < (int)StatoAudit.Completato;
 
             SetVisibilities(Audit.IdAudit);
 

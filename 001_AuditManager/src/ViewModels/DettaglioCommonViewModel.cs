@@ -1241,7 +1241,7 @@ namespace AuditManager.ViewModels
         {
             // Editing is allowed only while the audit state is below 4 and the category is not
             // read-only.
-            IsEnabled = Audit.IdStato < 4 && !Categoria.Readonly;
+            IsEnabled = Audit.IdStato < (int)StatoAudit.Completato && !Categoria.Readonly;
             SetVisibilities(Audit.IdAudit);
 
             if (Dettaglio != null && Dettaglio.Count() > 0)
@@ -1540,7 +1540,7 @@ namespace AuditManager.ViewModels
         {
             // The audit state is set to 3 before any question logic runs, so it changes even when
             // the question itself is left untouched.
-            await FunctionsHelper.UpdateStatoAudit(Audit, 3);
+            await FunctionsHelper.UpdateStatoAudit(Audit, (int)StatoAudit.Lavorazione);
             var dom = this.Domanda;
             var aggiornaDomanda = false;
 

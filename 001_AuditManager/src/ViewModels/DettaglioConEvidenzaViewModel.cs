@@ -657,7 +657,7 @@ namespace AuditManager.ViewModels
                 var savedRows = await AttachHelper.SaveFileFromFilesystem(Audit.IdAudit, Domanda.IdRispostaGuid, DettagliInseriti);
                 if (savedRows > 0)
                 {
-                    await FunctionsHelper.UpdateStatoAudit(Audit, 3);
+                    await FunctionsHelper.UpdateStatoAudit(Audit, (int)StatoAudit.Lavorazione);
                     await App.Database.UpdateSignaturesAsync(Domanda.IdRispostaGuid);
                 }
                 MessagingCenter.Send(this, Messages.OperationFinished.ToString(), savedRows > 0);
@@ -841,7 +841,7 @@ namespace AuditManager.ViewModels
                         
                             await DuplicazioneHelper.CercaDettagliDaDuplicare(DettaglioAperto.IdAudit, DettaglioAperto.IdRispostaDettaglioGuid, DettaglioAperto.IdRispostaGuid, "MOD_DETT");
 
-                            await FunctionsHelper.UpdateStatoAudit(Audit, 3);
+                            await FunctionsHelper.UpdateStatoAudit(Audit, (int)StatoAudit.Lavorazione);
                             await App.Database.UpdateSignaturesAsync(DettaglioAperto.IdRispostaGuid, false);
                             GetAllegati();
                         }
@@ -868,7 +868,7 @@ namespace AuditManager.ViewModels
                             await DuplicazioneHelper.CercaAllegatiDaDuplicare(allegato.IdAudit, allegato.IdAllegatoGuid, allegato.IdRispostaGuid, "CANC_ALL");
                         }
 
-                        await FunctionsHelper.UpdateStatoAudit(Audit, 3);
+                        await FunctionsHelper.UpdateStatoAudit(Audit, (int)StatoAudit.Lavorazione);
                         await App.Database.UpdateSignaturesAsync(Domanda.IdRispostaGuid, false);
                         GetAllegati();
                     }

@@ -236,7 +236,7 @@ namespace AuditManager.ViewModels
             // is not read-only: state 3 with Readonly false gives true, while state 4 or a missing
             // category gives false. On the detail path the caller's DoAction flag must also be
             // true.
-            IsEnabled = (Audit.IdStato < 4 && Categoria?.Readonly == false);
+            IsEnabled = (Audit.IdStato < (int)StatoAudit.Completato && Categoria?.Readonly == false);
             if (ParameterModel != null)
             {
                 IsEnabled = IsEnabled && ParameterModel.DoAction;
@@ -359,7 +359,7 @@ namespace AuditManager.ViewModels
                             App.Database.UpdateAuditRispostaDettaglio(Dettaglio);
 
                             await DuplicazioneHelper.CercaDettagliDaDuplicare(Dettaglio.IdAudit, Dettaglio.IdRispostaDettaglioGuid, Dettaglio.IdRispostaGuid, "MOD_DETT");
-                            await FunctionsHelper.UpdateStatoAudit(Audit, 3);
+                            await FunctionsHelper.UpdateStatoAudit(Audit, (int)StatoAudit.Lavorazione);
                             await App.Database.UpdateSignaturesAsync(Dettaglio.IdRispostaGuid,false);
                             if (Domanda != null)
                             {
@@ -398,7 +398,7 @@ namespace AuditManager.ViewModels
                                 auditAllegatiRisposta.IdRispostaGuid, "CANC_ALL");
                         }
 
-                        await FunctionsHelper.UpdateStatoAudit(Audit, 3);
+                        await FunctionsHelper.UpdateStatoAudit(Audit, (int)StatoAudit.Lavorazione);
                         await App.Database.UpdateSignaturesAsync(auditAllegatiRisposta.IdRispostaGuid,false);
                         if (Domanda != null)
                         {

@@ -205,11 +205,11 @@ namespace AuditManager.ViewModels
         {
             if (Categoria != null)
             {
-                IsEnabled = Audit.IdStato < 4 && !(Categoria.Readonly);
+                IsEnabled = Audit.IdStato < (int)StatoAudit.Completato && !(Categoria.Readonly);
             }
             else
             {
-                IsEnabled = Audit.IdStato < 4;
+                IsEnabled = Audit.IdStato < (int)StatoAudit.Completato;
             }
             SetVisibilities(Audit.IdAudit);
             AllegatoPrincipaleVisible = false;
@@ -1005,7 +1005,7 @@ namespace AuditManager.ViewModels
             int result = await AttachHelper.SaveFileFromFilesystem(Audit.IdAudit, domanda.IdRispostaGuid, new[] { DettaglioSelezionato });
             if (result > 0)
             {
-                await FunctionsHelper.UpdateStatoAudit(Audit, 3);
+                await FunctionsHelper.UpdateStatoAudit(Audit, (int)StatoAudit.Lavorazione);
                 await App.Database.UpdateSignaturesAsync(DettaglioSelezionato.IdRispostaGuid, false);
             }
             App.IndexDettaglio = (DettaglioSelezionato != null) ? ListaDettagli.IndexOf(DettaglioSelezionato) : 0;
@@ -1210,7 +1210,7 @@ namespace AuditManager.ViewModels
                         // details. The audit state and the signatures are updated after that, and
                         // finally the list is reloaded, so the marker entry disappears.
                         await DuplicazioneHelper.CercaDettagliDaDuplicare(DettaglioSelezionato.IdAudit, DettaglioSelezionato.IdRispostaDettaglioGuid, DettaglioSelezionato.IdRispostaGuid, "DEL_DETT");
-                        await FunctionsHelper.UpdateStatoAudit(Audit, 3);
+                        await FunctionsHelper.UpdateStatoAudit(Audit, (int)StatoAudit.Lavorazione);
                         await App.Database.UpdateSignaturesAsync(auditAllegatiRisposta.IdRispostaGuid, false);
                         GetDettagli();
                         FiltraDettagli();
@@ -1239,7 +1239,7 @@ namespace AuditManager.ViewModels
                         // After any deletion the audit state is set and the signatures of the
                         // answer are updated with false. The list is then rebuilt and the filter
                         // is reapplied, so counts and chips stay consistent.
-                        await FunctionsHelper.UpdateStatoAudit(Audit, 3);
+                        await FunctionsHelper.UpdateStatoAudit(Audit, (int)StatoAudit.Lavorazione);
                         await App.Database.UpdateSignaturesAsync(auditAllegatiRisposta.IdRispostaGuid, false);
                         GetDettagli();
                         FiltraDettagli();

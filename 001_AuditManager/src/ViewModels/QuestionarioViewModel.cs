@@ -303,7 +303,7 @@ namespace AuditManager.ViewModels
         /// </summary>
         public void SetVisibilities() 
         {
-            IsEnabled = (Audit.IdStato < 4) && !Categoria.Readonly;
+            IsEnabled = (Audit.IdStato < (int)StatoAudit.Completato) && !Categoria.Readonly;
             SetVisibilities(Audit.IdAudit);
             AddAuditVisible = false;
             AggiungiAllegatoMappaVisible = false;
