@@ -137,11 +137,19 @@ namespace AuditManager.Controls
         }
 
         /// <summary>
-        /// The date of a day, month key and year selection, the month found by its key.
+        /// The month number of a month key, the first month that has it.
+        /// </summary>
+        internal static int MonthOf(object key)
+        {
+            return Enumerable.Range(1, 12).First(m => MonthKey(m) == key.ToString());
+        }
+
+        /// <summary>
+        /// The date of a day, month key and year selection.
         /// </summary>
         internal static DateTime ToDate(object day, object month, object year)
         {
-            return new DateTime(int.Parse(year.ToString()), Enumerable.Range(1, 12).First(m => MonthKey(m) == month.ToString()), int.Parse(day.ToString()));
+            return new DateTime(int.Parse(year.ToString()), MonthOf(month), int.Parse(day.ToString()));
         }
 
         void CustomDatePicker_SelectionChanged(object sender, SelectionChangedEventArgs e)
@@ -181,9 +189,8 @@ namespace AuditManager.Controls
                     if (isChangedYearOrMonth)
                     {
                         ObservableCollection<object> NewDayList = new ObservableCollection<object>();
-                        // The month text is looked up in the Month column to get its
-                        // number.
-                        int month = this.Month.IndexOf((e.NewValue as System.Collections.IList)[1]) + 1;
+                        // The month text is looked up by its key to get its number.
+                        int month = MonthOf((e.NewValue as System.Collections.IList)[1]);
                         int year = int.Parse((e.NewValue as System.Collections.IList)[2].ToString());
                         for (int count = 1; count <= DateTime.DaysInMonth(year, month); count++)
                         {
