@@ -67,17 +67,19 @@ namespace AuditManager.Tests
         public void MeasurementStoresSamplesCreatesNcsAttachesTheReportAndUploadsTheSamples()
         {
             var app = Walk.Home("lbianchi", "bianchi2026");
+            // An attribute left unset on the process gives the NCs none.
+            app.Db.Execute("UPDATE Processi SET Attributo3 = NULL");
             var vm = Open(app, out var page);
             Assert.True(page.FindByName<View>("platformNotSupportedContent").IsVisible);
             Assert.False(page.FindByName<View>("content").IsVisible);
 
             Calibrate(app, vm);
-            Record(app, vm, "output.csv", "250 -50 100 1", "300 -40 100 2", "280 -60 100 3");
+            Record(app, vm, "output.csv", "250 -100 100 1", "300 -150 100 2", "280 -200 100 3");
             var config = File.ReadAllText(Path.Combine(Folder(app), "config.txt"));
             Assert.Contains("szSerDevNam=COM1", config);
             Assert.Contains("cRqSampsOnFil=20", config);
             Assert.Contains("fnCalib=0", config);
-            Assert.Equal(("2.77", "-0.50", true, true), (vm.RollMedio, vm.PitchMedio, vm.NcDaCreareRoll, vm.NcDaCrearePitch));
+            Assert.Equal(("2.77", "-1.50", true, true), (vm.RollMedio, vm.PitchMedio, vm.NcDaCreareRoll, vm.NcDaCrearePitch));
             Assert.False(File.Exists(Path.Combine(Folder(app), "output.csv")));
             Save(app, vm);
 
@@ -89,7 +91,7 @@ namespace AuditManager.Tests
             var ncs = app.Db.Table<AuditRisposteDettaglio>().Where(n => n.IdRispostaGuid == q11).ToList();
             Assert.Equal(new[] { "R", "P" }, ncs.Select(n => n.TypeRP));
             Assert.StartsWith("Rollio a destra fuori soglia: 2.76", ncs[0].Testo);
-            Assert.Equal("Beccheggio a poppa fuori soglia: -0.5", ncs[1].Testo);
+            Assert.Equal("Beccheggio a poppa fuori soglia: -1.5", ncs[1].Testo);
             Assert.All(ncs, n => Assert.True(n.IdStatoNC == 1 && n.IdRisposteDettaglioAttributo1 == 11 && n.IdRisposteDettaglioAttributo2 == 22));
             var reports = app.Db.Table<AuditAllegatiRisposta>().Where(r => r.IdRispostaGuid == q11).ToList();
             Assert.Equal(ncs.Select(n => (Guid?)n.IdRispostaDettaglioGuid), reports.Select(r => r.IdRispostaDettaglioGuid));
@@ -132,15 +134,16 @@ namespace AuditManager.Tests
             Assert.True(vm.IsError);
             Assert.Equal(nSamples, samples.Count());
 
-            // A mean on a threshold is out of range; a pitch mean below zero is too.
+            // A mean on a threshold is out of range, for pitch the stern or bow one; a slightly
+            // negative pitch mean is within.
             Reset(vm);
             Record(app, vm, "output.csv", "-200 0 100 1");
             Assert.Equal((true, false), (vm.NcDaCreareRoll, vm.NcDaCrearePitch));
             Reset(vm);
-            Record(app, vm, "output.csv", "-199 -2 100 1", "199 1 100 2");
+            Record(app, vm, "output.csv", "-199 -100 100 1", "199 -100 100 2");
             Assert.Equal((false, true), (vm.NcDaCreareRoll, vm.NcDaCrearePitch));
             Reset(vm);
-            Record(app, vm, "output.csv", "-199 0 100 1", "199 10 100 2", "150 90 100 3");
+            Record(app, vm, "output.csv", "-199 -10 100 1", "199 10 100 2", "150 -90 100 3");
             Assert.False(vm.NcDaCreare);
             Assert.Equal(nSamples + 3, samples.Count());
             Save(app, vm);

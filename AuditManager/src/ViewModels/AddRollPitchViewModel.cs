@@ -866,9 +866,9 @@ namespace AuditManager.ViewModels
 						// threshold. For example, with Sx -2 and Dx 2, a mean of 2.00 opens a
 						// non-conformity.
 						NcDaCreareRoll = valoreMedioRoll <= Audit.SogliaSx || valoreMedioRoll >= Audit.SogliaDx;
-						// Pitch is flagged only for a negative mean. The stern and bow thresholds
-						// appear only in the printed text.
-						NcDaCrearePitch = valoreMedioPitch < 0;
+						// Pitch is out of range the same way, at or beyond the stern (negative) or
+						// bow threshold.
+						NcDaCrearePitch = valoreMedioPitch <= Audit.SogliaPoppa || valoreMedioPitch >= Audit.SogliaPrua;
 
 						NcDaCreare = NcDaCreareRoll || NcDaCrearePitch;
 
@@ -1054,9 +1054,9 @@ namespace AuditManager.ViewModels
 			}
 			dettaglio.Testo = (temp + " " + temp2).Trim();
 		
-            // Each configured attribute that is not zero is resolved into its macro-attribute and
+            // Each attribute that is set and not zero is resolved into its macro-attribute and
             // attribute ids. Otherwise both ids are cleared.
-            if (Processo.Attributo1 != 0)
+            if ((Processo.Attributo1 ?? 0) != 0)
             {
                 var indLocal = App.Database.GetRisposteDettaglioAttributo(Processo.Attributo1.Value);
                 dettaglio.IdRisposteDettaglioMacroAttributo1 = indLocal.IdRisposteDettaglioMacroAttributo;
@@ -1070,7 +1070,7 @@ namespace AuditManager.ViewModels
                 dettaglio.IdRisposteDettaglioMacroAttributo1 = null;
                 dettaglio.IdRisposteDettaglioAttributo1 = null;
             }
-            if (Processo.Attributo2 != 0)
+            if ((Processo.Attributo2 ?? 0) != 0)
             {
                 var indLocal = App.Database.GetRisposteDettaglioAttributo(Processo.Attributo2.Value);
                 dettaglio.IdRisposteDettaglioMacroAttributo2 = indLocal.IdRisposteDettaglioMacroAttributo;
@@ -1082,7 +1082,7 @@ namespace AuditManager.ViewModels
                 dettaglio.IdRisposteDettaglioAttributo2 = null;
             }
 
-            if (Processo.Attributo3 != 0)
+            if ((Processo.Attributo3 ?? 0) != 0)
             {
                 var indLocal = App.Database.GetRisposteDettaglioAttributo(Processo.Attributo3.Value);
                 dettaglio.IdRisposteDettaglioMacroAttributo3 = indLocal.IdRisposteDettaglioMacroAttributo;
@@ -1094,7 +1094,7 @@ namespace AuditManager.ViewModels
                 dettaglio.IdRisposteDettaglioAttributo3 = null;
             }
 
-            if (Processo.Attributo4 != 0)
+            if ((Processo.Attributo4 ?? 0) != 0)
             {
                 var indLocal = App.Database.GetRisposteDettaglioAttributo(Processo.Attributo4.Value);
                 dettaglio.IdRisposteDettaglioMacroAttributo4 = indLocal.IdRisposteDettaglioMacroAttributo;
@@ -1106,7 +1106,7 @@ namespace AuditManager.ViewModels
                 dettaglio.IdRisposteDettaglioAttributo4 = null;
             }
 
-            if (Processo.Attributo5 != 0)
+            if ((Processo.Attributo5 ?? 0) != 0)
             {
                 var indLocal = App.Database.GetRisposteDettaglioAttributo(Processo.Attributo5.Value);
                 dettaglio.IdRisposteDettaglioMacroAttributo5 = indLocal.IdRisposteDettaglioMacroAttributo;
