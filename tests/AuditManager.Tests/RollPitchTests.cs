@@ -115,7 +115,10 @@ namespace AuditManager.Tests
 
             Walk.Back<CategoriePage>();
             Walk.Back<AuditListPage>();
+            // A report the backend cannot store stays unsent, whatever the ones after it do.
+            Directory.CreateDirectory(Path.Combine(AppHarness.ServerData, "files", "Rollpitch", reports[0].NomeAllegato));
             Walk.Sync<AuditDatiRollPitch>(app);
+            Assert.False(app.Db.Get<AuditAllegatiRisposta>(reports[0].PKID).Sincronizzato);
             var sent = Walk.Server["audits"]["auditDatiRollPitch"].Where(s => (int)s["idAudit"] == 105 && (DateTime)s["dataCreazione"] == samples[0].DataCreazione);
             Assert.Equal(new[] { 2.5f, 3f, 2.8f }, sent.Select(s => (float)s["valoreRoll"]));
         }

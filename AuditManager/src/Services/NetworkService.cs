@@ -163,6 +163,8 @@ namespace AuditManager.Services
 								// Inviamo il file
 								retValueAllegati = await UploadFileAsync (stream, item.NomeAllegato, item.TipoAllegato);
 							}
+							if (!retValueAllegati.IsSuccess)
+								break;
 						}
 					} catch (Exception e) {
 						ex = e;
@@ -188,6 +190,8 @@ namespace AuditManager.Services
 							// Inviamo il file
 							retValueRisposteFirme = await UploadFileAsync (stream, nomeFirma, "Sign");
 						}
+						if (!retValueRisposteFirme.IsSuccess)
+							break;
 					} catch (Exception e) {
 						ex = e;
 					}
@@ -211,6 +215,8 @@ namespace AuditManager.Services
 							// Inviamo il file
 							retValueAuditFirmati = await UploadFileAsync (stream, nomeFirma, "SignComplete");
 						}
+						if (!retValueAuditFirmati.IsSuccess)
+							break;
 					} catch (Exception e) {
 						ex = e;
 					}
