@@ -279,6 +279,19 @@ namespace AuditManager.Tests
         }
 
         [Fact]
+        public void AnNcsAttachmentsLoadFromItsIdAlone()
+        {
+            var app = Walk.Home();
+            var question = app.Db.Table<AuditDomandeRisposte>().First(d => d.IdAudit == 101);
+            var nc = new AuditRisposteDettaglio { IdAudit = 101, IdRispostaGuid = question.IdRispostaGuid, IdRispostaDettaglioGuid = Guid.NewGuid(), Testo = "Estintore assente", IdStatoNC = 1, Attivo = true };
+            app.Db.Insert(nc);
+            app.Db.Insert(new AuditAllegatiRisposta { IdAudit = 101, IdAllegatoGuid = Guid.NewGuid(), IdRispostaGuid = question.IdRispostaGuid, IdRispostaDettaglioGuid = nc.IdRispostaDettaglioGuid, TipoAllegato = "Audio", NomeAllegato = "nota.m4a", IdStatoNcCreazione = 1, Attivo = true });
+            var list = new ListaAllegatiViewModel { PkidRispostaDettaglio = nc.PKID };
+            list.GetAllegatiDettaglio();
+            Assert.Equal("nota.m4a", list.ListaAllegati.Single().NomeAllegato);
+        }
+
+        [Fact]
         public void NcForOneOfSeveralAssigneesIsSaved()
         {
             var app = Walk.Home();

@@ -189,7 +189,7 @@ namespace AuditManager.ViewModels
                 });
             }
 
-            GetAuditAndCategoria(Dettaglio.IdAudit, Dettaglio.IdRispostaGuid, ParameterModel.Titolo, lista);
+            GetAuditAndCategoria(Dettaglio.IdAudit, Dettaglio.IdRispostaGuid, ParameterModel?.Titolo, lista);
         }
 
         /// <summary>
@@ -229,8 +229,9 @@ namespace AuditManager.ViewModels
             // and any line breaks are then replaced with " - ".
             Audit.BloccoApp4 = Audit.BloccoApp2 + " - " + Audit.BloccoApp3;
             Audit.BloccoApp4 = Audit.BloccoApp4.ReplaceNewlines(" - ");
-            // On the detail path (no Domanda) the caller hands the checklist in its parameter.
-            Checklist = ParameterModel?.Checklist ?? App.Database.GetAuditChecklist(idAudit, Domanda.IdChecklist);
+            // On the detail path (no Domanda) the caller hands the checklist in its parameter;
+            // without one, the checklist is that of the detail's answer.
+            Checklist = ParameterModel?.Checklist ?? App.Database.GetAuditChecklist(idAudit, Domanda?.IdChecklist ?? App.Database.GetAuditDomandaByIdRisposta(idAudit, idRisposta).IdChecklist);
             Categoria = App.Database.GetAuditCategoriaByRispostaGuid(idAudit, idRisposta);
             // Editing is allowed only while the audit state is below 4 and the category exists and
             // is not read-only: state 3 with Readonly false gives true, while state 4 or a missing
