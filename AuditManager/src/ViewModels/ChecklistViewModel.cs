@@ -203,7 +203,7 @@ namespace AuditManager.ViewModels
                 if (string.IsNullOrEmpty(checklist.ImmagineChecklist))
                 {
                     var assembly = typeof(AuditManager.Views.ChecklistPage).GetTypeInfo().Assembly;
-                    checklist.ImmagineChecklist = ImageSource.FromResource("AuditManager.Img_Checklist_Generica.png", assembly).ToString();
+                    checklist.ImmagineChecklist = "resource://AuditManager.Img_Checklist_Generica.png?assembly=" + assembly.GetName().Name;
                 }
             }
             // Counts and colours are set on the items themselves, so ListaChecklistFull shares
