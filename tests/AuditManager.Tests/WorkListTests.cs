@@ -160,6 +160,14 @@ namespace AuditManager.Tests
             Assert.Contains("Estintore assente", Texts(popup));
             Assert.True(AppHarness.Descendants(popup).OfType<ScrollView>().Single().IsVisible);
             AppHarness.Ui(() => PopupNavigation.Instance.PopAsync());
+
+            // Deleting the NC's map entry in the work list clears its place and withdraws the signatures of its answer.
+            app.Db.Insert(new AuditRisposteFirme { IdAudit = 101, IdRispostaGuid = point.IdRispostaGuid, IdRispostaFirma = Guid.NewGuid(), IsValid = true });
+            Back();
+            var work = (ListaLavoriViewModel)WorkList().BindingContext;
+            work.DeleteAttachCommand.Execute(work.ListaDettagli.Single().ListaAllegati.Single(a => a.PKID == -1).IdAllegatoGuid);
+            AppHarness.RunUntil(() => !app.Db.Table<AuditRisposteFirme>().Single().IsValid, 10);
+            Assert.False(app.Db.Table<AuditRisposteDettaglio>().Single().IsMappata);
         }
 
         static SKColor Pixel(SKImage image, SKPoint at)

@@ -1209,9 +1209,9 @@ namespace AuditManager.ViewModels
                         // The detail change is saved first, then passed on to the duplicated
                         // details. The audit state and the signatures are updated after that, and
                         // finally the list is reloaded, so the marker entry disappears.
-                        await DuplicazioneHelper.CercaDettagliDaDuplicare(DettaglioSelezionato.IdAudit, DettaglioSelezionato.IdRispostaDettaglioGuid, DettaglioSelezionato.IdRispostaGuid, "DEL_DETT");
+                        await DuplicazioneHelper.CercaDettagliDaDuplicare(DettaglioSelezionato.IdAudit, DettaglioSelezionato.IdRispostaDettaglioGuid, DettaglioSelezionato.IdRispostaGuid, "MOD_DETT");
                         await FunctionsHelper.UpdateStatoAudit(Audit, (int)StatoAudit.Lavorazione);
-                        await App.Database.UpdateSignaturesAsync(auditAllegatiRisposta.IdRispostaGuid, false);
+                        await App.Database.UpdateSignaturesAsync(DettaglioSelezionato.IdRispostaGuid, false);
                         GetDettagli();
                         FiltraDettagli();
                     }
