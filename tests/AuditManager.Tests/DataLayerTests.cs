@@ -104,6 +104,11 @@ namespace AuditManager.Tests
             Assert.Equal(new[] { (1, 2, 1, 0), (1, 0, 1, 1) }, d.GetAuditCategorie(A).Select(c => (c.RisposteOK, c.RisposteKO, c.RisposteDV, c.RisposteAllegati)));
             var check = Assert.Single(Wait(d.GetViewAuditChecklistAsync(A)));
             Assert.Equal((2, 2, 2, 1, 5), (check.RisposteOK, check.RisposteKO, check.RisposteDV, check.RisposteAllegati, check.RisposteTotali));
+
+            // An answer's NCs: the listed states are left out; none listed, or null, counts them all.
+            db.Insert(new AuditRisposteDettaglio { IdAudit = A, IdRispostaGuid = q[0].IdRispostaGuid, IdRispostaDettaglioGuid = Guid.NewGuid(), IdStatoNC = 3, Attivo = true });
+            var g = q[0].IdRispostaGuid;
+            Assert.Equal((0, 1, 1, 1), (Wait(d.ContaNcAsync(A, g, 3)), Wait(d.ContaNcAsync(A, g)), Wait(d.ContaNcAsync(A, g, null)), d.ContaNc(A, g, null)));
         }
 
         [Fact]

@@ -505,7 +505,12 @@ namespace AuditManager.Tests
             var doc = new AuditAllegatiRisposta { IdAudit = 101, IdRispostaGuid = q9.IdRispostaGuid, IdAllegatoGuid = Guid.NewGuid(), TipoAllegato = "FileSystem", PathAllegato = "Attach/a.pdf", Attivo = true };
             db.Insert(doc);
             Refused(AppResources.StringAlertFlagMultimediale);
+            // A picture on another answer does not count for this one.
             doc.PathAllegato = "Attach/a.png";
+            doc.IdRispostaGuid = Guid.NewGuid();
+            db.Update(doc);
+            Assert.False(App.Database.VerificaFlagMultimediale(101, 3));
+            doc.IdRispostaGuid = q9.IdRispostaGuid;
             db.Update(doc);
             Assert.True(App.Database.VerificaFlagMultimediale(101, 3));
             doc.Attivo = false;

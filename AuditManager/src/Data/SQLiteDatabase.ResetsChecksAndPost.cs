@@ -69,11 +69,11 @@ namespace AuditManager.Data
 		/// <summary>
 		/// Counts the active details of one answer. A non-empty idStatoNC excludes details whose
 		/// state is in the array. For example, with { 3 }, states 1, 2 and 4 are counted. An empty
-		/// array counts every active detail.
+		/// or null array counts every active detail.
 		/// </summary>
 		public async Task<int> ContaNcAsync(int idAudit, Guid idRispostaGuid, params int[] idStatoNC)
 		{
-			if (idStatoNC == null || idStatoNC.Count() > 0)
+			if (idStatoNC != null && idStatoNC.Count() > 0)
 				return await databaseAsync.Table<AuditRisposteDettaglio>()
 				.Where(w => w.IdAudit == idAudit && w.IdRispostaGuid == idRispostaGuid &&
 				!idStatoNC.Contains(w.IdStatoNC) && w.Attivo == true).CountAsync();
@@ -87,7 +87,7 @@ namespace AuditManager.Data
 		/// </summary>
 		public int ContaNc(int idAudit, Guid idRispostaGuid, int[] idStatoNC)
 		{
-			if (idStatoNC == null || idStatoNC.Count() > 0)
+			if (idStatoNC != null && idStatoNC.Count() > 0)
 				return database.Table<AuditRisposteDettaglio>()
 						.Where(w => w.IdAudit == idAudit && w.IdRispostaGuid == idRispostaGuid &&
 						!idStatoNC.Contains(w.IdStatoNC) && w.Attivo == true).Count();
@@ -336,8 +336,8 @@ namespace AuditManager.Data
 			// The subquery looks for active audio or photo attachments, and for documents whose
 			// path ends in a listed image extension.
 			Strsql = Strsql + " AND NOT EXISTS (SELECT 1 FROM AuditAllegatiRisposta b WHERE b.Attivo = 1 AND a.IdRispostaGuid = b.IdRispostaGuid" +
-					$" AND TipoAllegato IN ('{EnumTipoAllegato.Audio.ToString()}', '{EnumTipoAllegato.Photo.ToString()}')" +
-					$" OR (TipoAllegato = '{EnumTipoAllegato.FileSystem.ToString()}' AND (PathAllegato LIKE '%.jpg' OR PathAllegato LIKE '%.jpeg' OR PathAllegato LIKE '%.bmp' OR PathAllegato LIKE '%.gif' OR PathAllegato LIKE '%.png')))";
+					$" AND (TipoAllegato IN ('{EnumTipoAllegato.Audio.ToString()}', '{EnumTipoAllegato.Photo.ToString()}')" +
+					$" OR (TipoAllegato = '{EnumTipoAllegato.FileSystem.ToString()}' AND (PathAllegato LIKE '%.jpg' OR PathAllegato LIKE '%.jpeg' OR PathAllegato LIKE '%.bmp' OR PathAllegato LIKE '%.gif' OR PathAllegato LIKE '%.png'))))";
 			int cnt = database.Query<AuditDomandeRisposte>(Strsql, idAudit, idCategoria).Count;
 			return cnt == 0;
 		}
