@@ -137,7 +137,7 @@ namespace AuditManager.Tests
         public void CopyToRelatedQuestionsFollowsEachPairsFlagsOnBothSides()
         {
             db.Insert(new DomandeRelated { IdDomandaRelated = 1, IdDomandaFirst = 1, IdDomandaSecond = 3, Risposte = true, Note = false });
-            db.Insert(new DomandeRelated { IdDomandaRelated = 2, IdDomandaFirst = 4, IdDomandaSecond = 1, Note = true, NC = true });
+            db.Insert(new DomandeRelated { IdDomandaRelated = 2, IdDomandaFirst = 4, IdDomandaSecond = 1, Note = true, NC = true, GestioneNC = true, Allegati = true });
 
             DuplicazioneHelper.CercaRisposteDaDuplicare(A, 1, "R");
             AuditDomandeRisposte Q(int id) => db.Table<AuditDomandeRisposte>().First(r => r.IdDomanda == id);
@@ -150,6 +150,30 @@ namespace AuditManager.Tests
             Wait(DuplicazioneHelper.CercaDettagliDaDuplicare(A, nc.IdRispostaDettaglioGuid, q[0].IdRispostaGuid, "INS_DETT"));
             var copy = Assert.Single(db.Table<AuditRisposteDettaglio>().Where(r => r.IdRispostaDettaglioGuid != nc.IdRispostaDettaglioGuid));
             Assert.Equal((q[3].IdRispostaGuid, "nc", false), (copy.IdRispostaGuid, copy.Testo, copy.Sincronizzato));
+
+            // A deleted NC or evidence takes its copy under the linked question along; the others there stay.
+            bool NcActive(Guid g) => db.Table<AuditRisposteDettaglio>().First(r => r.IdRispostaDettaglioGuid == g).Attivo;
+            bool EvidenceActive(Guid g) => db.Table<AuditEvidenze>().First(e => e.IdEvidenza == g).Attivo;
+            var own = new AuditRisposteDettaglio { IdAudit = A, IdRispostaGuid = q[3].IdRispostaGuid, IdRispostaDettaglioGuid = Guid.NewGuid(), Testo = "own", IdStatoNC = 1, Attivo = true };
+            db.Insert(own);
+            Wait(DuplicazioneHelper.CercaDettagliDaDuplicare(A, nc.IdRispostaDettaglioGuid, q[0].IdRispostaGuid, "DEL_DETT"));
+            Assert.Equal((false, true), (NcActive(copy.IdRispostaDettaglioGuid), NcActive(own.IdRispostaDettaglioGuid)));
+            var evidence = new[] { (q[0], "e"), (q[3], "e"), (q[3], "f") }.Select(e => new AuditEvidenze { IdAudit = A, IdEvidenza = Guid.NewGuid(), IdRispostaGuid = e.Item1.IdRispostaGuid, Allegato = e.Item2, Attivo = true }).ToArray();
+            db.InsertAll(evidence);
+            App.Database.DeleteAuditEvidenza(evidence[0]);
+            Wait(DuplicazioneHelper.CercaEvidenzeDaDuplicare(A, evidence[0].IdEvidenza, q[0].IdRispostaGuid, "DEL"));
+            Assert.Equal((false, true), (EvidenceActive(evidence[1].IdEvidenza), EvidenceActive(evidence[2].IdEvidenza)));
+        }
+
+        [Fact]
+        public void AUserImageThatDidNotDownloadKeepsItsPathBesideTheDownloadedSignature()
+        {
+            var user = new AuditUtenti { IdAudit = A, IdUtente = 9, Email = "u9@example.com", Immagine = "/Allegati/Utenti/assente.png", Firma = "/Allegati/Utenti/utente1.png" };
+            db.Insert(user);
+            Wait(FunctionsHelper.DownloadImagesUtenti(user));
+            var stored = db.Table<AuditUtenti>().Single(u => u.IdUtente == 9);
+            Assert.Equal(("/Allegati/Utenti/assente.png", false, true), (stored.Immagine, stored.ImmagineScaricata, stored.FirmaScaricata));
+            Assert.True(System.IO.File.Exists(stored.Firma));
         }
 
         [Fact]

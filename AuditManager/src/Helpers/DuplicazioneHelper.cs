@@ -73,7 +73,7 @@ namespace AuditManager.Helpers
                             break;
                         case "DEL_DETT":
                             if (domanda.GestioneNC)
-                                DuplicaCancellazioneDettaglioRisposta(idRispostaDettaglio);
+                                DuplicaCancellazioneDettaglioRisposta(idRispostaDettaglio, domandaRelated.IdRispostaGuid);
                             break;
                     }
                 }
@@ -93,7 +93,7 @@ namespace AuditManager.Helpers
                             break;
                         case "DEL_DETT":
                             if (domanda.GestioneNC)
-                                DuplicaCancellazioneDettaglioRisposta(idRispostaDettaglio);
+                                DuplicaCancellazioneDettaglioRisposta(idRispostaDettaglio, domandaRelated.IdRispostaGuid);
                             break;
                     }
                 }
@@ -125,7 +125,7 @@ namespace AuditManager.Helpers
                             break;
                         case "DEL":
                             if (domanda.Allegati)
-                                DuplicaCancellazioneEvidenza(idAudit, idEvidenza);
+                                DuplicaCancellazioneEvidenza(idAudit, idEvidenza, domandaRelated.IdRispostaGuid);
                             break;
                     }
                 }
@@ -145,7 +145,7 @@ namespace AuditManager.Helpers
                             break;
                         case "DEL":
                             if (domanda.Allegati)
-                                DuplicaCancellazioneEvidenza(idAudit, idEvidenza);
+                                DuplicaCancellazioneEvidenza(idAudit, idEvidenza, domandaRelated.IdRispostaGuid);
                             break;
                     }
                 }
@@ -392,20 +392,23 @@ namespace AuditManager.Helpers
         }
 
         /// <summary>
-        /// Deletion is soft. Attivo is false and the row is marked unsynced so the deletion is sent
-        /// on the next sync.
+        /// Deletion is soft. The copies under the target answer, its active details with the
+        /// source's text, get Attivo false and are marked unsynced so the deletion is sent on the
+        /// next sync.
         /// </summary>
-        public static void DuplicaCancellazioneDettaglioRisposta(Guid idRispostaDettaglio)
+        public static void DuplicaCancellazioneDettaglioRisposta(Guid idRispostaDettaglio, Guid idRispostaTo)
         {
-            var dettaglioRispostaDaDuplicareModifica = App.Database.GetAuditRispostaDettaglioFromIdRispostaDettaglioGuid(idRispostaDettaglio);
-
-            //Cancella dettaglio preso in considerazione
-            dettaglioRispostaDaDuplicareModifica.Attivo = false;
-            dettaglioRispostaDaDuplicareModifica.DataCancellazione = DateTime.Now;
-            dettaglioRispostaDaDuplicareModifica.IdUtenteModifica = Settings.UserId;
-            dettaglioRispostaDaDuplicareModifica.Sincronizzato = false;
-            dettaglioRispostaDaDuplicareModifica.DataSincronizzato = null;
-            App.Database.UpdateAuditRispostaDettaglio(dettaglioRispostaDaDuplicareModifica);
+            var dettaglioRispostaDaCopiare = App.Database.GetAuditRispostaDettaglioFromIdRispostaDettaglioGuid(idRispostaDettaglio);
+            foreach (var dettaglioRispostaDaDuplicareModifica in App.Database.GetAuditRisposteDettaglioFromIdRisposta(dettaglioRispostaDaCopiare.IdAudit, idRispostaTo).Where(w => w.Testo == dettaglioRispostaDaCopiare.Testo))
+            {
+                //Cancella dettaglio preso in considerazione
+                dettaglioRispostaDaDuplicareModifica.Attivo = false;
+                dettaglioRispostaDaDuplicareModifica.DataCancellazione = DateTime.Now;
+                dettaglioRispostaDaDuplicareModifica.IdUtenteModifica = Settings.UserId;
+                dettaglioRispostaDaDuplicareModifica.Sincronizzato = false;
+                dettaglioRispostaDaDuplicareModifica.DataSincronizzato = null;
+                App.Database.UpdateAuditRispostaDettaglio(dettaglioRispostaDaDuplicareModifica);
+            }
         }
 
         #endregion
@@ -510,17 +513,21 @@ namespace AuditManager.Helpers
         }
 
         /// <summary>
-        /// Soft delete: the row stays in the table with Attivo false and DataCancellazione set, and
-        /// is flagged for the next sync.
+        /// Soft delete of the copies under the target answer, its active evidence rows with the
+        /// source's detail and text: each stays in the table with Attivo false and
+        /// DataCancellazione set, and is flagged for the next sync.
         /// </summary>
-        public static void DuplicaCancellazioneEvidenza(int idAudit, Guid idEvidenza)
+        public static void DuplicaCancellazioneEvidenza(int idAudit, Guid idEvidenza, Guid idRispostaTo)
         {
             var evidenzaFrom = App.Database.GetAuditEvidenzeFromIdEvidenza(idAudit, idEvidenza);
-            evidenzaFrom.Attivo = false;
-            evidenzaFrom.DataCancellazione = DateTime.Now;
-            evidenzaFrom.Sincronizzato = false;
-            evidenzaFrom.DataSincronizzato = null;
-            App.Database.UpdateAuditEvidenza(evidenzaFrom);
+            foreach (var evidenza in App.Database.GetListAuditEvidenze(idAudit, idRispostaTo, evidenzaFrom.IdRispostaDettaglioGuid).Where(w => w.Allegato == evidenzaFrom.Allegato))
+            {
+                evidenza.Attivo = false;
+                evidenza.DataCancellazione = DateTime.Now;
+                evidenza.Sincronizzato = false;
+                evidenza.DataSincronizzato = null;
+                App.Database.UpdateAuditEvidenza(evidenza);
+            }
         }
 
         #endregion

@@ -832,9 +832,8 @@ namespace AuditManager.Helpers
                     folderPath, fileName, null);
             }
 
-            // If only one of the two downloads succeeded, the other field is still overwritten
-            // with that message's FilePath, which is null, and its flag is set to false. This
-            // applies both to the local row and to item.
+            // Only a field whose download succeeded takes the local path and its flag, both on the
+            // local row and on item; the other keeps what it held.
             if (messageImmagine.DoUpdate || messageFirma.DoUpdate)
             {
                 try
@@ -848,17 +847,29 @@ namespace AuditManager.Helpers
                     {
                         //Update del campo immagine in locale con il path di dove l'immagine
                         //è stata memorizzata
-                        itemLocal.Firma = messageFirma.FilePath;
-                        itemLocal.FirmaScaricata = messageFirma.DoUpdate;
-                        itemLocal.Immagine = messageImmagine.FilePath;
-                        itemLocal.ImmagineScaricata = messageImmagine.DoUpdate;
+                        if (messageFirma.DoUpdate)
+                        {
+                            itemLocal.Firma = messageFirma.FilePath;
+                            itemLocal.FirmaScaricata = messageFirma.DoUpdate;
+                        }
+                        if (messageImmagine.DoUpdate)
+                        {
+                            itemLocal.Immagine = messageImmagine.FilePath;
+                            itemLocal.ImmagineScaricata = messageImmagine.DoUpdate;
+                        }
 
                         await App.Database.UpdateUtente(itemLocal);
 
-                        item.Immagine = messageImmagine.FilePath;
-                        item.ImmagineScaricata = messageImmagine.DoUpdate;
-                        item.Firma = messageFirma.FilePath;
-                        item.FirmaScaricata = messageFirma.DoUpdate;
+                        if (messageImmagine.DoUpdate)
+                        {
+                            item.Immagine = messageImmagine.FilePath;
+                            item.ImmagineScaricata = messageImmagine.DoUpdate;
+                        }
+                        if (messageFirma.DoUpdate)
+                        {
+                            item.Firma = messageFirma.FilePath;
+                            item.FirmaScaricata = messageFirma.DoUpdate;
+                        }
                     }
                 }
                 catch (Exception ex)
