@@ -157,8 +157,10 @@ namespace AuditManager.Tests
                 // The gallery hands back the first photo taken.
                 Environment.SetEnvironmentVariable("AUDITMANAGER_PICK_FILE", rows.FirstOrDefault()?.PathAllegato);
                 var n = rows.Count();
+                var dialogs = HeadlessPlatform.Dialogs.Count;
                 Walk.SavePhoto(Walk.Attach<AddPhotoPage>(1, button));
-                AppHarness.RunUntil(() => rows.Count() > n);
+                // The save ends by asking whether to add another.
+                AppHarness.RunUntil(() => rows.Count() > n && HeadlessPlatform.Dialogs.Count > dialogs);
                 Walk.Back<QuestionarioPage>();
             }
             var video = (AddVideoViewModel)Walk.Attach<AddVideoPage>(1, R.StringAddVideo).BindingContext;
@@ -175,7 +177,7 @@ namespace AuditManager.Tests
             var picked = rows.ToList().Last().PathAllegato;
             Environment.SetEnvironmentVariable("AUDITMANAGER_PICK_FILE", picked);
             Walk.Attach<QuestionarioPage>(1, R.StringAddFileSystem);
-            AppHarness.RunUntil(() => rows.Count() == 7);
+            AppHarness.RunUntil(() => rows.Count() == 7 && !Walk.Current.FindByName<Syncfusion.SfBusyIndicator.XForms.SfBusyIndicator>("busyindicator").IsBusy);
             var evidence = Walk.Attach<AddEvidenzaPage>(1, R.StringAddEvidenza);
             var editor = Walk.Find<SfRichTextEditor>(evidence);
             editor.Text = "Riga uno\nRiga due";
