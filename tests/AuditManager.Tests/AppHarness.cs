@@ -38,6 +38,8 @@ namespace AuditManager.Tests
             DataFolder = dataFolder ?? Path.Combine(Path.GetTempPath(), "am-app-" + Guid.NewGuid().ToString("N"));
             Environment.SetEnvironmentVariable("AUDITMANAGER_DATA", DataFolder);
             Plugin.Connectivity.CrossConnectivity.SetConnected(true);
+            // A freshly started app has shown no dialogs yet.
+            HeadlessPlatform.Dialogs.Clear();
             typeof(App).GetField("database", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
             var application = new MainApplication(IntPtr.Zero, JniHandleOwnership.DoNotTransfer);
             application.OnCreate();
