@@ -194,6 +194,14 @@ namespace AuditManager.Tests
             Pair(d.GetAuditDocumentiEsaminatiPost, d.UpdateAuditDocumentiEsaminatiAfterPost);
             Pair(d.GetAuditDatiRollPitchPost, d.UpdateAuditDatiRollPitchAfterPost);
             Pair(d.GetAuditEvidenzePost, d.UpdateAuditEvidenzeAfterPost);
+
+            // A sync marks signatures sent while screens reset others: each write keeps its own transaction.
+            var answers = Enumerable.Range(0, 20).Select(_ => Guid.NewGuid()).ToList();
+            db.InsertAll(Enumerable.Range(0, 400).Select(i => new AuditRisposteFirme { IdAudit = A, IdRispostaGuid = answers[i % 20], PathFirma = "f.png", IsValid = true }));
+            var writes = Task.WhenAll(answers.Select(a => d.UpdateSignaturesAsync(a)).Append(d.UpdateAuditRisposteFirmeAfterPost(Wait(d.GetAuditRisposteFirmePost()))));
+            Wait(writes);
+            Assert.Null(writes.Exception);
+            Assert.DoesNotContain(db.Table<AuditRisposteFirme>().ToList(), f => f.IsValid);
         }
 
         void Pair<T>(Func<Task<List<T>>> get, Func<List<T>, Task> after) where T : AuditBaseTable, new()

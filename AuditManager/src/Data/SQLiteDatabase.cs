@@ -58,8 +58,10 @@ namespace AuditManager.Data
         public SQLiteDatabase(string dbPath)
         {
             // The true argument makes SQLite-net store DateTime values as ticks, and both
-            // connections pass it, so dates read back the same through either one.
-            databaseAsync = new SQLiteAsyncConnection(dbPath, true);
+            // connections pass it, so dates read back the same through either one. The async
+            // connection opens without FullMutex, so SQLite-net locks it for each call and
+            // overlapping transactions (a background sync and a screen's save) run one at a time.
+            databaseAsync = new SQLiteAsyncConnection(dbPath, SQLiteOpenFlags.ReadWrite | SQLiteOpenFlags.Create, true);
             database = new SQLiteConnection(dbPath, true);
 
             databaseAsync.EnableLoadExtensionAsync(true);
